@@ -1,0 +1,7 @@
+namespace TorleLin.Contracts.MyAccount
+{
+    public class FeedbackStatus
+    {
+        public bool IsEligible { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorleLin.Contracts.MyAccount
+{
+    public class PasswordExpiredResult
+    {
+        public bool IsPasswordExpired { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorleLin.Contracts.MyAccount.Registration
+{
+    public class FindRegistration
+    {
+        public string PolicyNumber { get; set; }
+    }
+}

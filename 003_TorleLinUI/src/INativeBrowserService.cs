@@ -1,0 +1,7 @@
+namespace TorleLin.UI
+{
+    public interface INativeBrowserService
+    {
+        void LaunchNativeEmbeddedBrowser(string url, string optionalTitle);
+    }
+}

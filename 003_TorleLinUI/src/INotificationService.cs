@@ -1,0 +1,7 @@
+namespace TorleLin.UI
+{
+    public interface INotificationService
+    {
+        void SendLocalNotification(string notificationTitle, string notificationBody, int iconId, bool isBrameren);
+    }
+}

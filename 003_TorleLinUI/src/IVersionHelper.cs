@@ -1,0 +1,7 @@
+namespace TorleLin.UI
+{
+    public interface IVersionHelper
+    {
+        string GetCodeBuildVersion();
+    }
+}

@@ -1,0 +1,88 @@
+using Plugin.Fingerprint.Abstractions;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using TorleLin.Data.MyAccount;
+using TorleLin.UI;
+using System;
+
+namespace TorleLin.Helpers
+{
+    /// <summary>
+    /// Stores sign-in details encrypted in the user account cache and records the encryption method
+    /// in secure storage.
+    /// </summary>
+    public class CredentialsStore : ICredentialsStore
+
+    {
+        private readonly ICacheProvider _CacheProvider = new CacheProvider();
+        private IEncryptionService EncryptionService = DependencyService.Get<IEncryptionService>();
+        const CacheKeyType UserCacheKey = CacheKeyType.UserLogin;
+        readonly string EncryptionKey = "ENCRYPTION_KEY_PLACEHOLDER";
+
+
+        public async Task InsertCredentials(UserCredentials userCredential)
+        {
+            UserCredentials encrypted = new UserCredentials((EncryptionService.Encrypt(userCredential.Username, EncryptionKey)),
+                (EncryptionService.Encrypt(userCredential.Password, EncryptionKey)));
+
+            // GetCredentials checks for this method marker before it decrypts anything.
+            await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.SecureEncryptionMethod, "AES");
+            await _CacheProvider.InsertUserAccountObject(UserCacheKey, encrypted);
+        }
+
+        public async Task RemoveCredentials()
+        {
+            await _CacheProvider.ClearUserAccountCache(CacheKeyType.UserLogin);
+        }
+
+        public async Task<UserCredentials> GetCredentials()
+        {
+
+            var storedCredentials = await _CacheProvider.GetUserAccountObject<UserCredentials>(UserCacheKey);
+
+            var encryptionMethod =
+                await _CacheProvider.GetSecurePersistentObject<string>(CacheKeyType.SecureEncryptionMethod);
+
+            // Without a stored method, the cached values are returned as stored, without
+            // decrypting. With no cached credentials, null is returned.
+            if (storedCredentials == null || string.IsNullOrEmpty(encryptionMethod))
+            {
+                return storedCredentials;
+            }
+
+            UserCredentials credentials = new UserCredentials(
+               EncryptionService.Decrypt(storedCredentials.Username, EncryptionKey), EncryptionService.Decrypt(storedCredentials.Password, EncryptionKey));
+
+            return credentials;
+        }
+
+        public async Task<bool> HasStoredCredentials()
+        {
+            var credentials = await this.GetCredentials();
+
+            // Both fields must be non-empty. A null result from GetCredentials counts as no stored
+            // credentials.
+            return !string.IsNullOrEmpty(credentials?.Username) && !string.IsNullOrEmpty(credentials?.Password);
+        }
+
+        public async Task SetDevicePushToken(string token)
+        {
+            await _CacheProvider.InsertLocalMachineObject(CacheKeyType.DevicePushToken.ToString(), token);
+        }
+
+        public async Task<string> GetDevicePushToken()
+        {
+            // Any failure while reading the token gives an empty string instead of an exception.
+            try
+            {
+                return await _CacheProvider.GetLocalMachineObject<string>(CacheKeyType.DevicePushToken.ToString());
+            }
+            catch (Exception)
+            {
+                //Ignored
+            }
+
+            return string.Empty;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using TorleLin.Contracts.MyAccount.Registration;
+using TorleLin.MyAccount.Interface.MyAccount;
+using TorleLin.UI.CustomUI;
+using TorleLin.UI.Views;
+using TorleLin.Customizations.Interfaces;
+using TorleLin.Resources;
+using TorleLin.ViewModels;
+
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TorleLin.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RegistrationSelectInsured : ContentPage
+    {
+        private readonly RegistrationSelectedInsuredViewModel _viewModel;
+
+        public RegistrationSelectInsured(RegistrationCustomerInfo customerInfo)
+        {
+            InitializeComponent();
+            _viewModel = new RegistrationSelectedInsuredViewModel(Navigation, customerInfo);
+            BindingContext = _viewModel;
+        }
+
+        private void Insured_OnTapped(object sender, EventArgs e)
+        {
+            RegistrationSelectedInsuredViewModel.InsuredSelectModel model = (RegistrationSelectedInsuredViewModel.InsuredSelectModel) ((TappedEventArgs) e).Parameter;
+            if (model.AlreadyRegistered)
+            {
+                return;
+            }
+            foreach (RegistrationSelectedInsuredViewModel.InsuredSelectModel insured in _viewModel.Insureds)
+            {
+                // Matching is by name, ignoring case, so every insured sharing the tapped name
+                // gets marked, even an already registered one. The count below is then not 1, and
+                // Next stays disabled.
+                insured.Selected = insured.InsuredName.Equals(model.InsuredName, StringComparison.InvariantCultureIgnoreCase);
+            }
+            _viewModel.IsFormValid = _viewModel.Insureds.Count(i=>i.Selected) == 1;
+            // Clearing first forces the item views to be rebuilt. Setting the same collection
+            // again would be ignored, leaving the radio images stale.
+            BindableLayout.SetItemsSource(listInsureds, null);
+            BindableLayout.SetItemsSource(listInsureds, _viewModel.Insureds);
+        }
+    }
+}
