@@ -21,7 +21,8 @@ namespace TorleLin.Contracts.MyAccount
         PaymentMade,
         DecView,
         IDCardView,
-        EFT
+        EFT,
+        Claims
     }
 
     public enum MessageDeliveryType

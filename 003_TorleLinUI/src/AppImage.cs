@@ -33,6 +33,7 @@ namespace TorleLin.UI
         Life,
         Checked,
         Unchecked,
+        BellSchedule,
 
         // These images are linked to policy by policy type
         BusinessOwners,

@@ -11,6 +11,8 @@ namespace TorleLin.UI
         ProfileUpdateSuccess,
         IneligibleForPayment,
         IneligibleForClaims,
-        ComingSoon
+        ComingSoon,
+        ViewDocumentFailure,
+        NoFilteredRecordsFound
     }
 }

@@ -41,6 +41,10 @@ namespace TorleLin.UI
 					return _Theme.Message_IneligibleForClaims;
 				case AppMessages.ComingSoon:
 				    return "Coming Soon!";
+				case AppMessages.ViewDocumentFailure:
+					return _Theme.Message_ViewDocumentFailure;
+				case AppMessages.NoFilteredRecordsFound:
+					return _Theme.Message_NoFilteredRecordsFound;
 				default:
 					return string.Empty;
 			}

@@ -46,6 +46,8 @@ namespace TorleLin.UI.Themes
         public virtual string Message_NoAgencyFound { get { return "No agents found based on your search criteria."; } }
         public virtual string Message_NoRepairShopFound { get { return "No shops found based on your search criteria."; } }
         public virtual string Message_NoIdCardFound { get { return "Sorry, we could not find an ID card associated with your account. Please, contact your agent."; } }
+        public virtual string Message_ViewDocumentFailure { get { return "Sorry, we could not open this document. Please try again later."; } }
+        public virtual string Message_NoFilteredRecordsFound { get { return "No records found for this policy."; } }
         public virtual string Message_ProfileUpdateSuccess { get { return "Your profile has been updated."; } }
         public virtual string Message_AlertsUpdateSuccess { get { return "Your alerts have been updated."; } }
         public virtual string Message_EmailUpdateSuccess { get { return "Your email address change has been successfully submitted, verification email sent."; } }

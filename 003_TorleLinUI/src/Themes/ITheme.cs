@@ -35,6 +35,8 @@ namespace TorleLin.UI.Themes
         string Message_NoAgencyFound { get; }
         string Message_NoRepairShopFound { get; }
         string Message_NoIdCardFound { get; }
+        string Message_ViewDocumentFailure { get; }
+        string Message_NoFilteredRecordsFound { get; }
 
 
         // Text

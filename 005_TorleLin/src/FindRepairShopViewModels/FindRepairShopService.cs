@@ -165,7 +165,7 @@ namespace TorleLin.FindRepairShopViewModels
             // The base URL is the WhereToBuyApi entry from the account select options; the query
             // string is appended directly to it.
             var repairShopsUrl = (await (Xamarin.Forms.Application.Current as App).AccountProvider.GetSelectOptions()).DomainUrls
-                                        .FirstOrDefault(x => x.Type == TorleLin.Contracts.MyAccount.UrlType.WhereToBuyApi).Url +
+                                        .FirstOrDefault(x => x.Type == TorleLin.Contracts.MyAccount.UrlType.RepairShopLocator).Url +
                                          GenerateFindRepairShopsParameters(requestData);
 
             var responseContent = await FetchRepairShopsAsync(repairShopsUrl);

@@ -16,7 +16,7 @@ namespace TorleLin.Helpers
     {
         private readonly ICacheProvider _CacheProvider = new CacheProvider();
         private IEncryptionService EncryptionService = DependencyService.Get<IEncryptionService>();
-        const CacheKeyType UserCacheKey = CacheKeyType.UserLogin;
+        const CacheKeyType UserCacheKey = CacheKeyType.UserCredentials;
         readonly string EncryptionKey = "ENCRYPTION_KEY_PLACEHOLDER";
 
 
@@ -26,13 +26,13 @@ namespace TorleLin.Helpers
                 (EncryptionService.Encrypt(userCredential.Password, EncryptionKey)));
 
             // GetCredentials checks for this method marker before it decrypts anything.
-            await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.SecureEncryptionMethod, "AES");
+            await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.EncryptionType, "AES");
             await _CacheProvider.InsertUserAccountObject(UserCacheKey, encrypted);
         }
 
         public async Task RemoveCredentials()
         {
-            await _CacheProvider.ClearUserAccountCache(CacheKeyType.UserLogin);
+            await _CacheProvider.ClearUserAccountCache(CacheKeyType.UserCredentials);
         }
 
         public async Task<UserCredentials> GetCredentials()
@@ -41,7 +41,7 @@ namespace TorleLin.Helpers
             var storedCredentials = await _CacheProvider.GetUserAccountObject<UserCredentials>(UserCacheKey);
 
             var encryptionMethod =
-                await _CacheProvider.GetSecurePersistentObject<string>(CacheKeyType.SecureEncryptionMethod);
+                await _CacheProvider.GetSecurePersistentObject<string>(CacheKeyType.EncryptionType);
 
             // Without a stored method, the cached values are returned as stored, without
             // decrypting. With no cached credentials, null is returned.

@@ -11,7 +11,7 @@ namespace TorleLin.Helpers
     public class InsuranceCardStore : IInsuranceCardStore
     {
         readonly ICacheProvider _cacheProvider;
-        const CacheKeyType CacheKey = CacheKeyType.IdCardData;
+        const CacheKeyType CacheKey = CacheKeyType.IDCardData;
 
         /// <summary>
         /// Uses a new CacheProvider. The other constructor accepts any ICacheProvider.

@@ -27,7 +27,7 @@ namespace TorleLin.Helpers
             switch (paymentInformation)
             {
                 // Easy Pay
-                case PaymentInformationType.ListBillEftSetupAllowed:
+                case PaymentInformationType.EFTPolicy:
                     noPaymentPopupViewModel.LabelPopupHeading = "This policy is set up on the Easy Pay (EFT) program\u200B";
                     noPaymentPopupViewModel.HexColor = hexColor;
                     noPaymentPopupViewModel.ShowHeaderStackWebLink = true;
@@ -42,7 +42,7 @@ namespace TorleLin.Helpers
                     SetAgencyInfo(noPaymentPopupViewModel, policyAccountSummary, true);
                     break;
 
-                case PaymentInformationType.ListBillAccountEftSetupAllowed:
+                case PaymentInformationType.EFTAccount:
                     noPaymentPopupViewModel.LabelPopupHeading = "This account is set up on the Easy Pay (EFT) program\u200B";
                     noPaymentPopupViewModel.HexColor = hexColor;
                     noPaymentPopupViewModel.ShowHeaderStackWebLink = true;
@@ -54,7 +54,7 @@ namespace TorleLin.Helpers
                     break;
 
                 // Life ACH
-                case PaymentInformationType.ListBillLife:
+                case PaymentInformationType.Life:
                     noPaymentPopupViewModel.LabelPopupHeading = "How to make a life insurance payment\u200B";
                     noPaymentPopupViewModel.ShowLabelPopupSubHeading = true;
                     noPaymentPopupViewModel.LabelPopupSubHeading = "Pay by Mail";
@@ -71,10 +71,10 @@ namespace TorleLin.Helpers
                     break;
 
                 // ElectronicNotAllowedCancelled
-                case PaymentInformationType.ListBillAccountEftSetupNotAllowedCancelled:
+                case PaymentInformationType.NoPaymentDueAccount:
                 // Both cancelled-but-paid types fall through to one body, so the two must stay
                 // adjacent with no code between them.
-                case PaymentInformationType.ListBillEftSetupNotAllowedCancelled:
+                case PaymentInformationType.NoPaymentDuePolicy:
                     noPaymentPopupViewModel.LabelPopupHeading = isAccount
                         ? "Online payment entry not available for this account\u200B"
                         : "Online payment entry not available for this policy";
@@ -85,8 +85,8 @@ namespace TorleLin.Helpers
                     SetAgencyInfo(noPaymentPopupViewModel, policyAccountSummary);
                     break;
 
-                case PaymentInformationType.ListBillAccountEntire:
-                case PaymentInformationType.ListBillEntire:
+                case PaymentInformationType.NotPayableAccount:
+                case PaymentInformationType.NotPayablePolicy:
                     noPaymentPopupViewModel.LabelPopupHeading = isAccount
                         ? "Online payment entry not available for this account\u200B\u200B"
                         : "Online payment entry not available for this policy";
@@ -96,8 +96,8 @@ namespace TorleLin.Helpers
                     break;
 
                 // Cancelled
-                case PaymentInformationType.ListBillAccountCancelled:
-                case PaymentInformationType.ListBillPolicyCancelled:
+                case PaymentInformationType.CancelFutureEffectiveDateAccount:
+                case PaymentInformationType.CancelFutureEffectiveDatePolicy:
                     noPaymentPopupViewModel.LabelPopupHeading = isAccount
                         ? "Online payment entry not available for this account\u200B\u200B"
                         : "Online payment entry not available for this policy";
@@ -167,7 +167,7 @@ namespace TorleLin.Helpers
                 return policyAccountSummary.BillingDetail.PaymentInfo;
             }
 
-            return PaymentInformationType.Unknown;
+            return PaymentInformationType.NotSet;
         }
 
         /// <summary>
@@ -303,6 +303,7 @@ namespace TorleLin.Helpers
             popup.EftAccountType = eftInfo.CurrentAccountType;
             popup.EftWithdrawalDay = eftInfo.CurrentWithdrawalDay;
             popup.EftWithdrawalDayLabel = eftInfo.IsLifePolicy ? "Monthly withdrawal date" : "Withdrawal day";
+            popup.ShowEftDetailSection = true;
                 
             popup.ShowLabelPopupBody1 = true;
             // The only button here is the No button labelled "Ok", so the caller receives "No"
@@ -434,13 +435,13 @@ namespace TorleLin.Helpers
                 ShowLabelPopupHeading2 = true,
                 ShowLabelPopupHeading2Stack = true,
                 PhoneDisplay = options.DomainPhones
-                    .FirstOrDefault(x => x.Type == PhoneType.PropertyClaimPhone).Phone,
+                    .FirstOrDefault(x => x.Type == PhoneType.Claims).Phone,
                 LabelPopupBody2 = "If you have a Life or annuity claim, please contact your agent or call Life Policyholder Services.",
                 LabelPopupContactHeader = "Life Insurance Claims",
                 LabelPopupContactNumber = options.DomainPhones
-                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimPhone).Phone,
+                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaims).Phone,
                 LabelPopupContactExt = options.DomainPhones
-                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimExtension).Phone,
+                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimsExtension).Phone,
                 LabelPopupContactAdditionalText = options.LifePolicyServicesHours,
                 ShowLabelPopupContactAdditionalText = true,
                 ShowPhoneStack = true,
@@ -469,7 +470,7 @@ namespace TorleLin.Helpers
                 LabelPopupHeading2 = "24-Hour Loss Reporting Center",
                 ShowLabelPopupHeading2 = true,
                 ShowLabelPopupHeading2Stack = true,
-                PhoneDisplay = options.DomainPhones.FirstOrDefault(x => x.Type == PhoneType.PropertyClaimPhone).Phone,
+                PhoneDisplay = options.DomainPhones.FirstOrDefault(x => x.Type == PhoneType.Claims).Phone,
                 ShowPhoneStack = true,
                 ButtonYesVisible = true,
                 YesButtonText = "OK",
@@ -502,7 +503,7 @@ namespace TorleLin.Helpers
             popupPageViewModel.LabelPopupHeading2 = "24-Hour Loss Reporting Center";
             popupPageViewModel.ShowLabelPopupHeading2 = true;
             popupPageViewModel.ShowLabelPopupHeading2Stack = true;
-            popupPageViewModel.PhoneDisplay = options.DomainPhones.FirstOrDefault(x => x.Type == PhoneType.PropertyClaimPhone).Phone;
+            popupPageViewModel.PhoneDisplay = options.DomainPhones.FirstOrDefault(x => x.Type == PhoneType.Claims).Phone;
             popupPageViewModel.ShowPhoneStack = true;
             popupPageViewModel.LabelPopupHeading3 = "Roadside Assistance";
             // Roadside heading and phone show only when enabled, but the roadside phone lookup
@@ -529,7 +530,7 @@ namespace TorleLin.Helpers
             // preceding word.
             popupPageViewModel.HeaderStackWebLinkText = isBrameren ? " Brameren's website." : "\u00A0Northfield's website.";
             // Throws if no URL of this type is configured.
-            var urlInfo = options.DomainUrls.FirstOrDefault(x => x.Type == UrlType.LifePolicyservicesLink);
+            var urlInfo = options.DomainUrls.FirstOrDefault(x => x.Type == UrlType.MainWebsiteLogin);
             popupPageViewModel.HeaderStackWebLinkUrl = urlInfo.Url;
 
             return popupPageViewModel;
@@ -550,9 +551,9 @@ namespace TorleLin.Helpers
                 ShowContactStack = true,
                 LabelPopupContactHeader = "Life Insurance Claims",
                 LabelPopupContactNumber = options.DomainPhones
-                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimPhone).Phone,
+                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaims).Phone,
                 LabelPopupContactExt = options.DomainPhones
-                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimExtension).Phone,
+                    .FirstOrDefault(x => x.Type == PhoneType.LifeClaimsExtension).Phone,
                 LabelPopupContactAdditionalText = options.LifePolicyServicesHours,
                 ShowLabelPopupContactAdditionalText = true,
                 ButtonYesVisible = true,

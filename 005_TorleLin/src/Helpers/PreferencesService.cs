@@ -42,7 +42,7 @@ namespace TorleLin.Helpers
         {
             try
             {
-                return await _CacheProvider.GetSecurePersistentObject<bool?>(CacheKeyType.SaveUsernamePreference);
+                return await _CacheProvider.GetSecurePersistentObject<bool?>(CacheKeyType.SaveUsername);
             }
             catch
             {
@@ -52,7 +52,7 @@ namespace TorleLin.Helpers
 
         public async Task SaveUsernamePreference(bool isEnabled)
         {
-            await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.SaveUsernamePreference, isEnabled);
+            await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.SaveUsername, isEnabled);
         }
     }
 }

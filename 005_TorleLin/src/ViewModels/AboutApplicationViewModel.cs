@@ -1,7 +1,5 @@
 using TorleLin.Helpers;
-using TorleLin.Helpers.Extensions;
 
-using TorleLin.ViewModels.Base;
 using TorleLin.Views;
 using TorleLin.Contracts.MyAccount;
 using TorleLin.Data.MyAccount;
@@ -179,7 +177,7 @@ namespace TorleLin.ViewModels
             // Diagnostic identifiers appear only outside Live mode. They are fetched in the
             // background so the constructor does not wait. Each one is shown only when a non-empty
             // value comes back.
-            if (EnvironmentMode != EnvironmentMode.Live)
+            if (EnvironmentMode != EnvironmentMode.Prod)
             {
                 Task.Run(async () =>
                 {
@@ -211,7 +209,7 @@ namespace TorleLin.ViewModels
         {
             // Navigation happens only when a PrivacyPolicy URL is configured; otherwise the tap
             // does nothing.
-            var domaiNUrl = AppSelectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.PrivacyPolicy);
+            var domaiNUrl = AppSelectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.Privacy);
 
             if (domaiNUrl != null)
             {

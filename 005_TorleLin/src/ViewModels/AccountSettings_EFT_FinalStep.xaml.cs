@@ -391,11 +391,21 @@ namespace TorleLin.ViewModels
             SubmitButtonEnabled = false;
         }
 
+        /// <summary>
+        /// A tap on either checkbox image flips the terms acceptance; Submit follows it.
+        /// </summary>
+        public void ToggleChecked()
+        {
+            ShowChecked = !ShowChecked;
+            ShowUnchecked = !ShowChecked;
+            SubmitButtonEnabled = ShowChecked;
+        }
+
         void SetView()
         {
-            // Life products skip one step of the flow, so the step count reads 2 of 2 rather than
+            // Signup skips the verify step, so the step count reads 2 of 2 rather than
             // 3 of 3.
-            if (_eftType == EftType.LifeProduct)
+            if (_eftType == EftType.Signup)
             {
                 StepNameText = "Step 2 of 2: Authorize";
             }
@@ -501,7 +511,7 @@ namespace TorleLin.ViewModels
                 else
                 {
                     // Pop to root with failure message
-                    await HandlePageError(AppMessages.NetworkOrSystemError);
+                    await HandlePageError(AppMessages.Error_General);
                     // The error message is awaited before navigation, so the user sees it before
                     // the flow is left.
                     await _navigation.PopToRootAsync();

@@ -255,7 +255,7 @@ namespace TorleLin.ViewModels
         // Error handling
         protected void HandlePageError(Exception ex = null)
         {
-            HandlePageError(AppMessages.Application_Error, ex);
+            HandlePageError(AppMessages.Error_General, ex);
         }
         /// <summary>
         /// In DevMode the full exception text is shown and nothing is logged. Otherwise the
@@ -299,7 +299,7 @@ namespace TorleLin.ViewModels
                 TrackEvent("Roadside GeoLocation System Error");
                 if (await DisplayAlertAsync("Roadside Assistance", "Oops! Something went wrong. Your location services are unavailable on your device. Please call for assistance.", "Call", "Cancel"))
                 {
-                    CallPhoneNumber(GetDomainPhone(PhoneType.Roadside).Phone);
+                    CallPhoneNumber(GetDomainPhone(PhoneType.RoadsideAssistance).Phone);
                 }
             }
             catch (Exception e)
@@ -323,7 +323,7 @@ namespace TorleLin.ViewModels
                 TrackEvent("Call Roadside Clicked Due To System Error");
                 if (await DisplayAlertAsync("Roadside Assistance", "Oops! Something went wrong. Please try again or call for assistance.", "Call", "Cancel"))
                 {
-                    CallPhoneNumber(GetDomainPhone(PhoneType.Roadside).Phone);
+                    CallPhoneNumber(GetDomainPhone(PhoneType.RoadsideAssistance).Phone);
                 }
                 if (passedException is not null)
                 {
@@ -427,64 +427,64 @@ namespace TorleLin.ViewModels
             switch (productIcon)
             {
                 case "auto":
-                    img = AppImage.ProductIconAuto;
+                    img = AppImage.Auto;
                     break;
                 case "account-bill":
-                    img = AppImage.ProductIconAccountBill;
+                    img = AppImage.AccountBill;
                     break;
                 case "motorcycle":
-                    img = AppImage.ProductIconMotorcycle;
+                    img = AppImage.Motorcycle;
                     break;
                 case "life":
-                    img = AppImage.ProductIconLife;
+                    img = AppImage.Life;
                     break;
                 case "business-owners":
-                    img = AppImage.ProductIconCpBop;
+                    img = AppImage.BusinessOwners;
                     break;
                 case "commercial-package":
-                    img = AppImage.ProductIconCp;
+                    img = AppImage.CommercialPackage;
                     break;
                 case "contractors-tradesmen":
-                    img = AppImage.ProductIconContractor;
+                    img = AppImage.ContractorsTradesmen;
                     break;
                 case "crime":
-                    img = AppImage.ProductIconCrime;
+                    img = AppImage.Crime;
                     break;
                 case "directors-officers":
-                    img = AppImage.ProductIconDirectorsOfficers;
+                    img = AppImage.DirectorsOfficers;
                     break;
                 case "dwelling-fire":
-                    img = AppImage.ProductIconDwellingFire;
+                    img = AppImage.DwellingFire;
                     break;
                 case "employment-practices":
-                    img = AppImage.ProductIconEpli;
+                    img = AppImage.EmploymentPractices;
                     break;
                 case "farmowners":
-                    img = AppImage.ProductIconFo;
+                    img = AppImage.FarmOwners;
                     break;
                 case "home-auto":
-                    img = AppImage.ProductIconHomeAuto;
+                    img = AppImage.HomeAuto;
                     break;
                 case "inland-marine":
-                    img = AppImage.ProductIconInland;
+                    img = AppImage.InlandMarine;
                     break;
                 case "liability":
-                    img = AppImage.ProductIconLiab;
+                    img = AppImage.Liability;
                     break;
                 case "misc-auto":
-                    img = AppImage.ProductIconMiscAuto;
+                    img = AppImage.MiscAuto;
                     break;
                 case "umbrella":
-                    img = AppImage.ProductIconUmbrella;
+                    img = AppImage.Umbrella;
                     break;
                 case "workers-compensation":
-                    img = AppImage.ProductIconWc;
+                    img = AppImage.WorkersCompensation;
                     break;
                 case "step-completed":
-                    img = AppImage.StepCompleted;
+                    img = AppImage.ClaimStepCompleted;
                     break;
                 case "step-progress":
-                    img = AppImage.StepProgress;
+                    img = AppImage.ClaimStepInProgress;
                     break;
             }
             return Theme.GetImage(img);
@@ -496,65 +496,65 @@ namespace TorleLin.ViewModels
         /// </summary>
         public string GetProductBackgroundImageName(string productIcon)
         {
-            AppImage img = AppImage.ProductIconBackgroundDefault;
+            AppImage img = AppImage.DefaultBackground;
             switch (productIcon)
             {
                 case "auto":
-                    img = AppImage.ProductIconBackgroundAuto;
+                    img = AppImage.AutoBackground;
                     break;
                 case "home":
-                    img = AppImage.ProductIconBackgroundHome;
+                    img = AppImage.HomeBackground;
                     break;
                 case "account-bill":
-                    img = AppImage.ProductIconBackgroundDefault;
+                    img = AppImage.DefaultBackground;
                     break;
                 case "motorcycle":
-                    img = AppImage.ProductIconBackgroundMotorcycle;
+                    img = AppImage.MotorcycleBackground;
                     break;
                 case "life":
-                    img = AppImage.ProductIconBackgroundLife;
+                    img = AppImage.LifeBackground;
                     break;
                 case "business-owners":
-                    img = AppImage.ProductIconBackgroundCpBop;
+                    img = AppImage.BusinessOwnersBackground;
                     break;
                 case "commercial-package":
-                    img = AppImage.ProductIconBackgroundCp;
+                    img = AppImage.CommercialPackageBackground;
                     break;
                 case "contractors-tradesmen":
-                    img = AppImage.ProductIconBackgroundContractor;
+                    img = AppImage.ContractorsTradesmenBackground;
                     break;
                 case "crime":
-                    img = AppImage.ProductIconBackgroundCrime;
+                    img = AppImage.CrimeBackground;
                     break;
                 case "directors-officers":
-                    img = AppImage.ProductIconBackgroundDirectorsOfficers;
+                    img = AppImage.DirectorsOfficersBackground;
                     break;
                 case "dwelling-fire":
-                    img = AppImage.ProductIconBackgroundDwellingFire;
+                    img = AppImage.DwellingFireBackground;
                     break;
                 case "employment-practices":
-                    img = AppImage.ProductIconBackgroundEpli;
+                    img = AppImage.EmploymentPracticesBackground;
                     break;
                 case "farmowners":
-                    img = AppImage.ProductIconBackgroundFo;
+                    img = AppImage.FarmOwnersBackground;
                     break;
                 case "home-auto":
-                    img = AppImage.ProductIconBackgroundHomeAuto;
+                    img = AppImage.AutoHomeBackground;
                     break;
                 case "inland-marine":
-                    img = AppImage.ProductIconBackgroundInland;
+                    img = AppImage.InlandMarineBackground;
                     break;
                 case "liability":
-                    img = AppImage.ProductIconBackgroundLiab;
+                    img = AppImage.LiabilityBackground;
                     break;
                 case "misc-auto":
-                    img = AppImage.ProductIconBackgroundMiscAuto;
+                    img = AppImage.MiscAutoBackground;
                     break;
                 case "umbrella":
-                    img = AppImage.ProductIconBackgroundUmbrella;
+                    img = AppImage.UmbrellaBackground;
                     break;
                 case "workers-compensation":
-                    img = AppImage.ProductIconBackgroundWc;
+                    img = AppImage.WorkersCompensationBackground;
                     break;
             }
             return Theme.GetImage(img);
@@ -685,7 +685,7 @@ namespace TorleLin.ViewModels
             string message = IsBrameren
                 ? "\u00A0Please try again or contact Brameren technical support for assistance at "
                 : "Please try again or contact Summitvale technical support for assistance at ";
-            string phone = GetDomainPhone(PhoneType.SupportSystem).Phone;
+            string phone = GetDomainPhone(PhoneType.TechSupport).Phone;
 
             CustomPopupPageViewModel popupVm = PopupHelper.GetFailurePopupWithPhone("Update failed", "We're sorry, but we are unable to process your request.", message, phone);
             await _navigation.PushPopupAsync(new CustomPopupPage(popupVm));
@@ -793,7 +793,7 @@ namespace TorleLin.ViewModels
         /// </summary>
         public bool IsTextMessageType(MessageDeliveryType currentProfileMessageDeliveryType)
         {
-            return currentProfileMessageDeliveryType == MessageDeliveryType.MobileAlerts || currentProfileMessageDeliveryType == MessageDeliveryType.TextOnly;
+            return currentProfileMessageDeliveryType == MessageDeliveryType.EmailAndTextMessage || currentProfileMessageDeliveryType == MessageDeliveryType.TextMessage;
         }
 
 

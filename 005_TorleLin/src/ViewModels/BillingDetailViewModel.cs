@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorleLin.Contracts.MyAccount;
 using TorleLin.Models;
-using TorleLin.Services;
 using TorleLin.Views;
 using Xamarin.Forms;
 
@@ -1004,7 +1003,7 @@ namespace TorleLin.ViewModels
                     CustomerSupportHeaderText = string.Format("{0} Customer Support", AppSelectOptions.CompanyName);
                     // GetDomainPhone must return a non-null result here. Its Phone is read
                     // directly, and any exception lands in the catch below.
-                    CustomerSupportPhone = GetDomainPhone(PhoneType.Hotline).Phone;
+                    CustomerSupportPhone = GetDomainPhone(PhoneType.CustomerCare).Phone;
                     CustomerSupportHours = AppSelectOptions.CustomerSupportHours;
 
                     ShowContactCardForCancelled = true;
@@ -1166,7 +1165,7 @@ namespace TorleLin.ViewModels
                 }
                 else
                 {
-                    HandlePageError(TorleLin.UI.AppMessages.MakePaymentIsNotAllowed, null);
+                    HandlePageError(TorleLin.UI.AppMessages.IneligibleForPayment, null);
                 }
             }
             catch (Exception ex)

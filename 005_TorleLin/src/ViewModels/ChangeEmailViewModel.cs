@@ -138,8 +138,8 @@ namespace TorleLin.ViewModels
                 // message and keeps the form open for another attempt.
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Unknown:
-                        await HandlePageError(AppMessages.GenericError, null);
+                    case SubmitResultStatus.InvalidSubmission:
+                        await HandlePageError(AppMessages.Error_General, null);
                         break;
                     case SubmitResultStatus.Error:
                         await DisplayAlertAsync("Error", result.Message, "Ok");
@@ -152,7 +152,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.GenericError, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {

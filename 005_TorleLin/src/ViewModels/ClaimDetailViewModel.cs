@@ -69,7 +69,7 @@ namespace TorleLin.ViewModels
                         ClaimDateOfLoss = claim.DateOfLoss,
                         IsPending = claim.IsPending,
                         Steps = claim.Steps,
-                        LossReportingPhone = GetDomainPhone(PhoneType.ClaimsLoss).Phone,
+                        LossReportingPhone = GetDomainPhone(PhoneType.Claims).Phone,
                         PhoneNumberCommand = new Command<string>(ContactClicked)
                     };
 

@@ -79,7 +79,7 @@ namespace TorleLin.ViewModels
             // screen's name is passed as the second, so the call can be told apart from other
             // screens.
             RoadsideTapped = new Command(async () => await OnRoadsideClicked(string.Empty, "Claims Landing"));
-            DisplayWarningMessage(SupportingSystem.MyBrameren);
+            DisplayWarningMessage(SupportingSystem.MobileAppClaims);
         }
 
         private async Task OnViewClaimsTapped()

@@ -140,7 +140,7 @@ namespace TorleLin.ViewModels
             // The website button exists only when the options contain a contact-us e-mail URL.
             // Without one, the command stays null and the button is hidden.
             var contactUsEmailUrl =
-                AppSelectOptions.DomainUrls.FirstOrDefault(u => u.Type == UrlType.ContactUsEmailForm);
+                AppSelectOptions.DomainUrls.FirstOrDefault(u => u.Type == UrlType.ContactUsEmail);
             if (contactUsEmailUrl != null)
             {
                 VisitContactUsWebsiteClicked =

@@ -326,18 +326,18 @@ namespace TorleLin.ViewModels
         void PopulateContactUsPhoneNumbers()
         {
             GeneralInfoDisplayNumber = GetDomainPhone(PhoneType.GeneralInfo).Phone;
-            ClaimPhoneNumber = GetDomainPhone(PhoneType.ClaimPhone).Phone;
+            ClaimPhoneNumber = GetDomainPhone(PhoneType.Claims).Phone;
             ClaimStatusPhoneNumber = GetDomainPhone(PhoneType.ClaimStatus).Phone;
-            GlassClaimNumber = GetDomainPhone(PhoneType.GlassClaimPhone).Phone;
-            LifeClaimNumber = GetDomainPhone(PhoneType.LifeClaimPhone).Phone;
+            GlassClaimNumber = GetDomainPhone(PhoneType.GlassClaims).Phone;
+            LifeClaimNumber = GetDomainPhone(PhoneType.LifeClaims).Phone;
             // Extensions are stored as separate strings from their base numbers so the view can
             // show them next to the number while dialing uses the base number.
-            LifeClaimNumberExtension = GetDomainPhone(PhoneType.LifeClaimPhoneExtension).Phone;
-            AutoHomeBusinessBillingDisplayNumber = GetDomainPhone(PhoneType.AutoHomeBusinessbillingPhone).Phone;
-            // The life billing number comes from PhoneType.Life, while its extension comes from
-            // LifePremiumBilling; the two lookups differ on purpose and must be kept paired.
-            LifeBillingDisplayNumber = GetDomainPhone(PhoneType.Life).Phone;
-            LifeBillingExtension = GetDomainPhone(PhoneType.LifePremiumBilling).Phone;
+            LifeClaimNumberExtension = GetDomainPhone(PhoneType.LifeClaimsExtension).Phone;
+            AutoHomeBusinessBillingDisplayNumber = GetDomainPhone(PhoneType.AutoHomeBilling).Phone;
+            // The life billing number comes from PhoneType.LifeBilling, while its extension comes from
+            // LifeBillingExtension; the two lookups differ on purpose and must be kept paired.
+            LifeBillingDisplayNumber = GetDomainPhone(PhoneType.LifeBilling).Phone;
+            LifeBillingExtension = GetDomainPhone(PhoneType.LifeBillingExtension).Phone;
             LifePolicyInfoDisplayNumber = GetDomainPhone(PhoneType.LifePolicyInfo).Phone;
             LifePolicyInfoDisplayNumberExtension = GetDomainPhone(PhoneType.LifePolicyInfoExtension).Phone;
             CustomerCareDisplayNumber = GetDomainPhone(PhoneType.CustomerCare).Phone;
@@ -347,12 +347,12 @@ namespace TorleLin.ViewModels
             // The footer hint ends with a trailing space so that IntegrityPhoneFooterNumber can be
             // rendered directly after it without extra spacing.
             IntegrityPhoneFooterHint = "* Northwind Assurance customers with policies issued prior to 1987 should contact Ozark National Life Insurance Company at ";
-            IntegrityPhoneFooterNumber = GetDomainPhone(PhoneType.IntegrityPhoneFooter).Phone;
+            IntegrityPhoneFooterNumber = GetDomainPhone(PhoneType.IntegrityOzarkInsurance).Phone;
             // RoadsideAssistanceNumber stays null unless AppSelectOptions exists and has roadside
             // enabled, so bindings to it must tolerate a null value.
             if (AppSelectOptions != null && AppSelectOptions.RoadsideEnabled)
             {
-                RoadsideAssistanceNumber = GetDomainPhone(PhoneType.RoadsideAssistanceNumber).Phone;
+                RoadsideAssistanceNumber = GetDomainPhone(PhoneType.RoadsideAssistance).Phone;
             }
 
             // Signed-in state is read once at construction; if the user signs in or out while this

@@ -339,7 +339,7 @@ namespace TorleLin.ViewModels
                 // Any status other than Success goes to the failure popup. An exception thrown
                 // here, or while building or pushing either popup, goes to HandlePageError
                 // instead.
-                EntrySubmitResult submitResult = await AccountProvider.RemovEftSubmit(_removeEftInfo);
+                RemoveEftInfo submitResult = await AccountProvider.RemovEftSubmit(_removeEftInfo);
                 if (submitResult.SubmitResult == SubmitResultStatus.Success)
                 {
                     CustomPopupPageViewModel customPopupPageViewModel = PopupHelper.GetSuccessPopup("Thank you",

@@ -617,7 +617,7 @@ namespace TorleLin.ViewModels
         {
             switch (_eftType)
             {
-                case EftType.Enroll:
+                case EftType.Signup:
                     StepNameText = "Step 1 of 2: Enroll";
                     SubmitButtonText = "Continue";
                     break;
@@ -752,7 +752,7 @@ namespace TorleLin.ViewModels
                         _eftSetupVerifyInfo = await AccountProvider.SetupVerifyAccountSubmit(_eftSetupVerifyInfo);
                         await _navigation.PushAsync(new EftStepTwoPage(_policyAccountSummary, _eftType, _eftSetupAccountInfo, _eftSetupVerifyInfo));
                     }
-                    else if (result.GotoEftSetupSteps == EftSetupSteps.Authorize && _eftType == EftType.Enroll)
+                    else if (result.GotoEftSetupSteps == EftSetupSteps.Authorize && _eftType == EftType.Signup)
                     {
                         _eftSetupAuthorizeInfo = new EftSetupAuthorizeInfo() { SetupID = _eftSetupAccountInfo.SetupID, PolicyAccountNumber = _eftSetupAccountInfo.PolicyAccountNumber };
                         _eftSetupAuthorizeInfo = await AccountProvider.SetupAuthorizeAccountStart(_eftSetupAuthorizeInfo);
@@ -801,17 +801,17 @@ namespace TorleLin.ViewModels
                 // policies show only the technical support number.
                 if (result.IsLifePolicy)
                 {
-                    message += " Contact Brameren Life Billing Department at " + GetDomainPhone(PhoneType.Billing).Phone + ", " + GetDomainPhone(PhoneType.Service).Phone + ", or try again later.";
+                    message += " Contact Brameren Life Billing Department at " + GetDomainPhone(PhoneType.LifeBilling).Phone + ", " + GetDomainPhone(PhoneType.LifePolicyInfo).Phone + ", or try again later.";
                 }
                 else
                 {
                     if (IsBrameren)
                     {
-                        message += " Please try again or contact Brameren technical support for assistance at " + GetDomainPhone(PhoneType.Technical).Phone;
+                        message += " Please try again or contact Brameren technical support for assistance at " + GetDomainPhone(PhoneType.TechSupport).Phone;
                     }
                     else
                     {
-                        message += " Please try again or contact Brightwater technical support for assistance at " + GetDomainPhone(PhoneType.Technical).Phone;
+                        message += " Please try again or contact Brightwater technical support for assistance at " + GetDomainPhone(PhoneType.TechSupport).Phone;
                     }
                 }
 
@@ -889,13 +889,13 @@ namespace TorleLin.ViewModels
         /// </summary>
         private bool IsRoutingNumberValid()
         {
-            if (string.IsNullOrEmpty(RoutingNumber) && _eftType != EftType.Enroll)
+            if (string.IsNullOrEmpty(RoutingNumber) && _eftType != EftType.Signup)
             {
                 return true;
             }
             else
             {
-                if (_eftType == EftType.Enroll)
+                if (_eftType == EftType.Signup)
                 {
                     if (string.IsNullOrEmpty(RoutingNumber) || string.IsNullOrEmpty(VerifyRoutingNumber))
                     {
@@ -932,13 +932,13 @@ namespace TorleLin.ViewModels
         /// </summary>
         private bool IsAccountNumberValid()
         {
-            if (string.IsNullOrEmpty(AccountNumber) && _eftType != EftType.Enroll)
+            if (string.IsNullOrEmpty(AccountNumber) && _eftType != EftType.Signup)
             {
                 return true;
             }
             else
             {
-                if (_eftType == EftType.Enroll)
+                if (_eftType == EftType.Signup)
                 {
                     if (string.IsNullOrEmpty(AccountNumber) || string.IsNullOrEmpty(VerifyAccountNumber))
                     {

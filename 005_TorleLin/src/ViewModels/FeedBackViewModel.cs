@@ -372,7 +372,7 @@ namespace TorleLin.ViewModels
         {
             Feedback f = new Feedback();
             f.Journey = _feedbackJourney;
-            f.Step = FeedbackStep.Start;
+            f.Step = FeedbackStep.FeedbackStarted;
             f.AppVersion = _appVersion;
             f.DeviceInfo = _deviceInfo;            
             AccountProvider.SubmitFeedbackStep(f);
@@ -508,15 +508,15 @@ namespace TorleLin.ViewModels
             {
                 case FeedbackStepAnswer.Step1Positive:
                 case FeedbackStepAnswer.Step1Negative:
-                    return FeedbackStep.Question1;
+                    return FeedbackStep.AnswerQuestion1;
                 case FeedbackStepAnswer.Step2Positive:
                 case FeedbackStepAnswer.Step2Negative:
-                    return FeedbackStep.Question2;
+                    return FeedbackStep.AnswerQuestion2;
                 case FeedbackStepAnswer.RatingPositive:
                 case FeedbackStepAnswer.RatingNegative:
-                    return FeedbackStep.RatingFeedback;
+                    return FeedbackStep.SubmitFeedback;
                 default:
-                    return FeedbackStep.Start;
+                    return FeedbackStep.FeedbackStarted;
             }
         }
 

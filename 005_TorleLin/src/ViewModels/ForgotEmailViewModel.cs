@@ -355,7 +355,7 @@ namespace TorleLin.ViewModels
                         break;
                     // Only a locked policy leaves the page; any other failure shows the message
                     // and keeps the customer on step one to retry.
-                    case SubmitResultStatus.Failure:
+                    case SubmitResultStatus.InvalidSubmission:
                         if (!result.IsPolicyLocked)
                         {
                             await DisplayAlertAsync("Error", result.Message, "Ok");
@@ -370,7 +370,7 @@ namespace TorleLin.ViewModels
                         // after leaving this flow.
                         await _navigation.PopToRootAsync();
                         break;
-                    case SubmitResultStatus.Unknown:
+                    case SubmitResultStatus.Error:
                         await HandlePageError();
                         break;
                 }
@@ -422,10 +422,10 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Unknown:
+                    case SubmitResultStatus.Error:
                         await HandlePageError();
                         break;
-                    case SubmitResultStatus.Failure:
+                    case SubmitResultStatus.InvalidSubmission:
                         if (!result.IsPolicyLocked)
                         {
                             await DisplayAlertAsync("Error", result.Message, "Ok");

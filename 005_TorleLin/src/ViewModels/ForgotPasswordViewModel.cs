@@ -86,12 +86,12 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Unknown:
+                    case SubmitResultStatus.Error:
                         await HandlePageError();
                         break;
                     // Failure and success are handled alike: the server message is toasted for
                     // 3000 ms and the page closes. Only an Unknown status keeps the page open.
-                    case SubmitResultStatus.Failure:
+                    case SubmitResultStatus.InvalidSubmission:
                     case SubmitResultStatus.Success:
                         ShowToast(result.Message, 3000);
                         await _navigation.PopAsync();

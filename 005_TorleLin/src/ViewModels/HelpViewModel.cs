@@ -1,8 +1,7 @@
 using TorleLin.UI;
 using TorleLin.Helpers;
-using TorleLin.Interfaces;
 using TorleLin.Models;
-using TorleLin.Providers;
+using MenuItem = TorleLin.Models.MenuItem;
 using TorleLin.Views;
 using Plugin.Media;
 using System;

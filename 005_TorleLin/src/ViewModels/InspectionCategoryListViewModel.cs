@@ -1,9 +1,7 @@
 using TorleLin.Contracts.MyAccount.Inspections;
 using TorleLin.UI;
 using TorleLin.Helpers;
-using TorleLin.Interfaces;
 using TorleLin.Models;
-using TorleLin.Providers;
 using TorleLin.Views;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -190,7 +190,7 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.None:
+                    case SubmitResultStatus.InvalidSubmission:
 
                         //ERROR 
                         await HandlePageError();

@@ -314,7 +314,7 @@ namespace TorleLin.ViewModels
                         HandlePageError((Exception)null);
                         break;
                     case LoadProofOfInsuranceToDeviceResult.NotFound:
-                        await HandlePageError(TorleLin.UI.AppMessages.InsuranceCardFileNotFound, null);
+                        await HandlePageError(TorleLin.UI.AppMessages.NoIdCardFound, null);
                         break;    
                     default:
                         //Popping modal here to avoid user action that may crash the app when showing loader

@@ -202,7 +202,7 @@ namespace TorleLin.ViewModels
         /// <summary>
         /// The server picker is shown only in Standard mode.
         /// </summary>
-        public bool ShowCurrentApi => EnvironmentMode == EnvironmentMode.Standard;
+        public bool ShowCurrentApi => EnvironmentMode == EnvironmentMode.Mdl;
 
         public int CurrentApiIndex
         {
@@ -266,9 +266,9 @@ namespace TorleLin.ViewModels
 
             Apis = new List<EnvironmentApi>
             {
-                EnvironmentApi.Staging,
-                EnvironmentApi.Test,
-                EnvironmentApi.Performance,
+                EnvironmentApi.Default,
+                EnvironmentApi.UAT,
+                EnvironmentApi.SIT,
                 EnvironmentApi.Development
             }.Select(x => x.ToString()).ToList();
 
@@ -324,7 +324,7 @@ namespace TorleLin.ViewModels
         {
             // Production always starts with empty fields. In other modes, prefilled values are
             // used only when no e-mail is passed in.
-            if (EnvironmentMode == EnvironmentMode.Production)
+            if (EnvironmentMode == EnvironmentMode.Prod)
             {
                 Email = string.Empty;
                 UserPassText = string.Empty;
@@ -364,7 +364,7 @@ namespace TorleLin.ViewModels
                 var app = (App)Application.Current;
                 var isBrameren = DependencyService.Get<ICompanyService>().IsBrameren();
 
-                if (EnvironmentMode == EnvironmentMode.Standard && EnvironmentApi == EnvironmentApi.Development)
+                if (EnvironmentMode == EnvironmentMode.Mdl && EnvironmentApi == EnvironmentApi.Development)
                 {
                     app.EnvironmentMode = EnvironmentMode.Development;
                     await LoginSuccess();
@@ -390,8 +390,8 @@ namespace TorleLin.ViewModels
                     // Only if that retry succeeds does the app switch to Development mode with a
                     // provider for the Development API. If it fails, the second failure message is
                     // shown.
-                    app.EnvironmentMode = EnvironmentMode.Standard;
-                    app.EnvironmentApi = EnvironmentApi.Staging;
+                    app.EnvironmentMode = EnvironmentMode.Mdl;
+                    app.EnvironmentApi = EnvironmentApi.Default;
                     app.AccountProvider = new CachingAccountProvider(app.Log, isBrameren, app.EnvironmentMode, app.EnvironmentApi);
                     // AccountProvider must already refer to the provider rebuilt above, or the
                     // retry goes to the old server.
@@ -463,7 +463,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception e)
 			{
-                await HandlePageError(AppMessages.Default, e);
+                await HandlePageError(AppMessages.Error_General, e);
 			}
             finally
             {
@@ -506,7 +506,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception e)
             {
-                await HandlePageError(AppMessages.Default, e);
+                await HandlePageError(AppMessages.Error_General, e);
             }
             finally
             {
@@ -736,7 +736,7 @@ namespace TorleLin.ViewModels
 
                 if (confirmed)
                 {
-                    var domainPhone = GetDomainPhone(PhoneType.Roadside);
+                    var domainPhone = GetDomainPhone(PhoneType.RoadsideAssistance);
 
                     CallPhoneNumber(domainPhone.Phone);
                 }
@@ -803,7 +803,7 @@ namespace TorleLin.ViewModels
                 }
                 catch (Exception e)
                 {
-                    await HandlePageError(AppMessages.Default, e);
+                    await HandlePageError(AppMessages.Error_General, e);
                 }
             }
             finally
@@ -828,7 +828,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception e)
             {
-                await HandlePageError(AppMessages.Default, e);
+                await HandlePageError(AppMessages.Error_General, e);
             }
             finally
             {

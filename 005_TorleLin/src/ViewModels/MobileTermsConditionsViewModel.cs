@@ -128,7 +128,7 @@ namespace TorleLin.ViewModels
             // The support phone is read once, when the view model is built. A later change to the
             // number doesn't show until a new instance is created. If GetDomainPhone returns null,
             // this line throws.
-            TextParagraphFour = "To discontinue receiving SMS/MMS messages from Fabrikam Mutual or Contoso Mutual, text STOP to 55555. For additional help, text HELP to 55555 or contact support@fabrikam.example or call " + GetDomainPhone(PhoneType.Support).Phone + ". Mobile and Data Rates May Apply. Text messaging frequency depends on your preferences.";
+            TextParagraphFour = "To discontinue receiving SMS/MMS messages from Fabrikam Mutual or Contoso Mutual, text STOP to 55555. For additional help, text HELP to 55555 or contact support@fabrikam.example or call " + GetDomainPhone(PhoneType.TechSupport).Phone + ". Mobile and Data Rates May Apply. Text messaging frequency depends on your preferences.";
         }
     }
 }

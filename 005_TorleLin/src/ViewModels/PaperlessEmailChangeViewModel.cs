@@ -138,10 +138,10 @@ namespace TorleLin.ViewModels
                     case SubmitResultStatus.Error:
                         await HandlePageError();
                         break;
-                    case SubmitResultStatus.Warning:
+                    case SubmitResultStatus.InvalidSubmission:
                         await DisplayAlertAsync("Error", response.Message, "Ok");
                         break;
-                    case SubmitResultStatus.OK:
+                    case SubmitResultStatus.Success:
                         ShowToast(Theme.Info.Message_PaperlessUpdateSuccess, 3000);
                         // Sent before popping, so the page that receives it can reload while it
                         // comes back into view. Subscribers must listen for a string sender with

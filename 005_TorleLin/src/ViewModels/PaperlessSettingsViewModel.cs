@@ -313,10 +313,10 @@ namespace TorleLin.ViewModels
                 }
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.GeneralError:
+                    case SubmitResultStatus.Error:
                         await HandlePageError(DefaultErrorMess);
                         break;
-                    case SubmitResultStatus.MessageFromAPI:
+                    case SubmitResultStatus.InvalidSubmission:
                         await DisplayAlertAsync("Error", result.Message, "Ok");
                         break;
                     // A successful save needs no further action on this screen.

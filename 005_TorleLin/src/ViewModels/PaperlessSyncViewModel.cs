@@ -131,13 +131,13 @@ namespace TorleLin.ViewModels
                 }
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.GeneralError:
+                    case SubmitResultStatus.Error:
                         await HandlePageError(DefaultErrorMess);
                         break;
-                    case SubmitResultStatus.MessageFromAPI:
+                    case SubmitResultStatus.InvalidSubmission:
                         await DisplayAlertAsync("Error", result.Message, "Ok");
                         break;
-                    case SubmitResultStatus.Successful:
+                    case SubmitResultStatus.Success:
                         // Only a successful save replaces the main page with the tabbed shell,
                         // which leaves this screen. On errors the user stays here to retry.
                         Application.Current.MainPage = new Views.MainTabbed();

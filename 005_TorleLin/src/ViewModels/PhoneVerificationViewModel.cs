@@ -5,7 +5,6 @@ namespace TorleLin.ViewModels
     using System.Threading.Tasks;
 
     using TorleLin.Contracts.MyAccount;
-    using TorleLin.Data.MyAccount.Plugins;
     using TorleLin.UI;
     using TorleLin.Models;
     using TorleLin.Views;
@@ -700,7 +699,7 @@ namespace TorleLin.ViewModels
                             // status leaves the screen where it is.
                             switch (result.Status)
                             {
-                                case SubmitResultStatus.Failure:
+                                case SubmitResultStatus.InvalidSubmission:
                                     await this.HandlePageError();
                                     break;
                                 case SubmitResultStatus.Error:
@@ -787,7 +786,7 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Failure:
+                    case SubmitResultStatus.InvalidSubmission:
                         await this.HandlePageError();
                         break;
                     case SubmitResultStatus.Error:
@@ -885,7 +884,7 @@ namespace TorleLin.ViewModels
                     {
                         case SubmitResultStatus.Success:
                             break;
-                        case SubmitResultStatus.Failure:
+                        case SubmitResultStatus.InvalidSubmission:
                             await this.HandlePageError();
                             break;
                         case SubmitResultStatus.Error:

@@ -112,24 +112,25 @@ namespace TorleLin.ViewModels
                 UserPolicies = new List<PolicyAccountSummary>();
 
                 UserPolicies = await AccountProvider.GetPolicyAccountSummary();
+                var rows = new List<PolicyListItem>();
                 if (UserPolicies != null && UserPolicies.Any())
                 {
-                    // Rows are appended to the existing PolicyList without clearing it, and the
-                    // list reference stays the same, so the setter raises no change notification
-                    // for these additions.
+                    // Rows go into a new list that replaces the bound one on the main thread, so
+                    // the setter notifies the page.
                     foreach (var item in UserPolicies.Where(x => x.IncludeInPolicyList))
-                        AddPolicyItem(item, PolicyList);
+                        AddPolicyItem(item, rows);
                 }
+                Device.BeginInvokeOnMainThread(() => PolicyList = rows);
 
                 if (AppSelectOptions != null && (!string.IsNullOrEmpty(AppSelectOptions.LifeDisclaimerText)))
                 {
                     LifeDisclaimer = AppSelectOptions.LifeDisclaimerText;
                     // The disclaimer is shown only when the options carry text and at least one
                     // listed row is a life policy.
-                    ShowLifeDisclaimer = PolicyList.Any(x => x.IsLife);
+                    ShowLifeDisclaimer = rows.Any(x => x.IsLife);
                 }
 
-                DisplayWarningMessage(SupportingSystem.MyAccount);
+                DisplayWarningMessage(SupportingSystem.MobileAppGeneral);
             }
             catch (Exception ex)
             {

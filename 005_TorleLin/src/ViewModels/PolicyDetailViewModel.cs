@@ -906,7 +906,7 @@ namespace TorleLin.ViewModels
                 ContactCardHeaderPartialViewModel.ContactCardHeaderText = "Policy " + _policyAccountSummary.Status;
                 ContactCardHeaderPartialViewModel.ContactCardDetailText = $"For assistance, please contact your agent or {AppSelectOptions.CompanyName} Customer Support";
                 CustomerSupportHeaderText = AppSelectOptions.CompanyName + " Customer Support";
-                CustomerSupportPhone = GetDomainPhone(PhoneType.CustomerService).Phone;
+                CustomerSupportPhone = GetDomainPhone(PhoneType.CustomerCare).Phone;
                 CustomerSupportHours = AppSelectOptions.CustomerSupportHours;
 
                 ShowContactCardForCancelled = true;
@@ -950,7 +950,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(ex: ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {
@@ -1054,7 +1054,7 @@ namespace TorleLin.ViewModels
                 }
                 else
                 {
-                    await this.DisplayAlertAsync("DIY Inspection", $"Your inspection has expired. Need help? Contact us at {GetDomainPhone(PhoneType.CustomerService).Phone}", "OK");
+                    await this.DisplayAlertAsync("DIY Inspection", $"Your inspection has expired. Need help? Contact us at {GetDomainPhone(PhoneType.CustomerCare).Phone}", "OK");
                 }
             }
             catch (Exception ex)
@@ -1282,7 +1282,7 @@ namespace TorleLin.ViewModels
                 TrackEvent("Submit Claim Page Clicked", _policyAccountSummary.Number);
                 // Opens outside the app through the device, so the claim site handles its own
                 // sign-in.
-                Device.OpenUri(new Uri(GetDomainUrl(UrlType.SingleClaim).Url)); //open url in safari/chrome for authentication purposes
+                Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url)); //open url in safari/chrome for authentication purposes
             }
             else
             {
@@ -1324,7 +1324,7 @@ namespace TorleLin.ViewModels
                 {
                     // A null result is a normal outcome here. The user gets the standard no-card
                     // message instead of an error.
-                    HandlePageMessage(AppMessages.NoIDCardMessage, "Message");
+                    HandlePageMessage(AppMessages.NoIdCardFound, "Message");
                 }
             }
             catch (Exception ex)

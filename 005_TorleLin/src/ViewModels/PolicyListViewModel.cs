@@ -299,7 +299,7 @@ namespace TorleLin.ViewModels
 			// they stay null.
 			if (PageType == PolicyListPageDisplayType.ReportClaim)
 			{
-				LossReportingNumber = GetDomainPhone(PhoneType.LossReporting).Phone;
+				LossReportingNumber = GetDomainPhone(PhoneType.Claims).Phone;
 				LifeClaimNumber = GetDomainPhone(PhoneType.LifeClaims).Phone;
 				LifeClaimsExtension = GetDomainPhone(PhoneType.LifeClaimsExtension).Phone;
 				GlassClaimNumber = GetDomainPhone(PhoneType.GlassClaims).Phone;
@@ -307,7 +307,7 @@ namespace TorleLin.ViewModels
 				// enabled. Otherwise it stays unset.
 				if (AppSelectOptions != null && AppSelectOptions.RoadsideEnabled)
 				{
-					RoadsideNumber = GetDomainPhone(PhoneType.Roadside).Phone;
+					RoadsideNumber = GetDomainPhone(PhoneType.RoadsideAssistance).Phone;
 				}
 
 				// web link info
@@ -519,7 +519,7 @@ namespace TorleLin.ViewModels
 			if (commandString == "Yes")
 			{
 				TrackEvent("Submit Claim Page Clicked", policyChosen.Number);
-				Device.OpenUri(new Uri(GetDomainUrl(UrlType.ClaimSubmissionPage).Url));
+				Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url));
 			}
 			else 
 			{
@@ -585,13 +585,13 @@ namespace TorleLin.ViewModels
 		public void DoGlassClaimCommand()
 		{
 			TrackEvent("Submit Claim Page Clicked");
-			Device.OpenUri(new Uri(GetDomainUrl(UrlType.ClaimSubmissionPage).Url));
+			Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url));
 		}
 
 		public void DoWebsiteCommand()
 		{
 			TrackEvent("Website Login Link Clicked");
-			Device.OpenUri(new Uri(GetDomainUrl(UrlType.LoginWebsite).Url));
+			Device.OpenUri(new Uri(GetDomainUrl(UrlType.MainWebsiteLogin).Url));
 		}
 	}
 }

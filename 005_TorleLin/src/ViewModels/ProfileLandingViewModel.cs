@@ -69,7 +69,7 @@ namespace TorleLin.ViewModels
       }
       catch (Exception ex)
       {
-        await HandlePageError(TorleLin.UI.AppMessages.GenericApiCallMesage, ex);
+        await HandlePageError(TorleLin.UI.AppMessages.Error_General, ex);
       }
       finally
       {
@@ -90,7 +90,7 @@ namespace TorleLin.ViewModels
       }
       catch (Exception ex)
       {
-        await HandlePageError(TorleLin.UI.AppMessages.GenericApiCallMesage, ex);
+        await HandlePageError(TorleLin.UI.AppMessages.Error_General, ex);
       }
       finally
       {
@@ -109,7 +109,7 @@ namespace TorleLin.ViewModels
       }
       catch (Exception ex)
         {
-            await HandlePageError(TorleLin.UI.AppMessages.GenericApiCallMesage, ex);
+            await HandlePageError(TorleLin.UI.AppMessages.Error_General, ex);
         }
         finally
         {

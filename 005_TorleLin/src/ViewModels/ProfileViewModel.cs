@@ -533,7 +533,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.Error_ClickedCommand, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {
@@ -566,12 +566,12 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Failed:
+                    case SubmitResultStatus.Error:
                         {
-                            await HandlePageError(AppMessages.Error_ClickedCommand, null);
+                            await HandlePageError(AppMessages.Error_General, null);
                             break;
                         }
-                    case SubmitResultStatus.NotValid:
+                    case SubmitResultStatus.InvalidSubmission:
                         {
                             await DisplayAlertAsync("Error", result.Message, "Ok");
                             break;
@@ -587,7 +587,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.Error_ClickedCommand, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {
@@ -618,12 +618,12 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Failed:
+                    case SubmitResultStatus.Error:
                         {
-                            await HandlePageError(AppMessages.Error_ClickedCommand, null);
+                            await HandlePageError(AppMessages.Error_General, null);
                             break;
                         }
-                    case SubmitResultStatus.NotValid:
+                    case SubmitResultStatus.InvalidSubmission:
                         {
                             await DisplayAlertAsync("Error", result.Message, "Ok");
                             break;
@@ -639,7 +639,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.Error_ClickedCommand, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {
@@ -698,12 +698,12 @@ namespace TorleLin.ViewModels
 
                 switch (updateProfileResult.Status)
                 {
-                    case SubmitResultStatus.Failed:
+                    case SubmitResultStatus.Error:
                         {
-                            await HandlePageError(AppMessages.Error_ClickedCommand, null);
+                            await HandlePageError(AppMessages.Error_General, null);
                             break;
                         }
-                    case SubmitResultStatus.NotValid:
+                    case SubmitResultStatus.InvalidSubmission:
                         {
                             await DisplayAlertAsync("Error", updateProfileResult.Message, "Ok");
                             break;
@@ -718,7 +718,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.Error_ClickedCommand, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {
@@ -773,12 +773,12 @@ namespace TorleLin.ViewModels
                 {
                     // Failed and NotValid both show the server's message here. The other commands
                     // treat Failed as a generic page error.
-                    case SubmitResultStatus.Failed:
+                    case SubmitResultStatus.Error:
                         {
                             await DisplayAlertAsync("Error", updatePasswordResult.Message, "Ok");
                             break;
                         }
-                    case SubmitResultStatus.NotValid:
+                    case SubmitResultStatus.InvalidSubmission:
                         {
                             await DisplayAlertAsync("Error", updatePasswordResult.Message, "Ok");
                             break;
@@ -798,7 +798,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(AppMessages.Error_ClickedCommand, ex);
+                await HandlePageError(AppMessages.Error_General, ex);
             }
             finally
             {

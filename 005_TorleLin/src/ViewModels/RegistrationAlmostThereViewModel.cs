@@ -278,7 +278,7 @@ namespace TorleLin.ViewModels
 
                 switch (result.Status)
                 {
-                    case SubmitResultStatus.Unknown:
+                    case SubmitResultStatus.InvalidSubmission:
                         await HandlePageError();
                         break;
                     case SubmitResultStatus.Error:

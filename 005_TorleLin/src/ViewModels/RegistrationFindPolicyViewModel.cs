@@ -138,9 +138,9 @@ namespace TorleLin.ViewModels
                 switch (policyResult.Status)
                 {
                     case SubmitResultStatus.Error:
-                        await HandlePageError(AppMessages.TryAgain);
+                        await HandlePageError(AppMessages.Error_General);
                         break;
-                    case SubmitResultStatus.Unsuccessful:
+                    case SubmitResultStatus.InvalidSubmission:
                         // A lock is reported only through Unsuccessful; a plain not-found result
                         // goes to the failure page instead.
                         if (!policyResult.IsPolicyLocked)

@@ -1,6 +1,4 @@
 using System;
-using TorleLin.Resources;
-using TorleLin.Services;
 using TorleLin.Views;
 using Xamarin.Forms;
 using TorleLin.UI;
@@ -103,7 +101,7 @@ namespace TorleLin.ViewModels
                 TrackEvent("Call Claims Clicked on Roadside Screen");
                 // The number comes from the domain phone list by type Accident, not from a
                 // constant on this page.
-                CallPhoneNumber(GetDomainPhone(PhoneType.Accident).Phone);
+                CallPhoneNumber(GetDomainPhone(PhoneType.Claims).Phone);
             }
             catch (Exception ex)
             {

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using TorleLin.Resources;
-using TorleLin.Services;
 using TorleLin.Views;
 using Xamarin.Forms;
 
@@ -277,7 +275,7 @@ namespace TorleLin.ViewModels
             {
                 // The phone number is read once here, so the button text keeps whatever number was
                 // current when the page was built.
-                CallRoadsideButtonText          = $"Prefer to call? {GetDomainPhone(PhoneType.Roadside).Phone}";
+                CallRoadsideButtonText          = $"Prefer to call? {GetDomainPhone(PhoneType.RoadsideAssistance).Phone}";
                 RoadsideDetailVisible           = true;
                 ClickToCallNoCoverageVisible    = false;
                 ClickToCallVisible              = false;
@@ -296,7 +294,7 @@ namespace TorleLin.ViewModels
             try
             {
                 TrackEvent("Call Roadside Clicked on Roadside Screen");
-                CallPhoneNumber(GetDomainPhone(PhoneType.Roadside).Phone);
+                CallPhoneNumber(GetDomainPhone(PhoneType.RoadsideAssistance).Phone);
             }
             catch (Exception ex)
             {

@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using TorleLin.Resources;
-using TorleLin.Services;
 using Xamarin.Forms;
 
 using TorleLin.UI;

@@ -160,7 +160,7 @@ namespace TorleLin.ViewModels
                 }
                 switch (response.Status)
                 {
-                    case SubmitResultStatus.Failed:
+                    case SubmitResultStatus.InvalidSubmission:
                         await DisplayAlertAsync("Error", response.Message, "Ok");
                         break;
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 using TorleLin.ViewModels;
 using TorleLin.Helpers;
 using Xamarin.Essentials;
-using TorleLin.UI.Models;
 using TorleLin.Models;
 using Rg.Plugins.Popup.Extensions;
 
@@ -35,7 +34,7 @@ namespace TorleLin.Views
         }
         private void DisplayUserFeedback()
         {
-            Navigation.PushPopupAsync(new FeedBackPage(TorleLin.Contracts.MyAccount.FeedbackJourney.BillingLanding));
+            Navigation.PushPopupAsync(new FeedBackPage(TorleLin.Contracts.MyAccount.FeedbackJourney.EFT));
         }
     }
 }

@@ -4,12 +4,9 @@ namespace TorleLin.Views
     using System.Linq;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using TorleLin.Contracts.MyAccount.Entities;
-    using TorleLin.Interfaces;
-    using TorleLin.Interfaces.MyAccount;
-    using TorleLin.UI.Services;
-    using TorleLin.Services;
-    using TorleLin.Utility;
+    using TorleLin.Contracts.MyAccount;
+    using TorleLin.Models;
+    using TorleLin.ViewModels;
     using TorleLin.UI.Views;
     using TorleLin.UI.CustomUI;
     using TorleLin.ValueConverters;
@@ -17,20 +14,15 @@ namespace TorleLin.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EftStepThreePage : ContentPage
     {
-        /// <summary>
-        /// This bindable property is registered under the name "slideMenuItem" with a default of
-        /// null.
-        /// </summary>
-        public static readonly BindableProperty slideMenuItemProperty = BindableProperty.Create("slideMenuItem", typeof(SlideMenuItem), typeof(EftStepThreePage), null);
-
         #region Constructor
-        public EftStepThreePage()
+        public EftStepThreePage(PolicyAccountSummary policyAccountSummary, EftType eftType, EftSetupAccountInfo eftSetupAccountInfo, EftSetupAuthorizeInfo eftSetupAuthorizeInfo)
         {
             // The binding context is set before InitializeComponent so that every binding created
-            // there resolves against this view model. OnAppearing later passes Navigation to it
-            // again.
-            this.BindingContext = new EftStepThreeViewModel(base.Navigation);
+            // there resolves against this view model.
+            var viewModel = new EftStepThreeViewModel(base.Navigation, policyAccountSummary, eftType, eftSetupAccountInfo, eftSetupAuthorizeInfo);
+            this.BindingContext = viewModel;
             InitializeComponent();
+            viewModel.PopulateFields();
         }
         #endregion
 
@@ -152,7 +144,7 @@ namespace TorleLin.Views
             policiesHeader.Children.Add(lblPolicies);
             lstpolicies.Header = policiesHeader;
 
-            var policyTemplateLoader = new ah();
+            var policyTemplateLoader = new PolicyItemTemplate();
             var policyTemplate = new DataTemplate(policyTemplateLoader.LoadDataTemplate);
             policyTemplateLoader.parentValues = new object[] { policyTemplate, lstpolicies, policiesStack, EftFormStack, scrollView, relativeLayout, this };
             policyTemplateLoader.root = this;
@@ -392,28 +384,13 @@ namespace TorleLin.Views
         /// </summary>
         protected override void OnAppearing()
         {
-            // The order matters: navigation and the PropertyChanged handler are attached before
-            // initialization is registered, subscribed and triggered. This way, events raised
-            // during initialization already reach the page.
             try
             {
                 // Add the IsBusy event to the ViewModel
                 var viewModel = (EftStepThreeViewModel)this.BindingContext;
 
-                // get the navigation from the UI into the VM Base
-                viewModel.SetNavigation(this.Navigation);
-
                 // add the handler for the IsBusy Event
                 viewModel.PropertyChanged += PageIsBusy;
-
-                // Initialize the viewModel with the IsBusy item
-                viewModel.RegisterInitializationHandler();
-
-                // subscribe to the messageCenter events.
-                viewModel.MessagingCenterSubscriber();
-
-                // trigger the init event handler.
-                viewModel.TriggerInitialization();
 
                 // Call the base
                 base.OnAppearing();
@@ -435,9 +412,6 @@ namespace TorleLin.Views
             // OnAppearing runs each time the page is shown. Detaching here balances the += there,
             // so handlers do not pile up across repeated appearances.
             viewModel.PropertyChanged -= PageIsBusy;
-
-            // release the messageCenter events.
-            viewModel.MessagingCenterReleaser();
 
             // Call the base
             base.OnDisappearing();
@@ -467,7 +441,7 @@ namespace TorleLin.Views
             catch (Exception ex)
             {
                 // The exception is logged and not rethrown, so a failing tap does not end the app.
-                Utils.ExceptionCaptureAndLog(ex);
+                (Application.Current as App).Log.Log(ex);
             }
 
         }
@@ -495,7 +469,7 @@ namespace TorleLin.Views
             catch (Exception ex)
             {
                 // The exception is logged and not rethrown, as in the checked handler.
-                Utils.ExceptionCaptureAndLog(ex);
+                (Application.Current as App).Log.Log(ex);
             }
 
         }
@@ -537,5 +511,98 @@ namespace TorleLin.Views
 
         #endregion
 
+        private void __InitComponentRuntime()
+        {
+            // XAML must be loaded before any FindByName lookup, otherwise every named element
+            // below comes back null.
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::TorleLin.Views.EftStepThreePage));
+            this.pageEftStepThree = this.FindByName<global::TorleLin.Views.EftStepThreePage> ("pageEftStepThree");
+            this.EftFormStack = this.FindByName<global::Xamarin.Forms.StackLayout> ("EftFormStack");
+            this.ProductHeaderStack = this.FindByName<global::Xamarin.Forms.StackLayout> ("ProductHeaderStack");
+            this.lstpolicies = this.FindByName<global::TorleLin.UI.Views.CustomListView> ("lstpolicies");
+            this.lblPolicies = this.FindByName<global::Xamarin.Forms.Label> ("lblPolicies");
+            this.AuthorizeInfoStack = this.FindByName<global::Xamarin.Forms.StackLayout> ("AuthorizeInfoStack");
+            this.lblText = this.FindByName<global::Xamarin.Forms.Label> ("lblText");
+            this.lblText2 = this.FindByName<global::Xamarin.Forms.Label> ("lblText2");
+            this.messageStack = this.FindByName<global::Xamarin.Forms.StackLayout> ("messageStack");
+            this.lblMessage = this.FindByName<global::Xamarin.Forms.Label> ("lblMessage");
+            this.stEftLine0 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine0");
+            this.stEftLine1 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine1");
+            this.stEftLine2 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine2");
+            this.stEftLine3 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine3");
+            this.stEftLine4 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine4");
+            this.stEftLine5 = this.FindByName<global::Xamarin.Forms.StackLayout> ("stEftLine5");
+            this.unChecked = this.FindByName<global::Xamarin.Forms.Image> ("unChecked");
+            // The @ prefix is needed because "checked" is a C# keyword; the XAML name itself has
+            // no @.
+            this.@checked = this.FindByName<global::Xamarin.Forms.Image> ("checked");
+            this.ButtonStack = this.FindByName<global::Xamarin.Forms.StackLayout> ("ButtonStack");
+            this.btnCancel = this.FindByName<global::TorleLin.UI.CustomUI.CustomButton> ("btnCancel");
+            this.btnContinue = this.FindByName<global::TorleLin.UI.CustomUI.CustomButton> ("btnContinue");
+        }
+
+        /// <summary>
+        /// Builds each policy row in code: one Grid with the bound Name on the left and
+        /// PolicyNumber on the right, wrapped in a ViewCell for the list.
+        /// </summary>
+        private sealed class PolicyItemTemplate
+        {
+            internal object[] parentValues;
+            internal EftStepThreePage root;
+
+            internal object LoadDataTemplate()
+            {
+                var grid = new Grid
+                {
+                    BackgroundColor = (Color)FindResource("PageDefaultThemeBackgroundColor"),
+                    Style = (Style)FindResource("NormalLayoutOptions")
+                };
+                grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                // Star widths are relative, so 0.80 and 0.50 split the row 8:5, giving the name
+                // about 62% and the policy number about 38% of the width.
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.80, GridUnitType.Star) });
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(0.50, GridUnitType.Star) });
+
+                var lblName = new Label
+                {
+                    StyleId = "lblName",
+                    Style = (Style)FindResource("LabelDetailsLeftStyle")
+                };
+                Grid.SetRow(lblName, 0);
+                Grid.SetColumn(lblName, 0);
+                // Bindings resolve against each row's BindingContext, so the item type must expose
+                // Name and PolicyNumber properties; a missing one leaves the label empty without
+                // an error.
+                lblName.SetBinding(Label.TextProperty, "Name");
+                grid.Children.Add(lblName);
+
+                var lblTextNumber = new Label
+                {
+                    StyleId = "lblTextNumber",
+                    Style = (Style)FindResource("LabelDetailsLeftStyle")
+                };
+                Grid.SetRow(lblTextNumber, 0);
+                Grid.SetColumn(lblTextNumber, 1);
+                lblTextNumber.SetBinding(Label.TextProperty, "PolicyNumber");
+                grid.Children.Add(lblTextNumber);
+
+                return new ViewCell { View = grid };
+            }
+
+            /// <summary>
+            /// Page-level resources win over application resources when both define the same key.
+            /// </summary>
+            private object FindResource(string key)
+            {
+                object value;
+                if (root != null && root.Resources != null && root.Resources.TryGetValue(key, out value))
+                    return value;
+                // Fallback to app-wide resources when the page has no root, no resource
+                // dictionary, or no entry for the key; if neither has it, value stays null and the
+                // caller's cast yields null for Style or throws for the Color unbox.
+                Application.Current.Resources.TryGetValue(key, out value);
+                return value;
+            }
+        }
     }
 }

@@ -2,14 +2,13 @@ using System;
 using System.Linq;
 using TorleLin.Helpers;
 using TorleLin.Models;
+using MenuItem = TorleLin.Models.MenuItem;
 using TorleLin.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TorleLin.ViewModels;
 using System.Threading.Tasks;
 using TorleLin.Contracts.MyAccount;
-using TorleLin.Views.HowCanWeHelpViews;
-using TorleLin.Views.TrackViews;
 
 namespace TorleLin.Views
 {
@@ -94,12 +93,12 @@ namespace TorleLin.Views
 
                         // FirstOrDefault gives null when no URL of this type exists; the resulting
                         // exception is logged in the catch block and no page is pushed.
-                        var privacyURL = selectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.PrivacyPolicy);
+                        var privacyURL = selectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.Privacy);
                         await currentNavigation.PushAsync(new GenericWebViewUrl(privacyURL.Url, "Privacy policy"));
                         break;
                     case MenuItemType.TermsConditions:
                         helpViewModel._EventLogger.TrackEvent("Terms Conditions help page Clicked");
-                        var termsOfUse = selectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.TermsOfUse);
+                        var termsOfUse = selectOptions.DomainUrls.FirstOrDefault(x => x.Type == UrlType.Terms);
                         await currentNavigation.PushAsync(new GenericWebViewUrl(termsOfUse.Url, "Terms of use"));
                         break;
                     case MenuItemType.Legal:
@@ -125,7 +124,7 @@ namespace TorleLin.Views
 
                         if (answer)
                         {
-                            helpViewModel.CallPhoneNumber(helpViewModel.GetDomainPhone(PhoneType.RoadsideAssistanceHelpSecure).Phone);
+                            helpViewModel.CallPhoneNumber(helpViewModel.GetDomainPhone(PhoneType.RoadsideAssistance).Phone);
                         }
 
                         break;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using TorleLin.ViewModels;
-using TorleLin.DataStore;
 using TorleLin.Data;
 
 using TorleLin.Contracts.MyAccount.Inspections;

@@ -49,7 +49,7 @@ namespace TorleLin.Views
 
         private void DisplayUserFeedback()
         {            
-            Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.InsuranceCard));
+            Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.IDCardView));
         }
     }
 }

@@ -145,12 +145,12 @@ namespace TorleLin.Views
                     case MenuItemType.Privacy:
                         _eventLogger.TrackEvent("Privacy Security Hamburger Clicked");
                         // If several entries share this type, the first one is used.
-                        var PrivacyUrl = data.DomainUrls.FirstOrDefault(x => x.Type == UrlType.PrivacyPolicyUrl);
+                        var PrivacyUrl = data.DomainUrls.FirstOrDefault(x => x.Type == UrlType.Privacy);
                         await currentNavigation.PushAsync(new GenericWebViewUrl(PrivacyUrl.Url, "Privacy policy"));
                         break;
                     case MenuItemType.TermsConditions:
                         _eventLogger.TrackEvent("Terms Conditions Hamburger Clicked");
-                        var TermsUrl = data.DomainUrls.FirstOrDefault(x => x.Type == UrlType.TermsOfUse);
+                        var TermsUrl = data.DomainUrls.FirstOrDefault(x => x.Type == UrlType.Terms);
                         await currentNavigation.PushAsync(new GenericWebViewUrl(TermsUrl.Url, "Terms of use"));
                         break;
                     case MenuItemType.Legal:

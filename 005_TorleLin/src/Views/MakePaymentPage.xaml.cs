@@ -78,7 +78,7 @@ namespace TorleLin.Views
 
         private void DisplayUserFeedback()
         {
-            Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.MakeBreakdownPayment));
+            Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.PaymentMade));
         }
     }
 }

@@ -1,4 +1,3 @@
-using TorleLin.Services;
 using TorleLin.ViewModels;
 using System;
 using System.Linq;

@@ -56,7 +56,7 @@ namespace TorleLin.Views
         {
             // The returned task is not awaited, so leaving the page does not wait for the popup to
             // open.
-            Navigation.PushPopupAsync(new Views.FeedBackPage(FeedbackJourney.Dec), true);
+            Navigation.PushPopupAsync(new Views.FeedBackPage(FeedbackJourney.DecView), true);
         }
     }
 }

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using TorleLin.Contracts.MyAccount;
+using TorleLin.Models;
 using TorleLin.UI.Views;
+using TorleLin.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -6,6 +11,34 @@ namespace TorleLin.Views
 {
     public partial class PolicyListPage : ContentPage
     {
+        private readonly PolicyListViewModel policyListViewModel;
+        private PolicyListPage pagePolicyPage;
+        private StackLayout ClaimsNumberStack;
+        private Label lblRoadside, lblRoadsidePhoneText2, lblRoadsidePhone;
+        private Label lblLoss, lblLossPhoneText2, lblLossPhone, lblLossPhoneText3, lblLossLinkLeadingText, lblLossLinkText;
+        private Label lblGlass, lblGlassText2, lblGlassPhone, lblGlassText3, lblGlassClaimLeadingText, lblGlassClaimLinkText;
+        private Label lblLife, lblLifeText, lblLifeText2, lblLifePhone, lblLifeText3;
+        private CustomListView lsPolicies;
+
+        public PolicyListPage(List<PolicyAccountSummary> policies, PolicyListPageDisplayType displayType)
+        {
+            InitializeComponent();
+            policyListViewModel = new PolicyListViewModel(Navigation, policies, displayType);
+            BindingContext = policyListViewModel;
+            policyListViewModel.PopulateFields();
+        }
+
+        private async void OnTapGestureRecognizerTapped(object sender, EventArgs eventArgs)
+        {
+            lsPolicies.SelectedItem = null;
+            await policyListViewModel.ItemSelected(((TappedEventArgs)eventArgs).Parameter.ToString());
+        }
+
+        private void listItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            lsPolicies.SelectedItem = null;
+        }
+
         /// <summary>
         /// Overlay goes into rlFooter after mainStack so it draws on top. RegisterNames runs last
         /// because it reads every field assigned above.
@@ -48,7 +81,7 @@ namespace TorleLin.Views
             lblLossPhoneText3 = CreateLabel("ShowClaimsContactNumbers", "LabelNormalLightTextMediumStyle", true);
             lblLossPhoneText3.Text = ", or";
 
-            var lossPhoneRow = CreateRow("ShowClaimsContactNumber", StackOrientation.Horizontal, "LossReportingTapped");
+            var lossPhoneRow = CreateRow("ShowClaimsContactNumbers", StackOrientation.Horizontal, "LossReportingTapped");
             lossPhoneRow.Children.Add(lblLossPhoneText2);
             lossPhoneRow.Children.Add(lblLossPhone);
             lossPhoneRow.Children.Add(lblLossPhoneText3);
@@ -59,7 +92,7 @@ namespace TorleLin.Views
             lblLossLinkText = CreateLabel("ShowClaimsContactNumbers", "Label_BrandedLinkMediumStyle", true);
             lblLossLinkText.SetBinding(Label.TextProperty, "WebsiteLinkText");
 
-            var lossLinkRow = CreateRow("ShowClaimsContactNumber", StackOrientation.Vertical, "WebsiteCommand");
+            var lossLinkRow = CreateRow("ShowClaimsContactNumbers", StackOrientation.Vertical, "WebsiteCommand");
             lossLinkRow.Children.Add(lblLossLinkLeadingText);
             lossLinkRow.Children.Add(lblLossLinkText);
 
@@ -81,7 +114,7 @@ namespace TorleLin.Views
             lblGlassText3 = CreateLabel("ShowClaimsContactNumbers", "LabelNormalLightTextMediumStyle", true);
             lblGlassText3.Text = ", or";
 
-            var glassPhoneRow = CreateRow("ShowClaimsContactNumber", StackOrientation.Horizontal, "GlassClaimTapped");
+            var glassPhoneRow = CreateRow("ShowClaimsContactNumbers", StackOrientation.Horizontal, "GlassClaimTapped");
             glassPhoneRow.Children.Add(lblGlassText2);
             glassPhoneRow.Children.Add(lblGlassPhone);
             glassPhoneRow.Children.Add(lblGlassText3);
@@ -92,7 +125,7 @@ namespace TorleLin.Views
             lblGlassClaimLinkText = CreateLabel("ShowClaimsContactNumbers", "Label_BrandedLinkMediumStyle", true);
             lblGlassClaimLinkText.SetBinding(Label.TextProperty, "GlassClaimLinkText");
 
-            var glassLinkRow = CreateRow("ShowClaimsContactNumber", StackOrientation.Horizontal, "GlassClaimCommand");
+            var glassLinkRow = CreateRow("ShowClaimsContactNumbers", StackOrientation.Horizontal, "GlassClaimCommand");
             glassLinkRow.Children.Add(lblGlassClaimLeadingText);
             glassLinkRow.Children.Add(lblGlassClaimLinkText);
 
@@ -117,7 +150,7 @@ namespace TorleLin.Views
             lblLifeText3 = CreateLabel("ShowClaimsContactNumbers", "LabelNormalLightTextMediumStyle", true);
             lblLifeText3.SetBinding(Label.TextProperty, "LifeClaimsExtension");
 
-            var lifePhoneRow = CreateRow("ShowClaimsContactNumber", StackOrientation.Horizontal, "LifeClaimTapped");
+            var lifePhoneRow = CreateRow("ShowClaimsContactNumbers", StackOrientation.Horizontal, "LifeClaimTapped");
             lifePhoneRow.Children.Add(lblLifeText2);
             lifePhoneRow.Children.Add(lblLifePhone);
             lifePhoneRow.Children.Add(lblLifeText3);
@@ -172,7 +205,7 @@ namespace TorleLin.Views
             lsPolicies.SetBinding(ListView.ItemsSourceProperty, "PolicyList");
 
             var policyListDataTemplate = new DataTemplate();
-            var itemTemplateLoader = new PolicyListPage.ce();
+            var itemTemplateLoader = new PolicyListPage.PolicyCardTemplate();
             itemTemplateLoader.parentValues = new object[] { policyListDataTemplate, lsPolicies, policyListStack, mainStack, rlFooter, this };
             itemTemplateLoader.root = this;
             ((IDataTemplate)policyListDataTemplate).LoadTemplate = itemTemplateLoader.LoadDataTemplate;

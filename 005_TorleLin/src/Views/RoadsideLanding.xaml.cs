@@ -5,8 +5,6 @@ using Rg.Plugins.Popup.Extensions;
 using TorleLin.UI;
 using TorleLin.Contracts.MyAccount;
 using TorleLin.Data.MyAccount;
-using TorleLin.UI.Services.Contracts;
-using TorleLin.UI.Services;
 using TorleLin.ViewModels;
 
 namespace TorleLin.Views

@@ -360,7 +360,7 @@ namespace TorleLin.Views
 
             // The loss-reporting number comes from domain settings at construction time and does
             // not depend on the policy.
-            LossReportingNumber = GetDomainPhone(PhoneType.LossReporting).Phone;
+            LossReportingNumber = GetDomainPhone(PhoneType.Claims).Phone;
 
             _policy = policy;
         }

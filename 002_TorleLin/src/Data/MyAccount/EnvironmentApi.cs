@@ -37,13 +37,15 @@ namespace TorleLin.Data.MyAccount
         SITTA,
         Mock,
         Localhost,
-        Production
+        Production,
+        Brameren
     }
 
     public enum EnvironmentMode
     {
         Mdl,
         Mock,
-        Prod
+        Prod,
+        Development
     }
 }

@@ -141,8 +141,8 @@ namespace TorleLin.ViewModels.FindAgentViewModels
 
         private void ViewCellImages()
         {
-            DirectionsImage = Theme.GetImage(AppImage.Directions);
-            MonitorImage = Theme.GetImage(AppImage.Disclosures);
+            DirectionsImage = Theme.GetImage(AppImage.LocationSmall);
+            MonitorImage = Theme.GetImage(AppImage.MonitorSmall);
         }
         #endregion
     }

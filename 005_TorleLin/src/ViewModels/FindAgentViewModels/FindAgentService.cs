@@ -221,7 +221,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
         {
             // The query string is appended to this base URL exactly as built below.
             var options = await (Xamarin.Forms.Application.Current as App).AccountProvider.GetSelectOptions();
-            var baseUrl = options.DomainUrls.FirstOrDefault(x => x.Type == TorleLin.Contracts.MyAccount.UrlType.FindAnAgent);
+            var baseUrl = options.DomainUrls.FirstOrDefault(x => x.Type == TorleLin.Contracts.MyAccount.UrlType.AgencyLocator);
 
             var url = $"{baseUrl.Url}{GenerateFindAgenciesParameters(requestData)}";
 

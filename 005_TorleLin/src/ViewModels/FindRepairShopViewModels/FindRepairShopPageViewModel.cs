@@ -521,9 +521,9 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
         }
         private void ViewCellImages()
         {
-            PhoneNumberImage = Theme.GetImage(AppImage.Call);
-            DirectionsImage = Theme.GetImage(AppImage.Directions);
-            MonitorImage = Theme.GetImage(AppImage.Disclosures);
+            PhoneNumberImage = Theme.GetImage(AppImage.PhoneSmall);
+            DirectionsImage = Theme.GetImage(AppImage.LocationSmall);
+            MonitorImage = Theme.GetImage(AppImage.MonitorSmall);
         }
         /// <summary>
         /// async void because it is called from a Command; exceptions from DoSearch are caught here
@@ -545,7 +545,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             {
                 ErrorResult = true;
                 IsVisibleShowingResults = false;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ApologyGeneric);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.Error_General);
             }
             finally
             {
@@ -582,7 +582,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             {
                 ErrorResult = true;
                 IsVisibleShowingResults = false;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.FindRepairShopNoResults);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.NoRepairShopFound);
             }
         }
 
@@ -605,13 +605,13 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             {
                 ErrorResult = true;
                 IsVisibleShowingResults = false;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ErrorMessageNoLocationDataFound);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ShopLocationServiceUnavailable);
             }
             catch (Exception)
             {
                 ErrorResult = true;
                 IsVisibleShowingResults = false;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ApologyGeneric);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.Error_General);
             }
             finally
             {
@@ -641,7 +641,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             {
                 ErrorResult = true;
                 IsVisibleShowingResults = false;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ErrorMessageNoLocationDataFound);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ShopLocationServiceUnavailable);
             }
             IsBusy = false;
         }
@@ -668,7 +668,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             catch
             {
                 ErrorResult = true;
-                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ErrorMessageNoLocationDataFound);
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.ShopLocationServiceUnavailable);
             }
             return _userPosition;
         }
