@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TorleLin.Views
 {
-    [XamlFilePath("Views\\ClaimDetailPage.xaml")]
     public partial class ClaimDetailPage : ContentPage
     {
         private ClaimDetailViewModel ClaimDetailViewModel;
