@@ -33,8 +33,7 @@ namespace TorleLin.FindRepairShopViewModels
             // term and zip=0.
             var requestData = await GetSearchRequest(page, null, userPosition);
 
-            // Set again here because the non-zip request built above leaves page at 0, and a page
-            // of 0 is left out of the query.
+            // A page of 0 is left out of the query.
             requestData.page = page;
 
             if (mapCenterPosition.HasValue)
@@ -114,7 +113,8 @@ namespace TorleLin.FindRepairShopViewModels
 
             return SetUserLocation(new FindRepairShopInformationRequest
             {
-                search = searchText
+                search = searchText,
+                page = page
             }, position);
         }
 

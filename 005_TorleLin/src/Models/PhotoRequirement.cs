@@ -68,9 +68,9 @@ namespace TorleLin.Models
         }
 
         /// <summary>
-        /// Adds the new photo once for each entry in diyDetailPhotoList that matches both this type
-        /// and the new photo's type. The caller's list should therefore already hold the new photo
-        /// exactly once; if nothing matches, nothing is added.
+        /// Adds the new photo once when diyDetailPhotoList holds a photo of both this type and the
+        /// new photo's type, so the caller's list should already hold the new photo; if nothing
+        /// matches, nothing is added.
         /// </summary>
         public void AddPhoto(
             PhotoType photoType,
@@ -101,6 +101,7 @@ namespace TorleLin.Models
                     {
                         SecondImage = Thumbnails[1].ImageBytes;
                     }
+                    break;
                 }
             }
 

@@ -46,6 +46,7 @@ namespace TorleLin.ViewModels
                 {
                     UserName = userProfile.Name;
                     UserEmail = userProfile.Email;
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
                 }
             });
         }

@@ -15,6 +15,7 @@ using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Path = System.IO.Path;
 
+[assembly: Dependency(typeof(FileOperations))]
 namespace TorleLin.Droid.DeviceServices
 {
     public class FileOperations : IFileOperations
@@ -25,12 +26,12 @@ namespace TorleLin.Droid.DeviceServices
 
         public void SaveBytes(string filename, byte[] content)
         {
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData); 
+            var folder = CurrentContext.FilesDir.Path;
             System.IO.File.WriteAllBytes(Path.Combine(folder, filename), content);
         }
         public string GetPath(string filename)
         {
-            var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+            var folder = CurrentContext.FilesDir.Path;
             string path = Path.Combine(folder, filename);
             return path;
         }

@@ -716,6 +716,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                     AddressLine1 = location.AddressLine1,
                     AddressLine2 = location.AddressLine2,
                     PhoneNumber = location.PhoneNumber,
+                    WebsiteUrl = location.WebsiteUrl,
                     Name = location.Name,
                     Latitude = location.Latitude,
                     Longitude = location.Longitude,
