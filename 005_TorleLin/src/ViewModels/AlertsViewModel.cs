@@ -8,131 +8,146 @@ using Xamarin.Forms;
 namespace TorleLin.ViewModels
 {
     /// <summary>
-    /// Email and text-message alert choices of the profile. Each alert keeps one delivery type, so
-    /// its email and text boxes are joined back into one value on submit.
+    /// The user's e-mail and text alert preferences as checkboxes; Submit writes them into the
+    /// profile and saves it. Text alerts need a verified mobile number.
     /// </summary>
     public class AlertsViewModel : BaseViewModel
     {
         private readonly UserProfile _userProfile;
-        private bool billEmail, reminderEmail, receivedEmail, benefitsEmail, newsEmail, tipsEmail;
-        private bool billText, reminderText, receivedText, cancelText, claimsText;
-        private bool showSelectAllEmails, showSelectAllTexts;
+        private bool _billEmail, _reminderEmail, _receivedEmail, _benefitsEmail, _newsEmail, _tipsEmail;
+        private bool _billText, _reminderText, _receivedText, _cancelText, _claimsText, _submitButtonEnabled;
+
+        public bool ShowCheckedBillingAlertEmail { get => _billEmail; set => Set(ref _billEmail, value); }
+        public bool ShowCheckedPaymentReminderEmail { get => _reminderEmail; set => Set(ref _reminderEmail, value); }
+        public bool ShowCheckedPaymentReceivedEmail { get => _receivedEmail; set => Set(ref _receivedEmail, value); }
+        public bool ShowCheckedBenefitsEmail { get => _benefitsEmail; set => Set(ref _benefitsEmail, value); }
+        public bool ShowCheckedNewsEmail { get => _newsEmail; set => Set(ref _newsEmail, value); }
+        public bool ShowCheckedTipsEmail { get => _tipsEmail; set => Set(ref _tipsEmail, value); }
+        public bool ShowCheckedBillingAlertText { get => _billText; set => Set(ref _billText, value); }
+        public bool ShowCheckedPaymentReminderText { get => _reminderText; set => Set(ref _reminderText, value); }
+        public bool ShowCheckedPaymentReceivedText { get => _receivedText; set => Set(ref _receivedText, value); }
+        public bool ShowCheckedPolicyCancelText { get => _cancelText; set => Set(ref _cancelText, value); }
+        public bool ShowCheckedClaimsStatusText { get => _claimsText; set => Set(ref _claimsText, value); }
+        public bool SubmitButtonEnabled { get => _submitButtonEnabled; set => Set(ref _submitButtonEnabled, value); }
 
         public string BillingAlertsLabelText => "My bill is ready";
         public string PaymentReminderLabelText => "Payment reminder";
         public string PaymentReceivedLabelText => "Payment received";
-        public string PolicyCancelLabelText => "Policy cancellation";
-        public string ClaimsStatusLabelText => "Claim status";
-        public string MarketingHeaderLabel => "Marketing";
-        public string MarketingBenefitsLabelText => "Benefits";
-        public string MarketingNewsLabelText => "News";
-        public string MarketingTipsLabelText => "Tips";
-        public string SelectAllEmailsText => "Select all";
-        public string SelectAllTextsText => "Select all";
-
-        public bool ShowCheckedBillingAlertEmail { get => billEmail; set => Set(ref billEmail, value); }
-        public bool ShowCheckedPaymentReminderEmail { get => reminderEmail; set => Set(ref reminderEmail, value); }
-        public bool ShowCheckedPaymentReceivedEmail { get => receivedEmail; set => Set(ref receivedEmail, value); }
-        public bool ShowCheckedBenefitsEmail { get => benefitsEmail; set => Set(ref benefitsEmail, value); }
-        public bool ShowCheckedNewsEmail { get => newsEmail; set => Set(ref newsEmail, value); }
-        public bool ShowCheckedTipsEmail { get => tipsEmail; set => Set(ref tipsEmail, value); }
-        public bool ShowCheckedBillingAlertText { get => billText; set => Set(ref billText, value); }
-        public bool ShowCheckedPaymentReminderText { get => reminderText; set => Set(ref reminderText, value); }
-        public bool ShowCheckedPaymentReceivedText { get => receivedText; set => Set(ref receivedText, value); }
-        public bool ShowCheckedPolicyCancelText { get => cancelText; set => Set(ref cancelText, value); }
-        public bool ShowCheckedClaimsStatusText { get => claimsText; set => Set(ref claimsText, value); }
-        public bool ShowSelectAllEmails { get => showSelectAllEmails; set => Set(ref showSelectAllEmails, value); }
-        public bool ShowSelectAllTexts { get => showSelectAllTexts; set => Set(ref showSelectAllTexts, value); }
-
-        public Command MyBillEmailCommand { get; }
-        public Command PaymentReminderEmailCommand { get; }
-        public Command PaymentReceivedEmailCommand { get; }
-        public Command MarketingBenefitsEmailCommand { get; }
-        public Command MarketingNewsEmailCommand { get; }
-        public Command MarketingTipsEmailCommand { get; }
-        public Command SelectAllEmailsCommand { get; }
-        public Command BillingAlertsTextCommand { get; }
-        public Command PaymentReminderTextCommand { get; }
-        public Command PaymentReceivedTextCommand { get; }
-        public Command PolicyCancelTextCommand { get; }
-        public Command ClaimsStatusTextCommand { get; }
-        public Command SelectAllTextsCommand { get; }
-        public Command SubmitCommand { get; }
-
-        /// <summary>
-        /// Text alerts need a verified mobile number; without one the text boxes are greyed out.
-        /// </summary>
+        public string PolicyCancelLabelText => "Policy cancellation notice";
+        public string ClaimsStatusLabelText => "Claim status updates";
+        public string MarketingHeaderLabel => "News and offers";
+        public string MarketingBenefitsLabelText => "Benefits and discounts";
+        public string MarketingNewsLabelText => "Company news";
+        public string MarketingTipsLabelText => "Safety tips";
+        public string SelectAllEmailsText => AllEmails ? "Clear all" : "Select all";
+        public string SelectAllTextsText => AllTexts ? "Clear all" : "Select all";
+        public bool ShowSelectAllEmails => true;
+        public bool ShowSelectAllTexts => EnableTextAlerts;
         public bool EnableTextAlerts => _userProfile.HasVerifiedMobileNumber;
         public bool ShowTextVerifyInstructions => !EnableTextAlerts;
         public double TextStackOpacity => EnableTextAlerts ? 1 : 0.5;
-        public bool ClaimsTextPreferenceEnabled => AppSelectOptions != null && AppSelectOptions.ClaimsTextPreferenceEnabled;
-        public bool SubmitButtonEnabled => true;
-        public FormattedString NotificationsInfoText => new FormattedString { Spans = { new Span { Text = Theme.Info.Text_PolicyBillingStatus_Paragraph } } };
-        public FormattedString PrivacyAndTermsText => new FormattedString { Spans = { new Span { Text = Theme.Info.Text_Notifications_Paragraph } } };
+        public bool ClaimsTextPreferenceEnabled => AppSelectOptions.ClaimsTextPreferenceEnabled;
+        public FormattedString NotificationsInfoText => new FormattedString { Spans = { new Span { Text = $"E-mails are sent to {_userProfile.Email}. Texts are sent to {_userProfile.MobilePhone}; message and data rates may apply." } } };
+        public FormattedString PrivacyAndTermsText => new FormattedString { Spans = { new Span { Text = "Reply STOP to any text to stop text alerts." } } };
+
+        public Command MyBillEmailCommand => Toggle(() => ShowCheckedBillingAlertEmail = !ShowCheckedBillingAlertEmail);
+        public Command PaymentReminderEmailCommand => Toggle(() => ShowCheckedPaymentReminderEmail = !ShowCheckedPaymentReminderEmail);
+        public Command PaymentReceivedEmailCommand => Toggle(() => ShowCheckedPaymentReceivedEmail = !ShowCheckedPaymentReceivedEmail);
+        public Command MarketingBenefitsEmailCommand => Toggle(() => ShowCheckedBenefitsEmail = !ShowCheckedBenefitsEmail);
+        public Command MarketingNewsEmailCommand => Toggle(() => ShowCheckedNewsEmail = !ShowCheckedNewsEmail);
+        public Command MarketingTipsEmailCommand => Toggle(() => ShowCheckedTipsEmail = !ShowCheckedTipsEmail);
+        public Command BillingAlertsTextCommand => Toggle(() => ShowCheckedBillingAlertText = !ShowCheckedBillingAlertText);
+        public Command PaymentReminderTextCommand => Toggle(() => ShowCheckedPaymentReminderText = !ShowCheckedPaymentReminderText);
+        public Command PaymentReceivedTextCommand => Toggle(() => ShowCheckedPaymentReceivedText = !ShowCheckedPaymentReceivedText);
+        public Command PolicyCancelTextCommand => Toggle(() => ShowCheckedPolicyCancelText = !ShowCheckedPolicyCancelText);
+        public Command ClaimsStatusTextCommand => Toggle(() => ShowCheckedClaimsStatusText = !ShowCheckedClaimsStatusText);
+        public Command SelectAllEmailsCommand => Toggle(() => SetEmails(!AllEmails));
+        public Command SelectAllTextsCommand => Toggle(() => SetTexts(!AllTexts));
+        public Command SubmitCommand { get; }
+
+        private bool AllEmails => _billEmail && _reminderEmail && _receivedEmail && _benefitsEmail && _newsEmail && _tipsEmail;
+        private bool AllTexts => _billText && _reminderText && _receivedText && _cancelText && (_claimsText || !ClaimsTextPreferenceEnabled);
 
         public AlertsViewModel(INavigation navigation, UserProfile userProfile) : base(navigation)
         {
+            IsBusy = false;
+            PageDefaultTitle = "Notifications".ToUpper();
             _userProfile = userProfile;
-            PageDefaultTitle = "Alerts".ToUpper();
+            SubmitCommand = new Command(async () => await SubmitClicked());
 
-            billEmail = IsEmail(userProfile.AlertBillIsReady);
-            reminderEmail = IsEmail(userProfile.AlertPaymentReminder);
-            receivedEmail = IsEmail(userProfile.AlertPaymentReceived);
-            benefitsEmail = !userProfile.BenefitsOptOut;
-            newsEmail = !userProfile.NewsOptOut;
-            tipsEmail = !userProfile.TipsOptOut;
-            billText = IsTextMessageType(userProfile.AlertBillIsReady);
-            reminderText = IsTextMessageType(userProfile.AlertPaymentReminder);
-            receivedText = IsTextMessageType(userProfile.AlertPaymentReceived);
-            cancelText = IsTextMessageType(userProfile.AlertPolicyCancel);
-            claimsText = IsTextMessageType(userProfile.AlertClaimsStatus);
-            UpdateSelectAll();
-
-            MyBillEmailCommand = new Command(() => Toggle(() => ShowCheckedBillingAlertEmail = !billEmail));
-            PaymentReminderEmailCommand = new Command(() => Toggle(() => ShowCheckedPaymentReminderEmail = !reminderEmail));
-            PaymentReceivedEmailCommand = new Command(() => Toggle(() => ShowCheckedPaymentReceivedEmail = !receivedEmail));
-            MarketingBenefitsEmailCommand = new Command(() => Toggle(() => ShowCheckedBenefitsEmail = !benefitsEmail));
-            MarketingNewsEmailCommand = new Command(() => Toggle(() => ShowCheckedNewsEmail = !newsEmail));
-            MarketingTipsEmailCommand = new Command(() => Toggle(() => ShowCheckedTipsEmail = !tipsEmail));
-            SelectAllEmailsCommand = new Command(() => Toggle(() =>
-                ShowCheckedBillingAlertEmail = ShowCheckedPaymentReminderEmail = ShowCheckedPaymentReceivedEmail =
-                ShowCheckedBenefitsEmail = ShowCheckedNewsEmail = ShowCheckedTipsEmail = true));
-            BillingAlertsTextCommand = new Command(() => ToggleText(() => ShowCheckedBillingAlertText = !billText));
-            PaymentReminderTextCommand = new Command(() => ToggleText(() => ShowCheckedPaymentReminderText = !reminderText));
-            PaymentReceivedTextCommand = new Command(() => ToggleText(() => ShowCheckedPaymentReceivedText = !receivedText));
-            PolicyCancelTextCommand = new Command(() => ToggleText(() => ShowCheckedPolicyCancelText = !cancelText));
-            ClaimsStatusTextCommand = new Command(() => ToggleText(() => ShowCheckedClaimsStatusText = !claimsText));
-            SelectAllTextsCommand = new Command(() => ToggleText(() =>
-            {
-                ShowCheckedBillingAlertText = ShowCheckedPaymentReminderText = ShowCheckedPaymentReceivedText = ShowCheckedPolicyCancelText = true;
-                ShowCheckedClaimsStatusText |= ClaimsTextPreferenceEnabled;
-            }));
-            SubmitCommand = new Command(async () => await Submit());
+            _billEmail = HasEmail(userProfile.AlertBillIsReady);
+            _reminderEmail = HasEmail(userProfile.AlertPaymentReminder);
+            _receivedEmail = HasEmail(userProfile.AlertPaymentReceived);
+            _benefitsEmail = !userProfile.BenefitsOptOut;
+            _newsEmail = !userProfile.NewsOptOut;
+            _tipsEmail = !userProfile.TipsOptOut;
+            _billText = IsTextMessageType(userProfile.AlertBillIsReady);
+            _reminderText = IsTextMessageType(userProfile.AlertPaymentReminder);
+            _receivedText = IsTextMessageType(userProfile.AlertPaymentReceived);
+            _cancelText = IsTextMessageType(userProfile.AlertPolicyCancel);
+            _claimsText = IsTextMessageType(userProfile.AlertClaimsStatus);
         }
 
-        /// <summary>
-        /// Writes the boxes back into the profile and saves it. Policy cancellation and claim status
-        /// have no email box here, so their email part is kept as it was.
-        /// </summary>
-        public async Task Submit()
+        private void Set(ref bool field, bool value, [CallerMemberName] string name = null)
+        {
+            if (field == value) return;
+            field = value;
+            OnPropertyChanged(name);
+        }
+
+        private Command Toggle(Action change) => new Command(() =>
+        {
+            change();
+            SubmitButtonEnabled = true;
+            OnPropertyChanged(nameof(SelectAllEmailsText));
+            OnPropertyChanged(nameof(SelectAllTextsText));
+        });
+
+        private void SetEmails(bool value) =>
+            ShowCheckedBillingAlertEmail = ShowCheckedPaymentReminderEmail = ShowCheckedPaymentReceivedEmail =
+            ShowCheckedBenefitsEmail = ShowCheckedNewsEmail = ShowCheckedTipsEmail = value;
+
+        private void SetTexts(bool value)
+        {
+            ShowCheckedBillingAlertText = ShowCheckedPaymentReminderText = ShowCheckedPaymentReceivedText = ShowCheckedPolicyCancelText = value;
+            ShowCheckedClaimsStatusText = value && ClaimsTextPreferenceEnabled;
+        }
+
+        private static bool HasEmail(MessageDeliveryType type) =>
+            type == MessageDeliveryType.Email || type == MessageDeliveryType.EmailAndTextMessage;
+
+        private static MessageDeliveryType Delivery(bool email, bool text) =>
+            email && text ? MessageDeliveryType.EmailAndTextMessage : email ? MessageDeliveryType.Email : text ? MessageDeliveryType.TextMessage : MessageDeliveryType.None;
+
+        private async Task SubmitClicked()
         {
             IsBusy = true;
             try
             {
                 TrackEvent("Alerts Save Clicked");
-                _userProfile.AlertBillIsReady = Delivery(billEmail, billText);
-                _userProfile.AlertPaymentReminder = Delivery(reminderEmail, reminderText);
-                _userProfile.AlertPaymentReceived = Delivery(receivedEmail, receivedText);
-                _userProfile.AlertPolicyCancel = Delivery(IsEmail(_userProfile.AlertPolicyCancel), cancelText);
-                _userProfile.AlertClaimsStatus = Delivery(IsEmail(_userProfile.AlertClaimsStatus), claimsText);
-                _userProfile.BenefitsOptOut = !benefitsEmail;
-                _userProfile.NewsOptOut = !newsEmail;
-                _userProfile.TipsOptOut = !tipsEmail;
-                var submitResult = await AccountProvider.UpdatePreferences(_userProfile);
-                if (submitResult == null)
-                    HandlePageError();
-                else
-                    ShowToast(Theme.Info.Message_AlertsUpdateSuccess, 3000);
+                _userProfile.AlertBillIsReady = Delivery(_billEmail, _billText);
+                _userProfile.AlertPaymentReminder = Delivery(_reminderEmail, _reminderText);
+                _userProfile.AlertPaymentReceived = Delivery(_receivedEmail, _receivedText);
+                _userProfile.AlertPolicyCancel = Delivery(HasEmail(_userProfile.AlertPolicyCancel), _cancelText);
+                _userProfile.AlertClaimsStatus = Delivery(HasEmail(_userProfile.AlertClaimsStatus), _claimsText);
+                _userProfile.BenefitsOptOut = !_benefitsEmail;
+                _userProfile.NewsOptOut = !_newsEmail;
+                _userProfile.TipsOptOut = !_tipsEmail;
+
+                var result = await AccountProvider.UpdatePreferences(_userProfile);
+                switch (result?.Status)
+                {
+                    case SubmitResultStatus.Success:
+                        SubmitButtonEnabled = false;
+                        ShowToast("Your notification settings have been saved.", 3000);
+                        break;
+                    case SubmitResultStatus.InvalidSubmission:
+                        await DisplayAlertAsync("Error", result.Message, "Ok");
+                        break;
+                    default:
+                        await HandlePageError(AppMessages.Error_General);
+                        break;
+                }
             }
             catch (Exception ex)
             {
@@ -142,43 +157,6 @@ namespace TorleLin.ViewModels
             {
                 IsBusy = false;
             }
-        }
-
-        private static bool IsEmail(MessageDeliveryType type) =>
-            type == MessageDeliveryType.Email || type == MessageDeliveryType.EmailAndTextMessage;
-
-        public static MessageDeliveryType Delivery(bool email, bool text) =>
-            email && text ? MessageDeliveryType.EmailAndTextMessage
-            : email ? MessageDeliveryType.Email
-            : text ? MessageDeliveryType.TextMessage
-            : MessageDeliveryType.None;
-
-        private void Toggle(Action change)
-        {
-            change();
-            UpdateSelectAll();
-        }
-
-        private void ToggleText(Action change)
-        {
-            if (EnableTextAlerts)
-                Toggle(change);
-        }
-
-        /// <summary>
-        /// "Select all" shows only while some box of its group is still empty.
-        /// </summary>
-        private void UpdateSelectAll()
-        {
-            ShowSelectAllEmails = !(billEmail && reminderEmail && receivedEmail && benefitsEmail && newsEmail && tipsEmail);
-            ShowSelectAllTexts = EnableTextAlerts && !(billText && reminderText && receivedText && cancelText && (claimsText || !ClaimsTextPreferenceEnabled));
-        }
-
-        private void Set(ref bool field, bool value, [CallerMemberName] string propertyName = null)
-        {
-            if (field == value) return;
-            field = value;
-            OnPropertyChanged(propertyName);
         }
     }
 }

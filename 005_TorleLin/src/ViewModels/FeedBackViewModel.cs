@@ -446,12 +446,9 @@ namespace TorleLin.ViewModels
                     SetupRatingQuestion();
                     UpdateDisplayToStep(DisplayStep.RatingStep);
                     break;
-                // Both rating answers reach Done, but only RatingPositive fills the Done texts
-                // through SetupDone; the outcome is told apart by the Answer flag sent in
-                // ProcessStep.
+                // Both rating answers reach Done with its texts; the outcome is told apart by the
+                // Answer flag sent in ProcessStep.
                 case FeedbackStepAnswer.RatingNegative:
-                    UpdateDisplayToStep(DisplayStep.Done);
-                    break;
                 case FeedbackStepAnswer.RatingPositive:
                     SetupDone();
                     UpdateDisplayToStep(DisplayStep.Done);

@@ -514,12 +514,12 @@ namespace TorleLin.ViewModels
 
 		private async void PopupCompleted_ContinueReportClaim(object sender, string commandString, PolicyAccountSummary policyChosen)
 		{
-			// Only the exact answer "Yes" opens the claim submission site. Any other answer shows
+			// Only the exact answer "Yes" opens the claim submission page. Any other answer shows
 			// the not-eligible popup.
 			if (commandString == "Yes")
 			{
 				TrackEvent("Submit Claim Page Clicked", policyChosen.Number);
-				Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url));
+				await _navigation.PushAsync(new SubmitClaimPage(policyChosen));
 			}
 			else 
 			{

@@ -80,7 +80,7 @@ namespace TorleLin.Views
 			Resources.Add("listHeightConverter", new ListViewHeightConverter());
 			Resources.Add("StringtoBoolConverter", new StringtoBoolConverter());
 
-			SetBinding(Page.TitleProperty, "PageDefaultTitle");
+			this.SetBinding(Page.TitleProperty, "PageDefaultTitle");
 			BackgroundColor = (Color)GetStaticResource("PageDefaultThemeBackgroundColor");
 			NavigationPage.SetBackButtonTitle(this, "Back");
 
@@ -310,12 +310,12 @@ namespace TorleLin.Views
 			EftFormStack.Children.Add(ButtonStack);
 
 			scrollView.Content = EftFormStack;
-			rootLayout.Children.Add(scrollView);
+			((System.Collections.Generic.ICollection<View>)rootLayout.Children).Add(scrollView);
 
 			var processingOverlay = new ProcessingOverlayView();
 			processingOverlay.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
 			processingOverlay.Style = (Style)GetStaticResource("ConstraintsLayoutOptions");
-			rootLayout.Children.Add(processingOverlay);
+			((System.Collections.Generic.ICollection<View>)rootLayout.Children).Add(processingOverlay);
 
 			Content = rootLayout;
 		}

@@ -77,7 +77,7 @@ namespace TorleLin.Views
                 { "StringtoBoolConverter", new StringtoBoolConverter() }
             };
 
-            SetBinding(TitleProperty, "PageDefaultTitle");
+            this.SetBinding(TitleProperty, "PageDefaultTitle");
             BackgroundColor = (Color)FindResource("PageDefaultThemeBackgroundColor");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
@@ -413,8 +413,8 @@ namespace TorleLin.Views
             processingOverlay.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
 
             var rootLayout = new RelativeLayout();
-            rootLayout.Children.Add(scrollView);
-            rootLayout.Children.Add(processingOverlay);
+            ((System.Collections.Generic.ICollection<View>)rootLayout.Children).Add(scrollView);
+            ((System.Collections.Generic.ICollection<View>)rootLayout.Children).Add(processingOverlay);
 
             Content = rootLayout;
         }

@@ -63,7 +63,7 @@ namespace TorleLin.Views
             Resources.Add("listHeightConverter", new ListViewHeightConverter());
             Resources.Add("StringtoBoolConverter", new StringtoBoolConverter());
 
-            SetBinding(Page.TitleProperty, "PageDefaultTitle");
+            this.SetBinding(Page.TitleProperty, "PageDefaultTitle");
             BackgroundColor = GetResource<Color>("PageDefaultThemeBackgroundColor");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
@@ -300,13 +300,13 @@ namespace TorleLin.Views
             EftFormStack.Children.Add(ButtonStack);
 
             scrollView.Content = EftFormStack;
-            relativeLayout.Children.Add(scrollView);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(scrollView);
 
             // processing overlay
             var processingOverlay = new ProcessingOverlayView();
             processingOverlay.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
             processingOverlay.Style = GetResource<Style>("ConstraintsLayoutOptions");
-            relativeLayout.Children.Add(processingOverlay);
+            ((System.Collections.Generic.ICollection<View>)relativeLayout.Children).Add(processingOverlay);
 
             Content = relativeLayout;
         }
