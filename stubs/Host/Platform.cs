@@ -59,6 +59,8 @@ namespace Host
             FingerprintDialogType = fragments[DependencyService.Get<ICompanyService>().IsBrameren() ? 0 : 1];
 
             var activity = new Android.App.Activity(PackageName, Setting("TORLELIN_DEVICE_DIR") ?? Path.Combine(Path.GetTempPath(), "torlelin-device"));
+            // As on Android, the app's local data folder (LocalApplicationData) is inside its files folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(activity.FilesDir.Path, ".local", "share")).FullName);
             Android.App.Application.Context = activity;
             Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
 
@@ -76,7 +78,7 @@ namespace Host
                 .ToDictionary(p => Enum.Parse<Permission>(p[0].Trim(), true), p => Enum.Parse<PermissionStatus>(p[1].Trim(), true));
             CrossPermissions.Status = p => permissions.TryGetValue(p, out var s) ? s : PermissionStatus.Granted;
             var pictures = Setting("TORLELIN_CAMERA_DIR") is string dir && Directory.Exists(dir)
-                ? Directory.GetFiles(dir).Where(f => ".jpg.jpeg.png".Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f).ToArray()
+                ? Directory.GetFiles(dir).Where(f => new[] { ".jpg", ".jpeg", ".png" }.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f).ToArray()
                 : new string[0];
             var next = 0;
             string Next() => pictures.Length == 0 ? null : pictures[next++ % pictures.Length];
@@ -153,8 +155,11 @@ namespace Host
         public static string Do(string command)
         {
             var parts = command.Trim().Split(' ', 2);
-            if (parts[0] == "wait") Thread.Sleep((int)(1000 * (parts.Length > 1 ? double.Parse(parts[1]) : 1)));
-            var error = parts[0] == "wait" ? null : Loop.Invoke(() => Screen.Run(command));
+            string error = null;
+            if (parts[0] == "wait") Thread.Sleep((int)(1000 * (double.TryParse(parts.ElementAtOrDefault(1), out var s) ? s : 1)));
+            else
+                try { error = Loop.Invoke(() => Screen.Run(command)); }
+                catch (Exception e) { error = "unhandled: " + e; }
             WaitIdle();
             return error;
         }

@@ -69,7 +69,7 @@ namespace Host
             switch (e)
             {
                 case Label l:
-                    if (labels && !string.IsNullOrWhiteSpace(Text(l))) Line(Text(l));
+                    if (labels && !string.IsNullOrWhiteSpace(LabelText(l))) Line(LabelText(l));
                     foreach (var span in l.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
                         Item((l, span), "tap: " + span.Text, enabled);
                     return;
@@ -113,7 +113,7 @@ namespace Host
             foreach (var child in e.LogicalChildren) Walk(child, labels);
         }
 
-        static string Text(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
+        static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
         static string Source(ImageSource source) => source is FileImageSource f ? f.File : (source as UriImageSource)?.Uri?.ToString();
 
@@ -121,7 +121,7 @@ namespace Host
 
         static IEnumerable<string> Texts(Element e) =>
             e is VisualElement v && !v.IsVisible ? Enumerable.Empty<string>()
-            : e is Label l ? new[] { Text(l) }
+            : e is Label l ? new[] { LabelText(l) }
             : e is Image i ? new[] { $"[{Source(i.Source)}]" }
             : e is Button b ? new[] { b.Text }
             : e is Entry x ? new[] { x.Text }
@@ -205,7 +205,7 @@ namespace Host
                     d.Date = date;
                     break;
                 case ("pick", Picker p) when int.TryParse(arg, out var i) && i >= 0 && i < p.Items.Count: p.SelectedIndex = i; break;
-                case ("pick", CarouselView c) when int.TryParse(arg, out var i) && i >= 0: c.Position = i; break;
+                case ("pick", CarouselView c) when int.TryParse(arg, out var i) && i >= 0 && i < c.ItemsSource.Cast<object>().Count(): c.Position = i; break;
                 case ("toggle" or "tap", Switch s): s.IsToggled = !s.IsToggled; break;
                 case ("toggle" or "tap", CheckBox c): c.IsChecked = !c.IsChecked; break;
                 default: return $"can't {command.Trim()} (commands: {Commands})";
