@@ -1,12 +1,8 @@
 using TorleLin.Helpers;
 using TorleLin.Models;
-using TorleLin.Services;
-using TorleLin.ViewModels.DIY;
 using TorleLin.Views;
-using TorleLin.Views.DIY;
 using TorleLin.Contracts.MyAccount;
 using TorleLin.Contracts.MyAccount.Inspections;
-using TorleLin.Contracts.MyAccount.PaymentPlans;
 using TorleLin.Data.MyAccount;
 using TorleLin.UI;
 using TorleLin.UI.CustomUI;
@@ -24,7 +20,6 @@ using Xamarin.Forms;
 using Plugin.Media;
 using Akavache;
 using Newtonsoft.Json;
-using TorleLin.Constants;
 using Plugin.Media.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
@@ -141,6 +136,7 @@ namespace TorleLin.ViewModels
             }
         }
         public IMyAccountProvider AccountProvider => (Application.Current as App).AccountProvider;
+        protected const AppMessages DefaultErrorMess = AppMessages.Error_General;
         public BaseViewModel(INavigation navigation)
         {
             _navigation = navigation;
@@ -253,9 +249,9 @@ namespace TorleLin.ViewModels
         }
 
         // Error handling
-        protected void HandlePageError(Exception ex = null)
+        protected Task HandlePageError(Exception ex = null)
         {
-            HandlePageError(AppMessages.Error_General, ex);
+            return HandlePageError(AppMessages.Error_General, ex);
         }
         /// <summary>
         /// In DevMode the full exception text is shown and nothing is logged. Otherwise the

@@ -1,6 +1,5 @@
 using TorleLin.Contracts.MyAccount;
 using TorleLin.Contracts.MyAccount.Inspections;
-using TorleLin.Providers;
 using TorleLin.Views;
 using System;
 using System.Text.RegularExpressions;
@@ -377,7 +376,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(exception: ex);
+                await HandlePageError(ex: ex);
             }
             finally
             {
@@ -450,7 +449,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(exception: ex);
+                await HandlePageError(ex: ex);
             }
             finally
             {

@@ -100,7 +100,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex) 
             {
-                await HandlePageError(exception: ex);
+                await HandlePageError(ex: ex);
             }
             finally
             {

@@ -2,13 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using TorleLin.Resources;
-using TorleLin.Services;
 using TorleLin.Views;
 using Xamarin.Forms;
 using TorleLin.UI;
 using TorleLin.Models;
-using TorleLin.Utilities;
 using TorleLin.Contracts.MyAccount.Registration;
 using System.Text.RegularExpressions;
 using TorleLin.Contracts.MyAccount;
@@ -161,7 +158,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(exception: ex);
+                await HandlePageError(ex: ex);
             }
             finally
             {

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using TorleLin.Resources;
-using TorleLin.Services;
 using TorleLin.Views;
 using Xamarin.Forms;
 using TorleLin.UI;
 using TorleLin.Models;
-using TorleLin.Utilities;
 using TorleLin.Contracts.MyAccount.Registration;
 using System.Threading.Tasks;
 
@@ -92,7 +89,7 @@ namespace TorleLin.ViewModels
             }
             catch (Exception ex)
             {
-                await HandlePageError(exception: ex);
+                await HandlePageError(ex: ex);
             }
             finally
             {

@@ -174,7 +174,7 @@ namespace TorleLin.ViewModels
                         ShowToast("Password updated", 3000);
 
                         ((App)Application.Current).LoadLoginPage(_userProfile.Email);                                              
-                        await _navigation.PopToRootAsync(animate: true);
+                        await _navigation.PopToRootAsync(animated: true);
 
                         break;
                 }

@@ -141,7 +141,7 @@ namespace TorleLin.ViewModels
 
         private void TermsConditionsLinkCommandTapped()
         {
-            string url = GetDomainUrl().Url;
+            string url = GetDomainUrl(UrlType.PaperlessTermsConditions).Url;
             // A null URL becomes an empty string, which the Uri constructor rejects. Any exception
             // thrown here is not caught in this method.
             Device.OpenUri(new Uri(url ?? string.Empty));

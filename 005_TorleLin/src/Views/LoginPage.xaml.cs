@@ -3,7 +3,9 @@ using TorleLin.Triggers;
 using TorleLin.Data.MyAccount;
 using TorleLin.ViewModels;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Application = Xamarin.Forms.Application;
 
 namespace TorleLin.Views
 {

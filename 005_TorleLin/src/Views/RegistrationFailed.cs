@@ -8,7 +8,7 @@ namespace TorleLin.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RegistrationFailed : ContentPage
     {
-        public RegistrationFailed(RegistrationFailedViewModel.RegistrationFailReason reason, string email)
+        public RegistrationFailed(RegistrationFailedViewModel.RegistrationFailReason reason, string email = null)
         {
             InitializeComponent();
 

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using TorleLin.Contracts.MyAccount.Registration;
-using TorleLin.MyAccount.Interface.MyAccount;
 using TorleLin.UI.CustomUI;
 using TorleLin.UI.Views;
-using TorleLin.Customizations.Interfaces;
-using TorleLin.Resources;
 using TorleLin.ViewModels;
 
 using Xamarin.Forms;
