@@ -73,6 +73,9 @@ namespace Host
                     foreach (var span in l.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) ?? Enumerable.Empty<Span>())
                         Item((l, span), "tap: " + span.Text, enabled);
                     return;
+                case Image i:
+                    if (labels && i.Source != null) Line($"[{Source(i.Source)}]");
+                    return;
                 case Entry x:
                     Item(x, $"entry \"{x.Placeholder}\": {(x.IsPassword ? new string('*', x.Text?.Length ?? 0) : x.Text)}", enabled);
                     return;

@@ -1275,12 +1275,14 @@ namespace TorleLin.ViewModels
         /// </summary>
         private async void PopupCompleted_ContinueReportClaim(object sender, string commandString, PolicyAccountSummary policyChosen)
         {
-            // Only the exact string "Yes" opens the claim form. Any other command falls back to
+            // Only the exact string "Yes" opens the claim site. Any other command falls back to
             // the eligibility popup.
             if (commandString == "Yes")
             {
                 TrackEvent("Submit Claim Page Clicked", _policyAccountSummary.Number);
-                await _navigation.PushAsync(new SubmitClaimPage(policyChosen));
+                // Opens outside the app through the device, so the claim site handles its own
+                // sign-in.
+                Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url)); //open url in safari/chrome for authentication purposes
             }
             else
             {

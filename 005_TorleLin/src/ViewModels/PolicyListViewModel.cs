@@ -514,17 +514,17 @@ namespace TorleLin.ViewModels
 
 		private async void PopupCompleted_ContinueReportClaim(object sender, string commandString, PolicyAccountSummary policyChosen)
 		{
-			// Only the exact answer "Yes" opens the claim submission page. Any other answer shows
-			// the not-eligible popup.
+			// Only the exact answer "Yes" opens the glass claim site. Any other answer opens the
+			// claim form.
 			if (commandString == "Yes")
 			{
 				TrackEvent("Submit Claim Page Clicked", policyChosen.Number);
-				await _navigation.PushAsync(new SubmitClaimPage(policyChosen));
+				Device.OpenUri(new Uri(GetDomainUrl(UrlType.GlassClaim).Url));
 			}
 			else 
 			{
 				IsBusy = false;
-				await BuildAndDisplayPopupForNonClaimEligible();
+				await _navigation.PushAsync(new SubmitClaimPage(policyChosen));
 			}
 		}
 
@@ -535,8 +535,8 @@ namespace TorleLin.ViewModels
 		}
 
 		/// <summary>
-		/// Sets the page title for each page type. Only the claim page also hides the list and
-		/// shows the contact numbers.
+		/// Sets the page title for each page type. Only the claim page also shows the contact
+		/// numbers.
 		/// </summary>
 		void SwitchPolicySelectionTypeTo(PolicyListPageDisplayType pageType)
 		{
@@ -553,7 +553,6 @@ namespace TorleLin.ViewModels
 					break;
 				case PolicyListPageDisplayType.ReportClaim:
 					PageDefaultTitle = "Report a claim".ToUpper();
-					ShowPolicyList = false;
 					ShowClaimsContactNumbers = true;
 					break;
 				case PolicyListPageDisplayType.BillingDetail:
