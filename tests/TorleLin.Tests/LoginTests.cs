@@ -14,6 +14,9 @@ using TorleLin.Views;
 using Xamarin.Forms;
 using Xunit;
 
+// The app, the platform stand-in, the caches and the backend setting are process-wide: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace TorleLin.Tests
 {
     /// <summary>The phone: a fresh device and backend (or a restart of the app on the same device), and the user's commands.</summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Host;
 using TorleLin.Contracts.MyAccount;
@@ -27,13 +28,17 @@ namespace TorleLin.Tests
             return Phone.Answer(diyAnswer);
         }
 
-        static string Detail(string policy) => Phone.Do("tap", "tap: " + policy);
+        /// <summary>Taps the item whose "tap:" line holds text (a card, a row's content, a link).</summary>
+        static string Tap(string text) =>
+            Phone.Do("tap", Regex.Match(Phone.Screen, @"^\[(\d+)\] tap: .*" + Regex.Escape(text), RegexOptions.Multiline).Groups[1].Value);
+
+        static string Detail(string policy) => Tap(policy);
 
         static void Back() => Assert.Null(Platform.Do("back"));
 
         static string DeviceFile(string name) => Path.Combine(Android.App.Application.Context.FilesDir.Path, name);
 
-        static string Opened(Func<string> act)
+        static string Opened(Action act)
         {
             var console = Console.Out;
             var output = new StringWriter();
@@ -83,7 +88,7 @@ namespace TorleLin.Tests
             list = Phone.Do("pick", "picker \"Sort by\"", "1");
             Assert.True(list.IndexOf("Auto ID Cards") < list.IndexOf("Billing Statement"));
             File.Delete(DeviceFile("D1001_Document.pdf"));
-            Phone.Do("tap", "tap: Declarations Page");
+            Tap("Declarations Page");
             Assert.StartsWith("%PDF", File.ReadAllText(DeviceFile("D1001_Document.pdf")));
             Assert.True(Phone.ViewModel<PolicyDocumentsViewModel>().HasViewedDec);
         }
@@ -120,14 +125,14 @@ namespace TorleLin.Tests
         {
             PatOnPolicies();
             Detail("Homeowners");
-            Phone.Do("tap", "tap: Make a payment");
+            Tap("Make a payment");
             Assert.Contains("popup CustomPopupPage", Phone.Screen);
 
             Assert.Null(Platform.Do("outside"));
             Back();
             Phone.Answer("Later");
             Detail("Personal Auto");
-            Phone.Do("tap", "tap: Make a payment");
+            Tap("Make a payment");
             Assert.IsType<BillingDetailPage>(Phone.Page);
         }
 
@@ -146,7 +151,7 @@ namespace TorleLin.Tests
         {
             PatOnPolicies();
             Detail("Whole Life");
-            var rider = Phone.Do("tap", "tap: Child Term Rider");
+            var rider = Tap("Child Term Rider");
             Assert.IsType<LifeRiderDetail>(Phone.Page);
             Assert.Contains("Casey Jones Covered child", rider);
         }

@@ -165,8 +165,7 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: Finish");
             Phone.WaitFor("LoginPage");
 
-            Phone.SignIn("sam.lee@example.com", "Newpassw0rd!");
-            Assert.IsType<PaperlessSync>(Phone.Page);
+            Assert.Contains("modal PaperlessSync", Phone.SignIn("sam.lee@example.com", "Newpassw0rd!"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using TorleLin.UI.CustomUI;
@@ -274,8 +275,8 @@ namespace TorleLin.Views
             processingOverlay.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
 
             var relativeLayout = new RelativeLayout();
-            relativeLayout.Children.Add(mainStack);
-            relativeLayout.Children.Add(processingOverlay);
+            ((ICollection<View>)relativeLayout.Children).Add(mainStack);
+            ((ICollection<View>)relativeLayout.Children).Add(processingOverlay);
 
             this.Content = relativeLayout;
         }

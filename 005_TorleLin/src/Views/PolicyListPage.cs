@@ -122,7 +122,7 @@ namespace TorleLin.Views {
                 image.VerticalOptions = global::Xamarin.Forms.LayoutOptions.FillAndExpand;
                 // The picture is added before the text container, so the text container is drawn
                 // on top of it.
-                relativeLayout.Children.Add(image);
+                ((ICollection<global::Xamarin.Forms.View>)relativeLayout.Children).Add(image);
                 
                 global::Xamarin.Forms.StackLayout containerLayout = new global::Xamarin.Forms.StackLayout();
                 // The text container is pinned at 0,0 with the layout's full size, so it overlays
@@ -183,7 +183,7 @@ namespace TorleLin.Views {
                 
                 stackLayout.Children.Add(stackLayout1);
                 containerLayout.Children.Add(stackLayout);
-                relativeLayout.Children.Add(containerLayout);
+                ((ICollection<global::Xamarin.Forms.View>)relativeLayout.Children).Add(containerLayout);
                 frame.Content = relativeLayout;
                 viewCell.View = frame;
                 return viewCell;

@@ -46,7 +46,7 @@ namespace TorleLin.Views
         private void InitializeComponent()
         {
             pagePolicyPage = this;
-            SetBinding(Page.TitleProperty, "PageDefaultTitle");
+            this.SetBinding(Page.TitleProperty, "PageDefaultTitle");
             BackgroundColor = (Color)FindStaticResource("PageDefaultThemeBackgroundColor");
             NavigationPage.SetBackButtonTitle(this, "Back");
 
@@ -220,7 +220,7 @@ namespace TorleLin.Views
 
             policyListStack.Children.Add(lsPolicies);
             mainStack.Children.Add(policyListStack);
-            rlFooter.Children.Add(mainStack);
+            ((ICollection<View>)rlFooter.Children).Add(mainStack);
 
             // Busy overlay
             var busyOverlay = new ProcessingOverlayView
@@ -228,7 +228,7 @@ namespace TorleLin.Views
                 Style = (Style)FindStaticResource("ConstraintsLayoutOptions")
             };
             busyOverlay.SetBinding(VisualElement.IsVisibleProperty, "IsBusy");
-            rlFooter.Children.Add(busyOverlay);
+            ((ICollection<View>)rlFooter.Children).Add(busyOverlay);
 
             Content = rlFooter;
 
