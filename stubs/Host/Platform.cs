@@ -142,8 +142,18 @@ namespace Host
             });
         }
 
-        /// <summary>True once the UI thread has been quiet for a while and no request to a server is open.</summary>
-        public static bool IsIdle => Loop.IsIdle(300) && _http == 0;
+        /// <summary>True once the UI thread has been quiet for a while, no request to a server is open and no
+        /// background work runs (other than the caller's own).</summary>
+        public static bool IsIdle
+        {
+            get
+            {
+                ThreadPool.GetAvailableThreads(out var available, out _);
+                ThreadPool.GetMaxThreads(out var max, out _);
+                var background = max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+                return Loop.IsIdle(300) && _http == 0 && background <= 0 && ThreadPool.PendingWorkItemCount == 0;
+            }
+        }
 
         public static void WaitIdle(int timeoutMs = 60000)
         {

@@ -101,7 +101,11 @@ namespace Host
                         var cell = cells[i];
                         var cellView = (cell as ViewCell)?.View;
                         if (cellView != null && !cellView.IsVisible) continue;
-                        Item(new Row(list, i, cell), "row: " + (cellView != null ? Describe(cellView) : (cell as TextCell)?.Text), enabled && cell.IsEnabled);
+                        var text = cellView != null ? Describe(cellView) : (cell as TextCell)?.Text;
+                        // A tappable view that holds all of the row takes the tap itself.
+                        if (cellView == null || !new[] { cellView }.Concat(cellView.Descendants()).OfType<View>()
+                                .Any(t => t.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Describe(t) == text))
+                            Item(new Row(list, i, cell), "row: " + text, enabled && cell.IsEnabled);
                         if (cellView != null) Walk(cellView, false);
                     }
                     if (list.FooterElement != null) Walk(list.FooterElement, labels);

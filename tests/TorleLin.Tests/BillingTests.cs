@@ -20,7 +20,7 @@ namespace TorleLin.Tests
             Phone.Start();
             Phone.SignIn("pat.jones@example.com", "Passw0rd!");
             Phone.Answer("No");
-            Phone.Answer("Later");
+            Assert.True(Phone.WaitFor("answer 2: Later").Contains("answer 2: Later"), Phone.Screen); Phone.Answer("Later");
             Assert.Null(Platform.Do("tab 2"));
             return Phone.Screen;
         }
@@ -122,7 +122,7 @@ namespace TorleLin.Tests
             Assert.Contains("open https://example.com/westernuniontac_cf.asp", Printed(() => outside = Go("https://example.com/westernuniontac_cf.asp")));
             Assert.True(outside.Cancel);
             Go(url.Replace("/pay/", "/pay/logoff"));
-            Assert.IsType<BillingDetailPage>(Platform.Loop.Invoke(() => Phone.App.MainPage.Navigation.NavigationStack.Last()));
+            Assert.IsType<BillingDetailPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
         }
 
         [Fact]
@@ -191,7 +191,7 @@ namespace TorleLin.Tests
             Assert.Contains("Your Easy Pay (EFT) request submitted successfully.", done);
             Assert.Contains("Routing number: ****0021", done);
             Assert.Contains("Enjoying the Brameren Insurance app?", Phone.Do("tap", "button: Done"));
-            Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Phone.App.MainPage.Navigation.NavigationStack.Last()));
+            Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
 
             Assert.Null(Platform.Do("outside"));
             Phone.Do("tap", "Billing details");
@@ -226,7 +226,7 @@ namespace TorleLin.Tests
             Assert.Contains("Withdrawals from Checking account ****7788 will stop", removal);
             Assert.Contains("Your request to remove Easy Pay (EFT) submitted successfully", Phone.Do("tap", "button: I Agree"));
             Phone.Do("tap", "button: Done");
-            Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Phone.App.MainPage.Navigation.NavigationStack.Last()));
+            Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
         }
 
         [Theory]

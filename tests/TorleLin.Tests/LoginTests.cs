@@ -40,7 +40,8 @@ namespace TorleLin.Tests
                     System.Reactive.Linq.Observable.Wait(cache.InvalidateAll());
             }
             App = Platform.Start(() => new App());
-            Platform.WaitIdle();
+            // The login page loads the select options before it offers the fingerprint prompt.
+            for (var i = 0; i < 100 && Screen.Contains("Loading...") && Platform.Prompts.Count == 0; i++) Platform.Do("wait 0.2");
         }
 
         public static string Screen => Platform.Show().Text;
@@ -50,14 +51,22 @@ namespace TorleLin.Tests
         /// <summary>Works the item whose line holds target (or has that number): "tap", "type" (with text), "pick" (with index).</summary>
         public static string Do(string verb, string target, string text = null)
         {
-            var screen = Screen;
             var numbered = int.TryParse(target, out var n);
-            var item = numbered ? null : Regex.Matches(screen, @"^\[(\d+)\] (.*)$", RegexOptions.Multiline).FirstOrDefault(m => m.Groups[2].Value.Contains(target));
+            var screen = Screen;
+            Match item = null;
+            for (var i = 0; !numbered && (item = Find(screen, target)) == null && i < 50; i++)
+            {
+                Platform.Do("wait 0.2");
+                screen = Screen;
+            }
             Assert.True(numbered || item != null, $"no \"{target}\" on the screen:\n{screen}");
             if (!numbered) n = int.Parse(item.Groups[1].Value);
             Assert.Null(Platform.Do($"{verb} {n} {text}".Trim()));
             return Screen;
         }
+
+        static Match Find(string screen, string target) =>
+            Regex.Matches(screen, @"^\[(\d+)\] (.*)$", RegexOptions.Multiline).FirstOrDefault(m => m.Groups[2].Value.Contains(target));
 
         public static string WaitFor(string text)
         {
@@ -67,7 +76,7 @@ namespace TorleLin.Tests
 
         public static string Answer(string choice)
         {
-            var n = Regex.Match(Screen, @"answer (\d+): " + Regex.Escape(choice)).Groups[1].Value;
+            var n = Regex.Match(WaitFor(": " + choice), @"answer (\d+): " + Regex.Escape(choice)).Groups[1].Value;
             Assert.Null(Platform.Do("answer " + n));
             return Screen;
         }

@@ -208,7 +208,11 @@ namespace TorleLin.Tests
             Platform.Loop.Invoke(() =>
             {
                 Phone.App.AccountProvider = provider;
-                Phone.App.AppSelectOptions = new AppSelectOptions { LifeDisclaimerText = "Life text", CompanyName = "Co", DomainPhones = new List<DomainPhone> { new DomainPhone { Type = PhoneType.CustomerCare, Phone = "8005550117" } } };
+                Phone.App.AppSelectOptions = new AppSelectOptions
+                {
+                    LifeDisclaimerText = "Life text", CompanyName = "Co", DomainPhones = new List<DomainPhone> { new DomainPhone { Type = PhoneType.CustomerCare, Phone = "8005550117" } },
+                    SystemOutageInfo = new SystemOutageInfo { SystemOutages = new List<OutageInfo> { new OutageInfo { System = SupportingSystem.MobileAppGeneral, MessageText = "Down tonight" } } }
+                };
             });
             var result = Platform.Loop.Invoke(create);
             Platform.WaitIdle();
@@ -229,8 +233,10 @@ namespace TorleLin.Tests
                 () => { var m = new PoliciesLandingViewModel(Phone.App.MainPage.Navigation); m.PopulateFields(); return m; });
 
             Assert.Equal(new[] { "A", "B", "C" }, vm.PolicyList.Select(r => r.Number));
-            Assert.Equal(new[] { "#737577", "#cc092f", "#737577" }, vm.PolicyList.Select(r => r.StatusColor.ToHex()[3..].Insert(0, "#").ToLowerInvariant()));
+            Assert.Equal(new[] { "#737577", "#cc092f", "#737577" }.Select(Color.FromHex), vm.PolicyList.Select(r => r.StatusColor));
             Assert.False(vm.ShowLifeDisclaimer);
+            Assert.True(vm.ShowWarningMessage);
+            Assert.Equal("Down tonight", vm.WarningMessage);
         }
 
         [Fact]

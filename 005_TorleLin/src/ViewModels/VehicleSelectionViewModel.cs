@@ -56,17 +56,18 @@ namespace TorleLin.ViewModels
                     .Where(x => x.IsRoadsideEligiblePolicy && (string.IsNullOrEmpty(_policyNumber) || x.Number == _policyNumber));
                 foreach (var policy in policies)
                 {
-                    var usages = await AccountProvider.GetCoveragesUsages(policy.Number);
-                    foreach (var vehicle in usages?.Vehicles ?? new List<VehicleInfo>())
+                    var idCard = await AccountProvider.GetIdCardData(policy.Number);
+                    foreach (var vehicle in idCard?.Vehicles ?? new List<Vehicle>())
                     {
                         var existing = await AccountProvider.GetExistingRoadsideData(policy.Number, vehicle.Vin);
                         vehicles.Add(new VehicleData
                         {
                             PolicyNumber = policy.Number,
                             Vin = vehicle.Vin,
-                            NcicMake = vehicle.Make,
-                            VehicleModel = vehicle.Model,
-                            YearMake = $"{vehicle.Year} {vehicle.Make}",
+                            NcicMake = vehicle.NcicMake,
+                            VehicleModel = vehicle.VehicleModel,
+                            YearMake = vehicle.YearMake,
+                            UnitNumber = vehicle.UnitNumber,
                             ExistingRoadsideData = existing,
                             DisplayResume = existing != null
                         });

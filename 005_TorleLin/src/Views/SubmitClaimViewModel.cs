@@ -567,7 +567,7 @@ namespace TorleLin.Views
             try
             {
                 //grab photo snapshot
-                var snapshot = await DeviceHelper.TakePicture("Claims", $"Claims_{DateTime.Now}", true);
+                var snapshot = await DeviceHelper.TakePicture("Claims", $"Claims_{DateTime.Now:yyyyMMdd_HHmmss}.jpg", true);
 
                 // A null snapshot, for example when the user cancels the camera, leaves the
                 // earlier photo and its visibility unchanged.
