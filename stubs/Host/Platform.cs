@@ -159,6 +159,7 @@ namespace Host
         {
             var end = Environment.TickCount64 + timeoutMs;
             while (!IsIdle && Environment.TickCount64 < end) Thread.Sleep(50);
+            if (!IsIdle) { ThreadPool.GetAvailableThreads(out var a, out _); ThreadPool.GetMaxThreads(out var m, out _); Console.Error.WriteLine($"DEBUG not idle: loop={Loop.IsIdle(300)} http={_http} busy={m - a} pending={ThreadPool.PendingWorkItemCount} pool={Thread.CurrentThread.IsThreadPoolThread}"); }
         }
 
         /// <summary>Runs one typed command (see Screen.Run) and waits until the app has settled; returns what went wrong, if anything.</summary>
