@@ -39,6 +39,8 @@ namespace Host
         static List<Page> _shown = new List<Page>();
         static Page _main;
         static int _http;
+        static long _busy, _sampled;
+        static TimeSpan _cpu;
 
         public static MainLoop Loop { get; private set; }
         public static List<Prompt> Prompts { get; } = new List<Prompt>();
@@ -142,16 +144,20 @@ namespace Host
             });
         }
 
-        /// <summary>True once the UI thread has been quiet for a while, no request to a server is open and no
-        /// background work runs (other than the caller's own).</summary>
+        /// <summary>True once the UI thread and the process have been quiet for a while (little processor time
+        /// used, so no background work runs) and no request to a server is open.</summary>
         public static bool IsIdle
         {
             get
             {
-                ThreadPool.GetAvailableThreads(out var available, out _);
-                ThreadPool.GetMaxThreads(out var max, out _);
-                var background = max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
-                return Loop.IsIdle(300) && _http == 0 && background <= 0 && ThreadPool.PendingWorkItemCount == 0;
+                lock (Subscriber)
+                {
+                    var now = Environment.TickCount64;
+                    var cpu = Environment.CpuUsage.TotalTime;
+                    if ((cpu - _cpu).TotalMilliseconds > (now - _sampled) / 4.0 || ThreadPool.PendingWorkItemCount > 0) _busy = now;
+                    (_cpu, _sampled) = (cpu, now);
+                    return Loop.IsIdle(300) && _http == 0 && now - _busy >= 300;
+                }
             }
         }
 
@@ -159,7 +165,6 @@ namespace Host
         {
             var end = Environment.TickCount64 + timeoutMs;
             while (!IsIdle && Environment.TickCount64 < end) Thread.Sleep(50);
-            if (!IsIdle) { ThreadPool.GetAvailableThreads(out var a, out _); ThreadPool.GetMaxThreads(out var m, out _); Console.Error.WriteLine($"DEBUG not idle: loop={Loop.IsIdle(300)} http={_http} busy={m - a} pending={ThreadPool.PendingWorkItemCount} pool={Thread.CurrentThread.IsThreadPoolThread}"); }
         }
 
         /// <summary>Runs one typed command (see Screen.Run) and waits until the app has settled; returns what went wrong, if anything.</summary>
