@@ -683,7 +683,7 @@ namespace Backend
             ? Date(p.Summary.PolicyDetail.EffectiveDate) is { } e && e.Month == d.Value.Month && e.Day == d.Value.Day
             : p.Insureds.Any(i => i.DateOfBirth?.Date == d.Value.Date));
 
-        /// <summary>Agents or repair shops matching the finder query (search text, zip, map box), nearest first, five a page.</summary>
+        /// <summary>Agents or repair shops matching the finder query (search text, zip, map box), nearest first, ten a page.</summary>
         static object Finder(List<Place> all, HttpContext c)
         {
             var q = c.Request.Query;
@@ -696,7 +696,7 @@ namespace Backend
                     && (Q("swLng") <= Q("neLng") ? p.Longitude >= Q("swLng") && p.Longitude <= Q("neLng") : p.Longitude >= Q("swLng") || p.Longitude <= Q("neLng")))
                 .Select(p => new { p.Name, p.AddressLine1, p.AddressLine2, p.PhoneNumber, WebsiteUrl = p.WebsiteUrl?.Replace("{base}", Base(c)), p.Latitude, p.Longitude, Distance = lat == 0 && lng == 0 ? 0 : Math.Round(Miles(p, lat, lng), 1) })
                 .OrderBy(x => x.Distance).ThenBy(x => x.Name).ToList();
-            return new { MoreResultsAvailable = rows.Count > page * 5, Locations = rows.Skip((page - 1) * 5).Take(5) };
+            return new { MoreResultsAvailable = rows.Count > page * 10, Locations = rows.Skip((page - 1) * 10).Take(10) };
         }
 
         static double Miles(Place p, double lat, double lng)

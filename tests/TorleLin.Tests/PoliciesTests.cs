@@ -23,9 +23,11 @@ namespace TorleLin.Tests
         static string PatOnPolicies(string diyAnswer = "Later")
         {
             Phone.Start();
-            Phone.SignIn("pat.jones@example.com", "Passw0rd!");
-            Phone.Answer("No");
-            return Phone.Answer(diyAnswer);
+            var screen = Phone.SignIn("pat.jones@example.com", "Passw0rd!");
+            // The fingerprint offer and the DIY prompt come in either order.
+            while (screen.Contains("=== alert"))
+                screen = Phone.Answer(screen.Contains("DIY Inspection") ? diyAnswer : "No");
+            return screen;
         }
 
         /// <summary>Taps the item whose "tap:" line holds text (a card, a row's content, a link).</summary>

@@ -75,6 +75,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             _countstart = 1;
             _countend = 10;
             IsVisibleBack = false;
+            IsVisibleNext = true;
             CountStart = $"{_countstart}";
             CountEnd = $"{_countend}";
         }

@@ -254,7 +254,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
         {
             var result = "?";
 
-            result += "search=" + parameters.search;
+            result += "search=" + Uri.EscapeDataString(parameters.search ?? string.Empty);
 
             result += "&zip=" + parameters.zip.ToString();
 

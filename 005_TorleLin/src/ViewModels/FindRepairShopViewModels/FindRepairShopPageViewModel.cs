@@ -430,6 +430,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             _countstart = 1;
             _countend = 10;
             IsVisibleBack = false;
+            IsVisibleNext = true;
         }
 
         private void SetPageCount()
