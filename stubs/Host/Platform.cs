@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -211,6 +212,55 @@ namespace Host
             foreach (var page in _shown.Except(front).Reverse()) page.SendDisappearing();
             foreach (var page in front.Except(_shown)) page.SendAppearing();
             _shown = front;
+            // The web views load what the app gives them, as the phone's browser engine does.
+            foreach (var web in front.Concat(PopupNavigation.Instance.PopupStack).SelectMany(p => p.Descendants()).OfType<WebView>())
+            {
+                var loaded = Web.GetOrCreateValue(web);
+                if (web.Source == loaded.Source) continue;
+                loaded.Source = web.Source;
+                if (web.Source is UrlWebViewSource u) Load(web, u.Url);
+                else if (web.Source is HtmlWebViewSource h)
+                {
+                    loaded.Url = h.BaseUrl;
+                    loaded.Html = h.Html;
+                    ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, h, h.BaseUrl, WebNavigationResult.Success));
+                }
+            }
+        }
+
+        /// <summary>What each web view shows.</summary>
+        public sealed class WebPage { public WebViewSource Source; public string Url, Html; }
+        public static readonly ConditionalWeakTable<WebView, WebPage> Web = new ConditionalWeakTable<WebView, WebPage>();
+        static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseCookies = true });
+
+        /// <summary>Goes to an address in a web view (a load, a tapped link or a sent form): the app hears of it
+        /// first and may cancel it; redirects are followed as new navigations.</summary>
+        public static void Load(WebView web, string url, HttpContent form = null)
+        {
+            var page = Web.GetOrCreateValue(web);
+            var source = new UrlWebViewSource { Url = url };
+            var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
+            ((IWebViewController)web).SendNavigating(navigating);
+            if (navigating.Cancel) return;
+            var result = WebNavigationResult.Success;
+            try
+            {
+                var response = (form == null ? Browser.GetAsync(url) : Browser.PostAsync(url, form)).GetAwaiter().GetResult();
+                if (response.Headers.Location is Uri to)
+                {
+                    Load(web, new Uri(new Uri(url), to).ToString());
+                    return;
+                }
+                page.Html = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                if (!response.IsSuccessStatusCode) result = WebNavigationResult.Failure;
+            }
+            catch (Exception e) when (e is HttpRequestException || e is ArgumentException || e is InvalidOperationException || e is NotSupportedException)
+            {
+                page.Html = e.Message;
+                result = WebNavigationResult.Failure;
+            }
+            page.Url = url;
+            ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
         }
 
         sealed class Observer<T> : IObserver<T>

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -90,8 +91,15 @@ namespace Host
                 case Switch s: Item(s, "switch: " + (s.IsToggled ? "on" : "off"), enabled); return;
                 case CheckBox c: Item(c, "checkbox: " + (c.IsChecked ? "on" : "off"), enabled); return;
                 case WebView w:
-                    Line("web: " + (w.Source is UrlWebViewSource u ? u.Url
-                        : Regex.Replace(Regex.Replace((w.Source as HtmlWebViewSource)?.Html ?? "", "<[^>]+>", " "), @"\s+", " ").Trim()));
+                    var web = Platform.Web.GetOrCreateValue(w);
+                    var html = web.Html ?? "";
+                    Line("web: " + web.Url);
+                    Line(Regex.Replace(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline), "<[^>]+>", " "), @"\s+", " ").Trim());
+                    foreach (Match a in Regex.Matches(html, "<a [^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline))
+                        Item(new WebLink(w, Address(web.Url, a.Groups[1].Value), null), "link: " + Regex.Replace(a.Groups[2].Value, "<[^>]+>", "").Trim(), enabled);
+                    foreach (Match f in Regex.Matches(html, "<form([^>]*)>(.*?)</form>", RegexOptions.Singleline))
+                        Item(new WebLink(w, Address(web.Url, Regex.Match(f.Groups[1].Value, "action=\"([^\"]*)\"").Groups[1].Value), f.Groups[1].Value),
+                            "form: " + string.Join("&", Regex.Matches(f.Groups[2].Value, "name=\"([^\"]*)\"").Select(m => m.Groups[1].Value + "=")), enabled);
                     return;
                 case ListView list:
                     if (list.HeaderElement != null) Walk(list.HeaderElement, labels);
@@ -144,6 +152,11 @@ namespace Host
         }
 
         sealed record Row(ListView List, int Index, Cell Cell);
+        /// <summary>A link or a form (Form holds the form tag's attributes) of a web view's page.</summary>
+        sealed record WebLink(WebView View, string Url, string Form);
+
+        static string Address(string page, string href) =>
+            Uri.TryCreate(page ?? "", UriKind.Absolute, out var at) && Uri.TryCreate(at, href, out var to) ? to.ToString() : href;
 
         /// <summary>Runs a typed command on the screen shown; returns what went wrong, if anything.</summary>
         public static string Run(string command)
@@ -210,6 +223,12 @@ namespace Host
                     break;
                 case ("type", DatePicker d) when DateTime.TryParse(arg, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date):
                     d.Date = date;
+                    break;
+                case ("tap", WebLink l) when l.Form == null: Platform.Load(l.View, l.Url); break;
+                case ("type", WebLink l) when l.Form != null:
+                    var fields = arg.Split('&').Select(f => f.Split('=', 2)).ToDictionary(f => f[0], f => f.ElementAtOrDefault(1) ?? "");
+                    if (l.Form.Contains("post", StringComparison.OrdinalIgnoreCase)) Platform.Load(l.View, l.Url, new FormUrlEncodedContent(fields));
+                    else Platform.Load(l.View, l.Url.Split('?')[0] + "?" + new FormUrlEncodedContent(fields).ReadAsStringAsync().Result);
                     break;
                 case ("pick", Picker p) when int.TryParse(arg, out var i) && i >= 0 && i < p.Items.Count: p.SelectedIndex = i; break;
                 case ("pick", CarouselView c) when int.TryParse(arg, out var i) && i >= 0 && i < c.ItemsSource.Cast<object>().Count(): c.Position = i; break;
