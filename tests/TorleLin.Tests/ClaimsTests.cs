@@ -23,6 +23,9 @@ namespace TorleLin.Tests
             return diy == null ? Phone.Screen : Phone.Answer(diy);
         }
 
+        /// <summary>The phone's location fix: downtown Columbus, or none.</summary>
+        public static void Located(bool on) => Xamarin.Essentials.Geolocation.Current = () => on ? new Xamarin.Essentials.Location(39.9612, -82.9988) : null;
+
         public static string Tab(int n) { Assert.Null(Platform.Do("tab " + n)); return Phone.Screen; }
 
         public static string Back() { Assert.Null(Platform.Do("back")); return Phone.Screen; }
@@ -75,7 +78,7 @@ namespace TorleLin.Tests
             var open = Phone.Do("tap", "C2600087");
             foreach (var text in new[] { "Claim reported", "Damage appraisal", "Jane Doe", "Dana Whitfield 8005550131", "24-hour Loss-reporting center 8005550111" })
                 Assert.Contains(text, open);
-            Assert.Contains("tel:18005550131", Steps.Opened(() => Phone.Do("tap", "Dana Whitfield")));
+            Assert.Contains("tel:18005550131", Steps.Opened(() => Phone.Do("tap", "tap: Dana Whitfield")));
 
             Steps.Back();
             var pending = Phone.Do("tap", "Homeowners H2000002");
@@ -139,7 +142,9 @@ namespace TorleLin.Tests
 
             Steps.Back();
             Phone.Do("tap", "2019 HOND CIVIC");
-            Assert.Contains("/roadside/request/", Phone.Do("tap", "Get Roadside Assistance"));
+            Steps.Located(true);
+            try { Assert.Contains("/roadside/request/", Phone.Do("tap", "Get Roadside Assistance")); }
+            finally { Steps.Located(false); }
             Steps.Back();
             Assert.Contains("2019 HOND CIVIC VIN 2HGFC2F59KH512345 Resume", Steps.Back());
 

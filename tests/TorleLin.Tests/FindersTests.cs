@@ -60,7 +60,9 @@ namespace TorleLin.Tests
             Assert.EndsWith("&page=2", LastSent);
             Assert.Contains("Canal Winchester Auto Glass", second);
             Assert.DoesNotContain("button: Next", second);
-            Assert.Contains("Showing 1–10", Phone.Do("tap", "button: Back"));
+            var again = Search("43081");
+            Assert.Contains("button: Next", again);
+            Assert.DoesNotContain("button: Back", again);
 
             var text = Search("Short North");
             Assert.Equal("/finder/repairshops?search=Short%20North&zip=0&page=1", LastSent);
@@ -101,6 +103,7 @@ namespace TorleLin.Tests
             Assert.Contains("Showing 1–10", zip);
             Assert.Equal(10, Map("agentsMap").Pins.Count);
             Assert.Contains("Grove City Insurance", Phone.Do("tap", "button: Next"));
+            Assert.Contains("Showing 1–10", Phone.Do("tap", "button: Back"));
 
             var text = Search("Buckeye & Co");
             Assert.Equal("/finder/agents?search=Buckeye%20%26%20Co&zip=0&page=1", LastSent);
