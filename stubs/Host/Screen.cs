@@ -101,6 +101,9 @@ namespace Host
                         Item(new WebLink(w, Address(web.Url, Regex.Match(f.Groups[1].Value, "action=\"([^\"]*)\"").Groups[1].Value), f.Groups[1].Value),
                             "form: " + string.Join("&", Regex.Matches(f.Groups[2].Value, "name=\"([^\"]*)\"").Select(m => m.Groups[1].Value + "=")), enabled);
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    foreach (var pin in map.Pins) Item(pin, "pin: " + pin.Label, enabled);
+                    return;
                 case ListView list:
                     if (list.HeaderElement != null) Walk(list.HeaderElement, labels);
                     var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
@@ -224,6 +227,7 @@ namespace Host
                 case ("type", DatePicker d) when DateTime.TryParse(arg, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date):
                     d.Date = date;
                     break;
+                case ("tap", Xamarin.Forms.Maps.Pin p): p.SendMarkerClick(); break;
                 case ("tap", WebLink l) when l.Form == null: Platform.Load(l.View, l.Url); break;
                 case ("type", WebLink l) when l.Form != null:
                     var fields = arg.Split('&').Select(f => f.Split('=', 2)).ToDictionary(f => f[0], f => f.ElementAtOrDefault(1) ?? "");

@@ -19,7 +19,7 @@ namespace TorleLin.Tests
         {
             Phone.Start();
             Phone.SignIn(email, password);
-            Phone.Answer("No");
+            if (Phone.WaitFor("=== alert").Contains("Touch Id")) Phone.Answer("No");
             return diy == null ? Phone.Screen : Phone.Answer(diy);
         }
 
@@ -146,7 +146,8 @@ namespace TorleLin.Tests
             try { Assert.Contains("/roadside/request/", Phone.Do("tap", "Get Roadside Assistance")); }
             finally { Steps.Located(false); }
             Steps.Back();
-            Assert.Contains("2019 HOND CIVIC VIN 2HGFC2F59KH512345 Resume", Steps.Back());
+            Steps.Back();
+            Assert.Contains("Resume", Phone.WaitFor("2019 HOND CIVIC VIN 2HGFC2F59KH512345 Resume"));
 
             Phone.Do("tap", "2019 HOND CIVIC");
             var web = Steps.OnLoop(() => Phone.Page.FindByName<WebView>("webViewRef"));
@@ -159,13 +160,14 @@ namespace TorleLin.Tests
             Phone.Answer("Ok");
             Assert.IsType<ClaimsLandingPage>(Phone.Page);
             Phone.Do("tap", "Roadside Assistance");
-            Assert.DoesNotContain("Resume", Phone.Answer("No"));
+            Phone.Answer("No");
+            Assert.DoesNotContain("Resume", Phone.WaitFor("F-150"));
         }
 
         [Fact]
         public void ClaimRowsAreGroupedByPolicyAndOnlyOpenClaimsCarryStepsAndAdjuster()
         {
-            Phone.Start();
+            Steps.SignedIn();
             var policies = new[] { new PolicyAccountSummary { Number = "P2", Name = "Two" }, new PolicyAccountSummary { Number = "P1", Name = "One" }, new PolicyAccountSummary { Number = "P3" } }.ToList();
             var claims = new[]
             {

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Akavache;
 using Host;
 using Microsoft.AspNetCore.Builder;
@@ -40,8 +41,9 @@ namespace TorleLin.Tests
                     System.Reactive.Linq.Observable.Wait(cache.InvalidateAll());
             }
             App = Platform.Start(() => new App());
+            Platform.WaitIdle();
             // The login page loads the select options before it offers the fingerprint prompt.
-            for (var i = 0; i < 100 && Screen.Contains("Loading...") && Platform.Prompts.Count == 0; i++) Platform.Do("wait 0.2");
+            for (var i = 0; i < 100 && Screen.Contains("Loading...") && Platform.Prompts.Count == 0; i++) Thread.Sleep(200);
         }
 
         public static string Screen => Platform.Show().Text;
@@ -56,7 +58,7 @@ namespace TorleLin.Tests
             Match item = null;
             for (var i = 0; !numbered && (item = Find(screen, target)) == null && i < 50; i++)
             {
-                Platform.Do("wait 0.2");
+                Thread.Sleep(200);
                 screen = Screen;
             }
             Assert.True(numbered || item != null, $"no \"{target}\" on the screen:\n{screen}");
@@ -70,7 +72,7 @@ namespace TorleLin.Tests
 
         public static string WaitFor(string text)
         {
-            for (var i = 0; i < 100 && !Screen.Contains(text); i++) Platform.Do("wait 0.2");
+            for (var i = 0; i < 100 && !Screen.Contains(text); i++) Thread.Sleep(200);
             return Screen;
         }
 
