@@ -20,7 +20,7 @@ namespace TorleLin.Tests
             Phone.Start();
             Phone.SignIn(email, password);
             if (Phone.WaitFor("=== alert").Contains("Touch Id")) Phone.Answer("No");
-            return diy == null ? Phone.Screen : Phone.Answer(diy);
+            return diy != null && Phone.WaitFor(": " + diy).Contains(": " + diy) ? Phone.Answer(diy) : Phone.Screen;
         }
 
         /// <summary>The phone's location fix: downtown Columbus, or none.</summary>

@@ -149,6 +149,9 @@ namespace TorleLin.Tests
             Phone.Do("tap", "OK");
             Assert.IsType<MainTabbed>(Phone.App.MainPage);
             Assert.NotNull(Phone.App.AccountProvider.GetInspection("H2000002").Result.DateTimeUserSubmittedPhotos);
+            Phone.Do("tap", "tap: [g_logoicon.png] Homeowners");
+            Assert.Contains("row: Electrical panel", Phone.Do("tap", "View photos"));
+            Assert.IsType<InspectionPhotoGalleryPage>(Phone.Page);
         }
 
         [Fact]

@@ -42,8 +42,14 @@ namespace TorleLin.Tests
             }
             App = Platform.Start(() => new App());
             Platform.WaitIdle();
-            // The login page loads the select options before it offers the fingerprint prompt.
+            Settle();
+        }
+
+        /// <summary>Waits while the page shows its busy overlay and asks nothing.</summary>
+        static string Settle()
+        {
             for (var i = 0; i < 100 && Screen.Contains("Loading...") && Platform.Prompts.Count == 0; i++) Thread.Sleep(200);
+            return Screen;
         }
 
         public static string Screen => Platform.Show().Text;
@@ -64,7 +70,7 @@ namespace TorleLin.Tests
             Assert.True(numbered || item != null, $"no \"{target}\" on the screen:\n{screen}");
             if (!numbered) n = int.Parse(item.Groups[1].Value);
             Assert.Null(Platform.Do($"{verb} {n} {text}".Trim()));
-            return Screen;
+            return Settle();
         }
 
         static Match Find(string screen, string target) =>
@@ -80,7 +86,7 @@ namespace TorleLin.Tests
         {
             var n = Regex.Match(WaitFor(": " + choice), @"answer (\d+): " + Regex.Escape(choice)).Groups[1].Value;
             Assert.Null(Platform.Do("answer " + n));
-            return Screen;
+            return Settle();
         }
 
         public static string SignIn(string email, string password)

@@ -17,7 +17,7 @@ namespace TorleLin.Tests
             File.AppendAllText(log, "idle? " + Platform.IsIdle + "\n");
             File.AppendAllText(log, Phone.Answer("No"));
             File.AppendAllText(log, "idle? " + Platform.IsIdle + "\n");
-            for (int i = 0; i < 5; i++) { Platform.Do("wait 0.5"); File.AppendAllText(log, "--" + i + " idle " + Platform.IsIdle + "\n" + Phone.Screen); }
+            for (int i = 0; i < 5; i++) { Platform.Do("wait 0.5"); File.AppendAllText(log, "--" + i + " idle " + Platform.IsIdle + " loop " + Platform.Loop.IsIdle(300) + "\n" + Phone.Screen); }
         }
     }
 }

@@ -1049,6 +1049,7 @@ namespace TorleLin.ViewModels
 
             this.ShowUnchecked = true;
             this.ShowChecked = false;
+            this.SubmitButtonEnabled = false;
             this.ShowVerificationInput = true;
         }
 
