@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Host;
 using TorleLin.Contracts.MyAccount;
-using TorleLin.Models;
 using TorleLin.ViewModels;
 using TorleLin.Views;
 using Xamarin.Forms;

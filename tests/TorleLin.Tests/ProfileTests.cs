@@ -12,9 +12,9 @@ namespace TorleLin.Tests
     [Collection("App")]
     public class ProfileTests
     {
-        static string Profile(string email = "pat.jones@example.com", string password = "Passw0rd!")
+        static string Profile()
         {
-            Steps.SignedIn(email, password);
+            Steps.SignedIn();
             var me = Steps.Tab(4);
             Assert.Contains("Profile", me);
             Assert.Contains("Notifications", me);
@@ -68,6 +68,8 @@ namespace TorleLin.Tests
             Steps.Back();
             var profile = Phone.Do("tap", "tap: Profile");
             Assert.Contains("Email address change to pat.new@example.com. It is pending your verification.", profile);
+            Assert.Contains("Resending the verification code", Phone.Do("tap", "button: Resend"));
+            Phone.WaitFor("--- ProfilePage");
             Assert.Contains("Your pending activity has been cancelled.", Phone.Do("tap", "button: Cancel change"));
             Assert.DoesNotContain("pending your verification", Phone.WaitFor("--- ProfilePage"));
         }
@@ -138,7 +140,8 @@ namespace TorleLin.Tests
 
             Phone.Do("toggle", "4");
             Assert.Contains("popup TermsPopup", Phone.WaitFor("popup TermsPopup"));
-            Phone.Do("tap", "Agree");
+            Phone.Do("tap", "tap: [checkbox_unchecked.png]");
+            Phone.Do("tap", "button: Agree");
             Assert.Contains("You have agreed to the Paperless Terms & Conditions", Phone.WaitFor("You have agreed"));
             Steps.Back();
             Assert.Contains("[4] switch: on", Phone.Do("tap", "tap: Paperless"));
@@ -148,19 +151,35 @@ namespace TorleLin.Tests
         public void MenuShowsTheUserAboutShowsVersionSupportAndDeviceAndReadOnlySessionsAreRefused()
         {
             Steps.SignedIn("viewer@example.com", "Viewer123");
+            Steps.Tab(4);
+            Phone.Do("tap", "tap: Profile");
+            Phone.Do("tap", "button: Change password");
+            Assert.Contains("All data is read-only while impersonating users.", Phone.Do("tap", "button: Update password"));
+            Phone.Answer("Ok");
+
             Phone.Do("tap", "toolbar: Menu");
             Assert.Contains("pat.jones@example.com", Phone.WaitFor("pat.jones@example.com"));
             var about = Phone.Do("tap", "ABOUT APP");
             Assert.Contains("Version ", about);
             Assert.Contains("tel:18005550118", Steps.Opened(() => Phone.Do("tap", "tap: 8005550118")));
             Assert.Contains("Device id: ", Phone.WaitFor("Device id: "));
+        }
 
-            Steps.Back();
+        [Fact]
+        public void PaperlessEmailChangeChecksTheEntriesThenSavesAndReloadsTheList()
+        {
+            Steps.SignedIn();
             Steps.Tab(4);
-            Phone.Do("tap", "tap: Profile");
-            Phone.Do("tap", "button: Change password");
-            Phone.Do("tap", "button: Update password");
-            Assert.Contains("All data is read-only while impersonating users.", Phone.Screen);
+            Assert.DoesNotContain("Update Paperless Save Clicked", Steps.Opened(() => Phone.Do("tap", "tap: Paperless")));
+            var profile = Phone.App.AccountProvider.GetProfile().Result;
+            Steps.OnLoop(() => Phone.Page.Navigation.PushAsync(new PaperlessEmailChange(profile, profile.PaperlessSettings[1])));
+            Phone.Do("type", "2", "pat.bills@example.com");
+            Phone.Do("type", "3", "pat.other@example.com");
+            Assert.Contains("Email addresses do not match", Phone.Do("tap", "button: Save"));
+            Phone.Answer("Ok");
+            Phone.Do("type", "3", "pat.bills@example.com");
+            Assert.Contains("Your Paperless settings have been successfully updated.", Phone.Do("tap", "button: Save"));
+            Assert.Equal("pat.bills@example.com", Phone.App.AccountProvider.GetProfile().Result.PaperlessSettings[1].AccountEmail);
         }
 
         [Fact]

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using Host;
 using Xunit;
@@ -6,18 +9,18 @@ namespace TorleLin.Tests
     [Collection("App")]
     public class ZzH7Debug
     {
+        sealed class Obs<T> : IObserver<T> { public Action<T> A; public void OnCompleted() {} public void OnError(Exception e) {} public void OnNext(T v) => A(v); }
         [Fact]
         public void Trace()
         {
             var log = "/tmp/h7/trace.txt";
             File.WriteAllText(log, "start\n");
+            DiagnosticListener.AllListeners.Subscribe(new Obs<DiagnosticListener> { A = l => { if (l.Name == "HttpHandlerDiagnosticListener") l.Subscribe(new Obs<KeyValuePair<string, object>> { A = e => {
+                if (e.Key.EndsWith("HttpRequestOut.Start") || e.Key.EndsWith("HttpRequestOut.Stop")) { var r = e.Value.GetType().GetProperty("Request")?.GetValue(e.Value); File.AppendAllText(log, e.Key + " " + (r as System.Net.Http.HttpRequestMessage)?.RequestUri + "\n"); } } }); } });
             Phone.Start();
-            File.AppendAllText(log, Phone.Screen);
-            File.AppendAllText(log, Phone.SignIn("pat.jones@example.com", "Passw0rd!"));
+            Phone.SignIn("pat.jones@example.com", "Passw0rd!");
+            Phone.Answer("No");
             File.AppendAllText(log, "idle? " + Platform.IsIdle + "\n");
-            File.AppendAllText(log, Phone.Answer("No"));
-            File.AppendAllText(log, "idle? " + Platform.IsIdle + "\n");
-            for (int i = 0; i < 5; i++) { Platform.Do("wait 0.5"); File.AppendAllText(log, "--" + i + " idle " + Platform.IsIdle + " loop " + Platform.Loop.IsIdle(300) + "\n" + Phone.Screen); }
         }
     }
 }

@@ -100,7 +100,7 @@ namespace TorleLin.Views
 
             Switch mySwitch = (Switch)sender;
             var paperlessItemData = (PaperlessItem)mySwitch.BindingContext;
-            if (paperlessItemData == null)
+            if (paperlessItemData == null || paperlessItemData.ItemPaperlessSettings.HasPaperlessBilling == mySwitch.IsToggled)
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace TorleLin.Views
 
             Switch mySwitch = (Switch)sender;
             var paperlessItemData = (PaperlessItem)mySwitch.BindingContext;
-            if (paperlessItemData == null)
+            if (paperlessItemData == null || paperlessItemData.ItemPaperlessSettings.HasPaperlessPolicyDocs == mySwitch.IsToggled)
             {
                 return;
             }
