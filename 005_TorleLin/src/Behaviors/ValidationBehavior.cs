@@ -85,10 +85,11 @@ namespace TorleLin.Behaviors
                 BindingContext = ((BindableObject)sender).BindingContext; // sender is the this.Target element
             };
 
+            bindable.TextChanged += HandleTextChanged;
             bindable.Unfocused += Bindable_Unfocused;
 
-            // With null text at attach time nothing is checked, so IsValid stays false until the
-            // field first loses focus.
+            // With null text at attach time nothing is checked here; the first text (typed or bound)
+            // is checked as it changes.
             if (bindable.Text != null)
             {
                 IsValid = Validate(bindable);
