@@ -86,8 +86,10 @@ namespace TorleLin.Tests
 
         public static string Answer(string choice)
         {
-            var n = Regex.Match(WaitFor(": " + choice), @"answer (\d+): " + Regex.Escape(choice)).Groups[1].Value;
-            Assert.Null(Platform.Do("answer " + n));
+            var screen = WaitFor(": " + choice);
+            var answer = Regex.Match(screen, @"answer (\d+): " + Regex.Escape(choice));
+            Assert.True(answer.Success, $"no answer \"{choice}\" on the screen:\n{screen}");
+            Assert.Null(Platform.Do("answer " + answer.Groups[1].Value));
             return Settle();
         }
 

@@ -166,7 +166,7 @@ namespace TorleLin.Tests
         }
 
         [Fact]
-        public void PaperlessEmailChangeChecksTheEntriesThenSavesAndReloadsTheList()
+        public void PaperlessEmailChangeNeedsMatchingEntriesThenSavesTheAccountEmail()
         {
             Steps.SignedIn();
             Steps.Tab(4);
@@ -175,8 +175,7 @@ namespace TorleLin.Tests
             Steps.OnLoop(() => Phone.Page.Navigation.PushAsync(new PaperlessEmailChange(profile, profile.PaperlessSettings[1])));
             Phone.Do("type", "2", "pat.bills@example.com");
             Phone.Do("type", "3", "pat.other@example.com");
-            Assert.Contains("Email addresses do not match", Phone.Do("tap", "button: Save"));
-            Phone.Answer("Ok");
+            Assert.Contains("button: Save (disabled)", Phone.Screen);
             Phone.Do("type", "3", "pat.bills@example.com");
             Assert.Contains("Your Paperless settings have been successfully updated.", Phone.Do("tap", "button: Save"));
             Assert.Equal("pat.bills@example.com", Phone.App.AccountProvider.GetProfile().Result.PaperlessSettings[1].AccountEmail);
