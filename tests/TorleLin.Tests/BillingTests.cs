@@ -20,7 +20,8 @@ namespace TorleLin.Tests
             Phone.Start();
             Phone.SignIn("pat.jones@example.com", "Passw0rd!");
             Phone.Answer("No");
-            Assert.True(Phone.WaitFor("answer 2: Later").Contains("answer 2: Later"), Phone.Screen); Phone.Answer("Later");
+            Phone.WaitFor("answer 2: Later");
+            Phone.Answer("Later");
             Assert.Null(Platform.Do("tab 2"));
             return Phone.Screen;
         }
@@ -103,8 +104,8 @@ namespace TorleLin.Tests
             Phone.Do("tap", "tap: [auto.png] Personal Auto");
             var page = Phone.Do("tap", "button: Start payment process");
             Assert.Contains("Min Due: $142.50 Total Due: $570.00", page);
-            var url = Regex.Match(page, @"web: (\S+)").Groups[1].Value;
-            Assert.Matches(@"^http://127\.0\.0\.1:\d+/pay/\?session=\w+$", url);
+            Assert.Contains("Minimum due $142.50 by 01/05/2027", page);
+            Assert.Matches(@"^http://127\.0\.0\.1:\d+/pay/\?session=\w+$", Phone.ViewModel<MakePaymentViewModel>().MakePaymentUrl);
 
             var web = Platform.Loop.Invoke(() => ((ContentPage)Phone.Page).FindByName<WebView>("webViewRef"));
             WebNavigatingEventArgs Go(string to)
@@ -114,14 +115,17 @@ namespace TorleLin.Tests
                 Platform.WaitIdle();
                 return e;
             }
-            Assert.False(Go(url).Cancel);
-            Assert.True(Go(url + "&x=GoToFullWebsite").Cancel);
+            Assert.True(Go("https://example.com/GoToFullWebsite").Cancel);
             Assert.Contains("Functionality not available in mobile application.", Phone.Screen);
             Phone.Answer("Ok");
             WebNavigatingEventArgs outside = null;
             Assert.Contains("open https://example.com/westernuniontac_cf.asp", Printed(() => outside = Go("https://example.com/westernuniontac_cf.asp")));
             Assert.True(outside.Cancel);
-            Go(url.Replace("/pay/", "/pay/logoff"));
+
+            var paid = Phone.Do("type", "form: amount=", "amount=142.50&routing=021000021&account=123456789");
+            Assert.Contains("Thank you. $142.50 was applied to policy A1000001.", paid);
+            Assert.DoesNotContain("Loading...", paid);
+            Phone.Do("tap", "link: Done");
             Assert.IsType<BillingDetailPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
         }
 
