@@ -248,6 +248,7 @@ namespace Host
                 var response = (form == null ? Browser.GetAsync(url) : Browser.PostAsync(url, form)).GetAwaiter().GetResult();
                 if (response.Headers.Location is Uri to)
                 {
+                    ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, result));
                     Load(web, new Uri(new Uri(url), to).ToString());
                     return;
                 }

@@ -93,8 +93,8 @@ namespace Host
                 case WebView w:
                     var web = Platform.Web.GetOrCreateValue(w);
                     var html = web.Html ?? "";
-                    Line("web: " + web.Url);
-                    Line(Regex.Replace(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline), "<[^>]+>", " "), @"\s+", " ").Trim());
+                    var pageText = Regex.Replace(Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>", " ", RegexOptions.Singleline), "<[^>]+>", " "), @"\s+", " ").Trim();
+                    Line("web: " + (web.Url == null ? pageText : web.Url + Environment.NewLine + pageText));
                     foreach (Match a in Regex.Matches(html, "<a [^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline))
                         Item(new WebLink(w, Address(web.Url, a.Groups[1].Value), null), "link: " + Regex.Replace(a.Groups[2].Value, "<[^>]+>", "").Trim(), enabled);
                     foreach (Match f in Regex.Matches(html, "<form([^>]*)>(.*?)</form>", RegexOptions.Singleline))
@@ -234,7 +234,11 @@ namespace Host
                     if (l.Form.Contains("post", StringComparison.OrdinalIgnoreCase)) Platform.Load(l.View, l.Url, new FormUrlEncodedContent(fields));
                     else Platform.Load(l.View, l.Url.Split('?')[0] + "?" + new FormUrlEncodedContent(fields).ReadAsStringAsync().Result);
                     break;
-                case ("pick", Picker p) when int.TryParse(arg, out var i) && i >= 0 && i < p.Items.Count: p.SelectedIndex = i; break;
+                case ("pick", Picker p) when int.TryParse(arg, out var i) && i >= 0 && i < p.Items.Count:
+                    p.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                    p.SelectedIndex = i;
+                    p.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                    break;
                 case ("pick", CarouselView c) when int.TryParse(arg, out var i) && i >= 0 && i < c.ItemsSource.Cast<object>().Count(): c.Position = i; break;
                 case ("toggle" or "tap", Switch s): s.IsToggled = !s.IsToggled; break;
                 case ("toggle" or "tap", CheckBox c): c.IsChecked = !c.IsChecked; break;
