@@ -80,11 +80,14 @@ namespace Host
             var permissions = (Setting("TORLELIN_PERMISSIONS") ?? "").Split(',', ';').Select(p => p.Split('=')).Where(p => p.Length == 2)
                 .ToDictionary(p => Enum.Parse<Permission>(p[0].Trim(), true), p => Enum.Parse<PermissionStatus>(p[1].Trim(), true));
             CrossPermissions.Status = p => permissions.TryGetValue(p, out var s) ? s : PermissionStatus.Granted;
-            var pictures = Setting("TORLELIN_CAMERA_DIR") is string dir && Directory.Exists(dir)
-                ? Directory.GetFiles(dir).Where(f => new[] { ".jpg", ".jpeg", ".png" }.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f).ToArray()
-                : new string[0];
             var next = 0;
-            string Next() => pictures.Length == 0 ? null : pictures[next++ % pictures.Length];
+            string Next()
+            {
+                var pictures = Setting("TORLELIN_CAMERA_DIR") is string dir && Directory.Exists(dir)
+                    ? Directory.GetFiles(dir).Where(f => new[] { ".jpg", ".jpeg", ".png" }.Contains(Path.GetExtension(f).ToLowerInvariant())).OrderBy(f => f).ToArray()
+                    : new string[0];
+                return pictures.Length == 0 ? null : pictures[next++ % pictures.Length];
+            }
             CrossMedia.TakePhoto = options => Task.FromResult(Next() is string f ? Photo(f, options) : null);
             CrossMedia.PickPhoto = () => Task.FromResult(Next() is string f ? new MediaFile(f, () => File.OpenRead(f)) : null);
             var location = Setting("TORLELIN_LOCATION")?.Split(',').Select(double.Parse).ToArray();

@@ -24,7 +24,7 @@ namespace TorleLin.Tests
             foreach (var (name, red) in new[] { ("a.jpg", 40), ("b.jpg", 220) })
                 using (var img = new Image<Rgb24>(8, 8, new Rgb24((byte)red, 0, 0))) img.SaveAsJpeg(Path.Combine(dir, name));
             Environment.SetEnvironmentVariable("TORLELIN_CAMERA_DIR", dir);
-            try { Phone.Start(); } finally { Environment.SetEnvironmentVariable("TORLELIN_CAMERA_DIR", null); }
+            Phone.Start();
             Phone.SignIn("pat.jones@example.com", "Passw0rd!");
             Phone.Answer("No");
             Phone.Answer("Start");
