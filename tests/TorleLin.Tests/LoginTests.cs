@@ -29,13 +29,15 @@ namespace TorleLin.Tests
 
         public static void Start(bool restart = false)
         {
-            Environment.SetEnvironmentVariable("TORLELIN_DEVICE_DIR", Path.Combine(Path.GetTempPath(), "torlelin-tests-device"));
+            Environment.SetEnvironmentVariable("TORLELIN_DEVICE_DIR", Path.Combine(Path.GetTempPath(), "torlelin-tests-device-" + Environment.ProcessId));
             Platform.Init();
             // The app that runs now finishes its work (it stores the ID cards after sign-in) before the next start.
             Platform.WaitIdle();
             if (!restart)
             {
-                _backend?.StopAsync().Wait();
+                _backend?.DisposeAsync().AsTask().Wait();
+                // Each backend would otherwise watch its settings files, and the system allows few watchers.
+                Environment.SetEnvironmentVariable("DOTNET_hostBuilder__reloadConfigOnChange", "false");
                 _backend = Backend.Server.Start("http://127.0.0.1:0");
                 Environment.SetEnvironmentVariable("TORLELIN_LOCALHOST_URL", _backend.Urls.First() + "/MyAccountServices/");
                 new CacheProvider();
