@@ -144,7 +144,8 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: Agree");
             Assert.Contains("You have agreed to the Paperless Terms & Conditions", Phone.WaitFor("You have agreed"));
             Steps.Back();
-            Assert.Contains("[4] switch: on", Phone.Do("tap", "tap: Paperless"));
+            Phone.Do("tap", "tap: Paperless");
+            Assert.Contains("[4] switch: on", Phone.WaitFor("[4] switch: on"));
         }
 
         [Fact]
