@@ -144,6 +144,7 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: Agree");
             Assert.Contains("You have agreed to the Paperless Terms & Conditions", Phone.WaitFor("You have agreed"));
             Steps.Back();
+            Platform.WaitIdle();
             Phone.Do("tap", "tap: Paperless");
             Assert.Contains("[4] switch: on", Phone.WaitFor("[4] switch: on"));
         }
@@ -186,7 +187,7 @@ namespace TorleLin.Tests
         public void FeedbackPositiveAndNegativePathsSendEachStepAndEndWithTheirText()
         {
             Steps.SignedIn();
-            string Open() { Steps.OnLoop(() => Phone.App.MainPage.Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.Claims))); return Phone.WaitFor("Enjoying"); }
+            string Open() { Platform.WaitIdle(); Steps.OnLoop(() => Phone.App.MainPage.Navigation.PushPopupAsync(new FeedBackPage(FeedbackJourney.Claims))); return Phone.WaitFor("Enjoying"); }
 
             var sent = Steps.Opened(() =>
             {
