@@ -22,11 +22,11 @@ using Plugin.Media.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Services;
-using TorleLin.Helpers;
-using TorleLin.UI.Android;
+using TorleLin.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Maps;
+using Xamarin.Forms.Platform.Android;
 
 namespace Host
 {
@@ -45,27 +45,27 @@ namespace Host
 
         public static MainLoop Loop { get; private set; }
         public static List<Prompt> Prompts { get; } = new List<Prompt>();
-        /// <summary>The fingerprint dialog fragment the Android start registers for the brand.</summary>
-        public static Type FingerprintDialogType { get; set; }
         public static bool Closed { get; set; }
 
         /// <summary>Sets up the platform once: the UI thread, Xamarin.Forms' services, the Android context and the device's answers.</summary>
         public static void Init()
         {
             if (Loop != null) return;
-            var fragments = new[] { typeof(CustomFingerprintDialogFragmentBrameren), typeof(CustomFingerprintDialogFragmentIntegrity) };
             Loop = new MainLoop { AfterWork = Sync };
             Device.PlatformServices = new Services(Loop);
             var display = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
             Device.Info = new Info(new Size(display.Width, display.Height), display.Density);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-            FingerprintDialogType = fragments[DependencyService.Get<ICompanyService>().IsBrameren() ? 0 : 1];
+            FormsAppCompatActivity.Loaded = app =>
+            {
+                Application.Current = app;
+                app.SendStart();
+            };
 
-            var activity = new Android.App.Activity(PackageName, Setting("TORLELIN_DEVICE_DIR") ?? Path.Combine(Path.GetTempPath(), "torlelin-device"));
+            var context = new Android.Content.Context(PackageName, Setting("TORLELIN_DEVICE_DIR") ?? Path.Combine(Path.GetTempPath(), "torlelin-device"));
             // As on Android, the app's local data folder (LocalApplicationData) is inside its files folder.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(activity.FilesDir.Path, ".local", "share")).FullName);
-            Android.App.Application.Context = activity;
-            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(context.FilesDir.Path, ".local", "share")).FullName);
+            Android.App.Application.Context = context;
 
             MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (page, a) =>
                 Prompts.Add(new Prompt("alert: " + a.Title, a.Message, new[] { a.Accept, a.Cancel }.Where(c => c != null).ToArray(),
@@ -122,29 +122,29 @@ namespace Host
         /// <summary>Shows the brand's fingerprint dialog fragment and waits for the user at the sensor.</summary>
         static Task<bool> Fingerprint(string reason)
         {
-            var fragment = (FingerprintDialogFragment)Activator.CreateInstance(FingerprintDialogType);
+            var fragment = (FingerprintDialogFragment)Activator.CreateInstance(CrossFingerprint.DialogFragmentType);
             var view = (ViewGroup)fragment.Show(new AuthenticationRequestConfiguration(reason));
             var shown = view.Children.OfType<Android.Widget.TextView>().Where(t => t.Visibility == ViewStates.Visible).ToList();
             var choices = new[] { "touch the sensor", "touch it with another finger" }
                 .Concat(shown.OfType<Android.Widget.Button>().Select(b => b.Text)).ToArray();
             var done = new TaskCompletionSource<bool>();
-            Prompts.Add(new Prompt("fingerprint dialog", string.Join(" ", shown.Where(t => !(t is Android.Widget.Button)).Select(t => t.Text)),
+            Prompts.Add(new Prompt("fingerprint dialog: " + fragment.GetType().Name, string.Join(" ", shown.Where(t => !(t is Android.Widget.Button)).Select(t => t.Text)),
                 choices, i => done.SetResult(i == 0)));
             return done.Task;
         }
 
-        /// <summary>Creates the app on the UI thread and starts it, as the Android activity does.</summary>
-        public static T Start<T>(Func<T> create) where T : Application
+        /// <summary>Launches the app's main activity on the UI thread, as Android does: it loads the app, which then starts.</summary>
+        public static Application Start()
         {
             Init();
             return Loop.Invoke(() =>
             {
                 PopupNavigation.Instance.PopAllAsync(false);
                 Prompts.Clear();
-                var app = create();
-                Application.Current = app;
-                app.SendStart();
-                return app;
+                var activity = new MainActivity();
+                Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = activity;
+                activity.PerformCreate(null);
+                return Application.Current;
             });
         }
 

@@ -11,7 +11,7 @@ namespace Host
 
         static void Main()
         {
-            Platform.Start(() => new TorleLin.App());
+            Platform.Start();
             Platform.WaitIdle();
             Print(true);
             new Thread(Watch) { IsBackground = true }.Start();

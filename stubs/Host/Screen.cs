@@ -20,6 +20,7 @@ namespace Host
         static readonly ConditionalWeakTable<object, View> CarouselItems = new ConditionalWeakTable<object, View>();
         readonly StringBuilder _text = new StringBuilder();
         readonly List<object> _items = new List<object>();
+        readonly List<bool> _enabled = new List<bool>();
 
         public Screen()
         {
@@ -37,7 +38,7 @@ namespace Host
                 foreach (var item in front.SelectMany(p => p.ToolbarItems).Distinct())
                     Item(item, "toolbar: " + item.Text, item.IsEnabled);
             }
-            Walk(Page, true);
+            Walk(Page, true, true);
             foreach (var prompt in Platform.Prompts.Take(1))
             {
                 Line("=== " + prompt.Title);
@@ -55,13 +56,15 @@ namespace Host
         void Item(object target, string text, bool enabled)
         {
             _items.Add(target);
+            _enabled.Add(enabled);
             Line($"[{_items.Count}] {text}{(enabled ? "" : " (disabled)")}");
         }
 
-        void Walk(Element e, bool labels)
+        /// <summary>Shows an element; a view inside a disabled layout takes no touch, as on the phone.</summary>
+        void Walk(Element e, bool labels, bool enabled)
         {
             if (e is VisualElement visual && !visual.IsVisible) return;
-            var enabled = !(e is VisualElement v) || v.IsEnabled;
+            enabled = enabled && (!(e is VisualElement v) || v.IsEnabled);
             if (e is View view && !(e is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 Item(view, "tap: " + Describe(view), enabled);
@@ -105,7 +108,7 @@ namespace Host
                     foreach (var pin in map.Pins) Item(pin, "pin: " + pin.Label, enabled);
                     return;
                 case ListView list:
-                    if (list.HeaderElement != null) Walk(list.HeaderElement, labels);
+                    if (list.HeaderElement != null) Walk(list.HeaderElement, labels, enabled);
                     var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
                     for (var i = 0; i < cells.Count; i++)
                     {
@@ -117,18 +120,18 @@ namespace Host
                         if (cellView == null || !new[] { cellView }.Concat(cellView.Descendants()).OfType<View>()
                                 .Any(t => t.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && Describe(t) == text))
                             Item(new Row(list, i, cell), "row: " + text, enabled && cell.IsEnabled);
-                        if (cellView != null) Walk(cellView, false);
+                        if (cellView != null) Walk(cellView, false, enabled);
                     }
-                    if (list.FooterElement != null) Walk(list.FooterElement, labels);
+                    if (list.FooterElement != null) Walk(list.FooterElement, labels, enabled);
                     return;
                 case CarouselView carousel:
                     var items = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
                     Item(carousel, $"carousel: {Math.Min(carousel.Position + 1, items.Count)} of {items.Count}", enabled);
                     if (items.Count > 0)
-                        Walk(CarouselItems.GetValue(items[Math.Clamp(carousel.Position, 0, items.Count - 1)], item => ItemView(carousel, item)), labels);
+                        Walk(CarouselItems.GetValue(items[Math.Clamp(carousel.Position, 0, items.Count - 1)], item => ItemView(carousel, item)), labels, enabled);
                     return;
             }
-            foreach (var child in e.LogicalChildren) Walk(child, labels);
+            foreach (var child in e.LogicalChildren) Walk(child, labels, enabled);
         }
 
         static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
@@ -206,7 +209,7 @@ namespace Host
             var screen = new Screen();
             if (n < 1 || n > screen._items.Count) return $"no item {parts.ElementAtOrDefault(1)} here (commands: {Commands})";
             var target = screen._items[n - 1];
-            if (target is VisualElement ve && !ve.IsEnabled || target is ToolbarItem ti && !ti.IsEnabled) return $"item {n} is disabled";
+            if (!screen._enabled[n - 1]) return $"item {n} is disabled";
             switch (parts[0], target)
             {
                 case ("tap", Button b): b.SendClicked(); break;

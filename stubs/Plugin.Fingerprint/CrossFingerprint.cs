@@ -34,6 +34,11 @@ namespace Plugin.Fingerprint
         public static Func<string, Task<bool>> Prompt { get; set; }
 
         public static FingerprintImplementation Current { get; } = new FingerprintImplementation();
+
+        /// <summary>The dialog fragment the app set for the fingerprint dialog (Android), which the device shows.</summary>
+        public static Type DialogFragmentType { get; private set; }
+
+        public static void SetDialogFragmentType<TFragment>() where TFragment : class => DialogFragmentType = typeof(TFragment);
     }
 
     public class FingerprintImplementation

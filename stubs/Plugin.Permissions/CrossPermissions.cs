@@ -18,10 +18,6 @@ namespace Plugin.Permissions
         // Hook set by the device stand-in: the current setting of a permission (default: all granted).
         public static Func<Permission, PermissionStatus> Status { get; set; } = p => PermissionStatus.Granted;
 
-        // Hook set by the device stand-in: the user's answer to the system prompt for a permission
-        // (default: the current setting).
-        public static Func<Permission, PermissionStatus> Request { get; set; } = p => Status(p);
-
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
     }
 
@@ -42,7 +38,7 @@ namespace Plugin.Permissions
         {
             var results = new Dictionary<Permission, PermissionStatus>();
             foreach (var p in permissions)
-                results[p] = CrossPermissions.Request(p);
+                results[p] = CrossPermissions.Status(p);
             return Task.FromResult(results);
         }
     }

@@ -1,14 +1,13 @@
-// Stand-in for the Xamarin.Essentials package: facts about the device and its screen, set by the device stand-in.
+// Stand-in for the Xamarin.Essentials package: facts about the device and its screen.
 using System;
 
 namespace Xamarin.Essentials
 {
     public static class DeviceInfo
     {
-        // Set by the device stand-in.
-        public static string Platform { get; set; } = "Android";
-        public static string Model { get; set; } = "Emulator";
-        public static string VersionString { get; set; } = "11";
+        public static string Platform { get; } = "Android";
+        public static string Model { get; } = "Emulator";
+        public static string VersionString { get; } = "11";
 
         public static Version Version => Version.TryParse(VersionString.Contains(".") ? VersionString : VersionString + ".0", out var v) ? v : new Version(0, 0);
     }
@@ -30,7 +29,6 @@ namespace Xamarin.Essentials
 
     public static class DeviceDisplay
     {
-        // Set by the device stand-in.
-        public static DisplayInfo MainDisplayInfo { get; set; } = new DisplayInfo(1080, 1920, 2.625);
+        public static DisplayInfo MainDisplayInfo { get; } = new DisplayInfo(1080, 1920, 2.625);
     }
 }

@@ -6,8 +6,8 @@ namespace Xamarin.Essentials
 {
     public static class SecureStorage
     {
-        // Hook: the store's contents; the device stand-in may replace it (e.g. to keep it between runs).
-        public static IDictionary<string, string> Store { get; set; } = new Dictionary<string, string>();
+        // The store's contents, for the process.
+        static readonly IDictionary<string, string> Store = new Dictionary<string, string>();
 
         // Null when the key is not stored.
         public static Task<string> GetAsync(string key)

@@ -36,12 +36,10 @@ namespace Xamarin.Forms.Maps
 
         public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-        // The region the map shows, as last moved to.
-        public MapSpan VisibleRegion { get; private set; }
-
+        // The host shows the pins, not the region.
         public void MoveToRegion(MapSpan mapSpan)
         {
-            VisibleRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
+            if (mapSpan == null) throw new ArgumentNullException(nameof(mapSpan));
         }
     }
 }

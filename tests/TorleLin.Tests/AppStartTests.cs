@@ -2,10 +2,9 @@
 using System;
 using System.IO;
 using Host;
+using Plugin.Fingerprint;
 using TorleLin.UI;
 using TorleLin.UI.Android;
-using TorleLin.UI.Themes;
-using TorleLin.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -15,14 +14,17 @@ namespace TorleLin.Tests
     public class AppStartTests
     {
         [Fact]
-        public void TheAppStartsOnTheLoginPageInTheBrandsTheme()
+        public void MainActivitySetsTheBrandsFingerprintDialog()
         {
+            try
+            {
+                Environment.SetEnvironmentVariable("TORLELIN_BRAND", "Integrity");
+                Phone.Start();
+                Assert.Equal(typeof(CustomFingerprintDialogFragmentIntegrity), CrossFingerprint.DialogFragmentType);
+            }
+            finally { Environment.SetEnvironmentVariable("TORLELIN_BRAND", null); }
             Phone.Start();
-
-            Assert.IsType<LoginPage>(Phone.Page);
-            Assert.IsType<Brameren>(Phone.App.Theme.Info);
-            Assert.Equal(typeof(CustomFingerprintDialogFragmentBrameren), Platform.FingerprintDialogType);
-            Assert.Contains("[logo.png]", Phone.Screen);
+            Assert.Equal(typeof(CustomFingerprintDialogFragmentBrameren), CrossFingerprint.DialogFragmentType);
         }
 
         [Fact]

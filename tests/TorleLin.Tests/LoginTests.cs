@@ -44,7 +44,7 @@ namespace TorleLin.Tests
                 foreach (var cache in new[] { BlobCache.Secure, BlobCache.UserAccount, BlobCache.LocalMachine, BlobCache.InMemory })
                     System.Reactive.Linq.Observable.Wait(cache.InvalidateAll());
             }
-            App = Platform.Start(() => new App());
+            App = (App)Platform.Start();
             Platform.WaitIdle();
             Settle();
         }

@@ -9,12 +9,12 @@ namespace Android.Content
 {
     public class Context
     {
-        readonly string _root;
         readonly HashSet<string> _granted = new HashSet<string>();
 
-        public Context(string packageName, string deviceFolder) { PackageName = packageName; _root = deviceFolder; }
+        public Context(string packageName, string deviceFolder) { PackageName = packageName; Root = deviceFolder; }
 
         public string PackageName { get; }
+        internal string Root { get; }
         public PM.PackageManager PackageManager { get; } = new PM.PackageManager();
         public Java.IO.File FilesDir => Folder("data", "data", PackageName, "files");
         public Java.IO.File GetExternalFilesDir(string type) => Folder("sdcard", "Android", "data", PackageName, "files", type ?? "");
@@ -22,7 +22,7 @@ namespace Android.Content
 
         Java.IO.File Folder(params string[] parts)
         {
-            var path = Path.Combine(_root, Path.Combine(parts));
+            var path = Path.Combine(Root, Path.Combine(parts));
             Directory.CreateDirectory(path);
             return new Java.IO.File(path);
         }
@@ -106,9 +106,15 @@ namespace Android.Net
 
 namespace Android.App
 {
+    /// <summary>An activity of the app: its package and folders are the application context's.</summary>
     public class Activity : Content.Context
     {
-        public Activity(string packageName, string deviceFolder) : base(packageName, deviceFolder) { }
+        public Activity() : base(Application.Context.PackageName, Application.Context.Root) { }
+
+        protected virtual void OnCreate(OS.Bundle savedInstanceState) { }
+
+        /// <summary>Android's launch of the activity (the host calls it).</summary>
+        public void PerformCreate(OS.Bundle savedInstanceState) => OnCreate(savedInstanceState);
     }
 
     public class Application

@@ -6,14 +6,14 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { M = 23, R = 30 }
+    public enum BuildVersionCodes { R = 30 }
 
     public static class Build
     {
         public static class VERSION
         {
-            /// <summary>The device's API level (the host may set another).</summary>
-            public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.R;
+            /// <summary>The device's API level.</summary>
+            public static BuildVersionCodes SdkInt { get; } = BuildVersionCodes.R;
         }
     }
 

@@ -37,7 +37,7 @@ namespace Android.Widget
 
     public class ImageView : Views.View
     {
-        public Graphics.Color? ColorFilter { get; private set; }
-        public void SetColorFilter(Graphics.Color color) => ColorFilter = color;
+        // The host shows no colours.
+        public void SetColorFilter(Graphics.Color color) { }
     }
 }
