@@ -22,9 +22,6 @@ namespace TorleLin.Tests
             return diy != null && Phone.WaitFor(": " + diy).Contains(": " + diy) ? Phone.Answer(diy) : Phone.Screen;
         }
 
-        /// <summary>The phone's location fix: downtown Columbus, or none.</summary>
-        public static void Located(bool on) => Xamarin.Essentials.Geolocation.Current = () => on ? new Xamarin.Essentials.Location(39.9612, -82.9988) : null;
-
         public static string Tab(int n) { Assert.Null(Platform.Do("tab " + n)); return Phone.Screen; }
 
         public static string Back() { Assert.Null(Platform.Do("back")); return Phone.Screen; }
@@ -141,9 +138,7 @@ namespace TorleLin.Tests
 
             Steps.Back();
             Phone.Do("tap", "2019 HOND CIVIC");
-            Steps.Located(true);
-            try { Assert.Contains("/roadside/request/", Phone.Do("tap", "Get Roadside Assistance")); }
-            finally { Steps.Located(false); }
+            Assert.Contains("/roadside/request/", Phone.Do("tap", "Get Roadside Assistance"));
             Steps.Back();
             Steps.Back();
             Assert.Contains("Resume", Phone.WaitFor("2019 HOND CIVIC VIN 2HGFC2F59KH512345 Resume"));

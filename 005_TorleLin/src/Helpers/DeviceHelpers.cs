@@ -129,13 +129,13 @@ namespace TorleLin.Helpers
         }
 
         /// <summary>
-        /// The device's position, waiting up to timeoutMs for a fix; throws when the device has none.
+        /// The device's position, waiting up to timeoutMs for a fix; null when the device has none.
         /// </summary>
-        public static async Task<Position> CurrentPosition(int timeoutMs)
+        public static async Task<Position?> CurrentPosition(int timeoutMs)
         {
             var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromMilliseconds(timeoutMs)));
             if (location == null)
-                throw new InvalidOperationException("The device has no location fix.");
+                return null;
             return new Position(location.Latitude, location.Longitude);
         }
         #endregion

@@ -872,7 +872,7 @@ namespace TorleLin.ViewModels
                 if (locationPermissionStatus)
                 {
                     IsBusy = true;
-                    Xamarin.Forms.Maps.Position? pos = await DeviceHelper.CurrentPosition(10000).ContinueWith(t => t.IsFaulted ? null : (Xamarin.Forms.Maps.Position?)t.Result);
+                    Xamarin.Forms.Maps.Position? pos = await DeviceHelper.CurrentPosition(10000);
                     if (pos != null)
                     {
                         inspectionPhotoRequest.Latitude = (float)pos.Value.Latitude;
@@ -934,7 +934,7 @@ namespace TorleLin.ViewModels
                 if (locationPermissionStatus)
                 {
                     IsBusy = true;
-                    Xamarin.Forms.Maps.Position? pos = await DeviceHelper.CurrentPosition(10000).ContinueWith(t => t.IsFaulted ? null : (Xamarin.Forms.Maps.Position?)t.Result);
+                    Xamarin.Forms.Maps.Position? pos = await DeviceHelper.CurrentPosition(10000);
                     if (pos != null)
                     {
                         inspectionPhotoUpdateRequest.Latitude = (float)pos.Value.Latitude;

@@ -662,7 +662,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 if (await DeviceHelper.CheckSetLocationPermissionStatus())
                 {
                     // Waits for a fix up to the value passed to CurrentPosition, which is 10000.
-                    Position position = await DeviceHelper.CurrentPosition(10000);
+                    Position? position = await DeviceHelper.CurrentPosition(10000);
                     _userPosition = position;
                 }
             }
