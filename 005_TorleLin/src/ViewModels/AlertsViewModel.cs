@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using TorleLin.Contracts.MyAccount;
 using TorleLin.UI;
@@ -13,60 +12,465 @@ namespace TorleLin.ViewModels
     /// </summary>
     public class AlertsViewModel : BaseViewModel
     {
+        #region Variables
         private readonly UserProfile _userProfile;
-        private bool _billEmail, _reminderEmail, _receivedEmail, _benefitsEmail, _newsEmail, _tipsEmail;
-        private bool _billText, _reminderText, _receivedText, _cancelText, _claimsText, _submitButtonEnabled;
+        private bool _billEmail;
+        private bool _reminderEmail;
+        private bool _receivedEmail;
+        private bool _benefitsEmail;
+        private bool _newsEmail;
+        private bool _tipsEmail;
+        private bool _billText;
+        private bool _reminderText;
+        private bool _receivedText;
+        private bool _cancelText;
+        private bool _claimsText;
+        private bool _submitButtonEnabled;
+        #endregion
 
-        public bool ShowCheckedBillingAlertEmail { get => _billEmail; set => Set(ref _billEmail, value); }
-        public bool ShowCheckedPaymentReminderEmail { get => _reminderEmail; set => Set(ref _reminderEmail, value); }
-        public bool ShowCheckedPaymentReceivedEmail { get => _receivedEmail; set => Set(ref _receivedEmail, value); }
-        public bool ShowCheckedBenefitsEmail { get => _benefitsEmail; set => Set(ref _benefitsEmail, value); }
-        public bool ShowCheckedNewsEmail { get => _newsEmail; set => Set(ref _newsEmail, value); }
-        public bool ShowCheckedTipsEmail { get => _tipsEmail; set => Set(ref _tipsEmail, value); }
-        public bool ShowCheckedBillingAlertText { get => _billText; set => Set(ref _billText, value); }
-        public bool ShowCheckedPaymentReminderText { get => _reminderText; set => Set(ref _reminderText, value); }
-        public bool ShowCheckedPaymentReceivedText { get => _receivedText; set => Set(ref _receivedText, value); }
-        public bool ShowCheckedPolicyCancelText { get => _cancelText; set => Set(ref _cancelText, value); }
-        public bool ShowCheckedClaimsStatusText { get => _claimsText; set => Set(ref _claimsText, value); }
-        public bool SubmitButtonEnabled { get => _submitButtonEnabled; set => Set(ref _submitButtonEnabled, value); }
+        #region Properties
+        public bool ShowCheckedBillingAlertEmail
+        {
+            get
+            {
+                return _billEmail;
+            }
+            set
+            {
+                if (_billEmail == value) return;
+                _billEmail = value;
+                this.OnPropertyChanged("ShowCheckedBillingAlertEmail");
+            }
+        }
 
-        public string BillingAlertsLabelText => "My bill is ready";
-        public string PaymentReminderLabelText => "Payment reminder";
-        public string PaymentReceivedLabelText => "Payment received";
-        public string PolicyCancelLabelText => "Policy cancellation notice";
-        public string ClaimsStatusLabelText => "Claim status updates";
-        public string MarketingHeaderLabel => "News and offers";
-        public string MarketingBenefitsLabelText => "Benefits and discounts";
-        public string MarketingNewsLabelText => "Company news";
-        public string MarketingTipsLabelText => "Safety tips";
-        public string SelectAllEmailsText => AllEmails ? "Clear all" : "Select all";
-        public string SelectAllTextsText => AllTexts ? "Clear all" : "Select all";
-        public bool ShowSelectAllEmails => true;
-        public bool ShowSelectAllTexts => EnableTextAlerts;
-        public bool EnableTextAlerts => _userProfile.HasVerifiedMobileNumber;
-        public bool ShowTextVerifyInstructions => !EnableTextAlerts;
-        public double TextStackOpacity => EnableTextAlerts ? 1 : 0.5;
-        public bool ClaimsTextPreferenceEnabled => AppSelectOptions.ClaimsTextPreferenceEnabled;
-        public FormattedString NotificationsInfoText => new FormattedString { Spans = { new Span { Text = $"E-mails are sent to {_userProfile.Email}. Texts are sent to {_userProfile.MobilePhone}; message and data rates may apply." } } };
-        public FormattedString PrivacyAndTermsText => new FormattedString { Spans = { new Span { Text = "Reply STOP to any text to stop text alerts." } } };
+        public bool ShowCheckedPaymentReminderEmail
+        {
+            get
+            {
+                return _reminderEmail;
+            }
+            set
+            {
+                if (_reminderEmail == value) return;
+                _reminderEmail = value;
+                this.OnPropertyChanged("ShowCheckedPaymentReminderEmail");
+            }
+        }
 
-        public Command MyBillEmailCommand => Toggle(() => ShowCheckedBillingAlertEmail = !ShowCheckedBillingAlertEmail);
-        public Command PaymentReminderEmailCommand => Toggle(() => ShowCheckedPaymentReminderEmail = !ShowCheckedPaymentReminderEmail);
-        public Command PaymentReceivedEmailCommand => Toggle(() => ShowCheckedPaymentReceivedEmail = !ShowCheckedPaymentReceivedEmail);
-        public Command MarketingBenefitsEmailCommand => Toggle(() => ShowCheckedBenefitsEmail = !ShowCheckedBenefitsEmail);
-        public Command MarketingNewsEmailCommand => Toggle(() => ShowCheckedNewsEmail = !ShowCheckedNewsEmail);
-        public Command MarketingTipsEmailCommand => Toggle(() => ShowCheckedTipsEmail = !ShowCheckedTipsEmail);
-        public Command BillingAlertsTextCommand => Toggle(() => ShowCheckedBillingAlertText = !ShowCheckedBillingAlertText);
-        public Command PaymentReminderTextCommand => Toggle(() => ShowCheckedPaymentReminderText = !ShowCheckedPaymentReminderText);
-        public Command PaymentReceivedTextCommand => Toggle(() => ShowCheckedPaymentReceivedText = !ShowCheckedPaymentReceivedText);
-        public Command PolicyCancelTextCommand => Toggle(() => ShowCheckedPolicyCancelText = !ShowCheckedPolicyCancelText);
-        public Command ClaimsStatusTextCommand => Toggle(() => ShowCheckedClaimsStatusText = !ShowCheckedClaimsStatusText);
-        public Command SelectAllEmailsCommand => Toggle(() => SetEmails(!AllEmails));
-        public Command SelectAllTextsCommand => Toggle(() => SetTexts(!AllTexts));
+        public bool ShowCheckedPaymentReceivedEmail
+        {
+            get
+            {
+                return _receivedEmail;
+            }
+            set
+            {
+                if (_receivedEmail == value) return;
+                _receivedEmail = value;
+                this.OnPropertyChanged("ShowCheckedPaymentReceivedEmail");
+            }
+        }
+
+        public bool ShowCheckedBenefitsEmail
+        {
+            get
+            {
+                return _benefitsEmail;
+            }
+            set
+            {
+                if (_benefitsEmail == value) return;
+                _benefitsEmail = value;
+                this.OnPropertyChanged("ShowCheckedBenefitsEmail");
+            }
+        }
+
+        public bool ShowCheckedNewsEmail
+        {
+            get
+            {
+                return _newsEmail;
+            }
+            set
+            {
+                if (_newsEmail == value) return;
+                _newsEmail = value;
+                this.OnPropertyChanged("ShowCheckedNewsEmail");
+            }
+        }
+
+        public bool ShowCheckedTipsEmail
+        {
+            get
+            {
+                return _tipsEmail;
+            }
+            set
+            {
+                if (_tipsEmail == value) return;
+                _tipsEmail = value;
+                this.OnPropertyChanged("ShowCheckedTipsEmail");
+            }
+        }
+
+        public bool ShowCheckedBillingAlertText
+        {
+            get
+            {
+                return _billText;
+            }
+            set
+            {
+                if (_billText == value) return;
+                _billText = value;
+                this.OnPropertyChanged("ShowCheckedBillingAlertText");
+            }
+        }
+
+        public bool ShowCheckedPaymentReminderText
+        {
+            get
+            {
+                return _reminderText;
+            }
+            set
+            {
+                if (_reminderText == value) return;
+                _reminderText = value;
+                this.OnPropertyChanged("ShowCheckedPaymentReminderText");
+            }
+        }
+
+        public bool ShowCheckedPaymentReceivedText
+        {
+            get
+            {
+                return _receivedText;
+            }
+            set
+            {
+                if (_receivedText == value) return;
+                _receivedText = value;
+                this.OnPropertyChanged("ShowCheckedPaymentReceivedText");
+            }
+        }
+
+        public bool ShowCheckedPolicyCancelText
+        {
+            get
+            {
+                return _cancelText;
+            }
+            set
+            {
+                if (_cancelText == value) return;
+                _cancelText = value;
+                this.OnPropertyChanged("ShowCheckedPolicyCancelText");
+            }
+        }
+
+        public bool ShowCheckedClaimsStatusText
+        {
+            get
+            {
+                return _claimsText;
+            }
+            set
+            {
+                if (_claimsText == value) return;
+                _claimsText = value;
+                this.OnPropertyChanged("ShowCheckedClaimsStatusText");
+            }
+        }
+
+        public bool SubmitButtonEnabled
+        {
+            get
+            {
+                return _submitButtonEnabled;
+            }
+            set
+            {
+                if (_submitButtonEnabled == value) return;
+                _submitButtonEnabled = value;
+                this.OnPropertyChanged("SubmitButtonEnabled");
+            }
+        }
+
+        public string BillingAlertsLabelText
+        {
+            get
+            {
+                return "My bill is ready";
+            }
+        }
+
+        public string PaymentReminderLabelText
+        {
+            get
+            {
+                return "Payment reminder";
+            }
+        }
+
+        public string PaymentReceivedLabelText
+        {
+            get
+            {
+                return "Payment received";
+            }
+        }
+
+        public string PolicyCancelLabelText
+        {
+            get
+            {
+                return "Policy cancellation notice";
+            }
+        }
+
+        public string ClaimsStatusLabelText
+        {
+            get
+            {
+                return "Claim status updates";
+            }
+        }
+
+        public string MarketingHeaderLabel
+        {
+            get
+            {
+                return "News and offers";
+            }
+        }
+
+        public string MarketingBenefitsLabelText
+        {
+            get
+            {
+                return "Benefits and discounts";
+            }
+        }
+
+        public string MarketingNewsLabelText
+        {
+            get
+            {
+                return "Company news";
+            }
+        }
+
+        public string MarketingTipsLabelText
+        {
+            get
+            {
+                return "Safety tips";
+            }
+        }
+
+        public string SelectAllEmailsText
+        {
+            get
+            {
+                return AllEmails ? "Clear all" : "Select all";
+            }
+        }
+
+        public string SelectAllTextsText
+        {
+            get
+            {
+                return AllTexts ? "Clear all" : "Select all";
+            }
+        }
+
+        public bool ShowSelectAllEmails
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        public bool ShowSelectAllTexts
+        {
+            get
+            {
+                return EnableTextAlerts;
+            }
+        }
+
+        public bool EnableTextAlerts
+        {
+            get
+            {
+                return _userProfile.HasVerifiedMobileNumber;
+            }
+        }
+
+        public bool ShowTextVerifyInstructions
+        {
+            get
+            {
+                return !EnableTextAlerts;
+            }
+        }
+
+        public double TextStackOpacity
+        {
+            get
+            {
+                return EnableTextAlerts ? 1 : 0.5;
+            }
+        }
+
+        public bool ClaimsTextPreferenceEnabled
+        {
+            get
+            {
+                return AppSelectOptions.ClaimsTextPreferenceEnabled;
+            }
+        }
+
+        public FormattedString NotificationsInfoText
+        {
+            get
+            {
+                return new FormattedString { Spans = { new Span { Text = $"E-mails are sent to {_userProfile.Email}. Texts are sent to {_userProfile.MobilePhone}; message and data rates may apply." } } };
+            }
+        }
+
+        public FormattedString PrivacyAndTermsText
+        {
+            get
+            {
+                return new FormattedString { Spans = { new Span { Text = "Reply STOP to any text to stop text alerts." } } };
+            }
+        }
+
+        public Command MyBillEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedBillingAlertEmail = !ShowCheckedBillingAlertEmail);
+            }
+        }
+
+        public Command PaymentReminderEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedPaymentReminderEmail = !ShowCheckedPaymentReminderEmail);
+            }
+        }
+
+        public Command PaymentReceivedEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedPaymentReceivedEmail = !ShowCheckedPaymentReceivedEmail);
+            }
+        }
+
+        public Command MarketingBenefitsEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedBenefitsEmail = !ShowCheckedBenefitsEmail);
+            }
+        }
+
+        public Command MarketingNewsEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedNewsEmail = !ShowCheckedNewsEmail);
+            }
+        }
+
+        public Command MarketingTipsEmailCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedTipsEmail = !ShowCheckedTipsEmail);
+            }
+        }
+
+        public Command BillingAlertsTextCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedBillingAlertText = !ShowCheckedBillingAlertText);
+            }
+        }
+
+        public Command PaymentReminderTextCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedPaymentReminderText = !ShowCheckedPaymentReminderText);
+            }
+        }
+
+        public Command PaymentReceivedTextCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedPaymentReceivedText = !ShowCheckedPaymentReceivedText);
+            }
+        }
+
+        public Command PolicyCancelTextCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedPolicyCancelText = !ShowCheckedPolicyCancelText);
+            }
+        }
+
+        public Command ClaimsStatusTextCommand
+        {
+            get
+            {
+                return Toggle(() => ShowCheckedClaimsStatusText = !ShowCheckedClaimsStatusText);
+            }
+        }
+
+        public Command SelectAllEmailsCommand
+        {
+            get
+            {
+                return Toggle(() => SetEmails(!AllEmails));
+            }
+        }
+
+        public Command SelectAllTextsCommand
+        {
+            get
+            {
+                return Toggle(() => SetTexts(!AllTexts));
+            }
+        }
+
         public Command SubmitCommand { get; }
 
-        private bool AllEmails => _billEmail && _reminderEmail && _receivedEmail && _benefitsEmail && _newsEmail && _tipsEmail;
-        private bool AllTexts => _billText && _reminderText && _receivedText && _cancelText && (_claimsText || !ClaimsTextPreferenceEnabled);
+        private bool AllEmails
+        {
+            get
+            {
+                return _billEmail && _reminderEmail && _receivedEmail && _benefitsEmail && _newsEmail && _tipsEmail;
+            }
+        }
+
+        private bool AllTexts
+        {
+            get
+            {
+                return _billText && _reminderText && _receivedText && _cancelText && (_claimsText || !ClaimsTextPreferenceEnabled);
+            }
+        }
+        #endregion
 
         public AlertsViewModel(INavigation navigation, UserProfile userProfile) : base(navigation)
         {
@@ -88,24 +492,22 @@ namespace TorleLin.ViewModels
             _claimsText = IsTextMessageType(userProfile.AlertClaimsStatus);
         }
 
-        private void Set(ref bool field, bool value, [CallerMemberName] string name = null)
+        private Command Toggle(Action change)
         {
-            if (field == value) return;
-            field = value;
-            OnPropertyChanged(name);
+            return new Command(() =>
+            {
+                change();
+                SubmitButtonEnabled = true;
+                OnPropertyChanged(nameof(SelectAllEmailsText));
+                OnPropertyChanged(nameof(SelectAllTextsText));
+            });
         }
 
-        private Command Toggle(Action change) => new Command(() =>
+        private void SetEmails(bool value)
         {
-            change();
-            SubmitButtonEnabled = true;
-            OnPropertyChanged(nameof(SelectAllEmailsText));
-            OnPropertyChanged(nameof(SelectAllTextsText));
-        });
-
-        private void SetEmails(bool value) =>
             ShowCheckedBillingAlertEmail = ShowCheckedPaymentReminderEmail = ShowCheckedPaymentReceivedEmail =
             ShowCheckedBenefitsEmail = ShowCheckedNewsEmail = ShowCheckedTipsEmail = value;
+        }
 
         private void SetTexts(bool value)
         {
@@ -113,11 +515,15 @@ namespace TorleLin.ViewModels
             ShowCheckedClaimsStatusText = value && ClaimsTextPreferenceEnabled;
         }
 
-        private static bool HasEmail(MessageDeliveryType type) =>
-            type == MessageDeliveryType.Email || type == MessageDeliveryType.EmailAndTextMessage;
+        private static bool HasEmail(MessageDeliveryType type)
+        {
+            return type == MessageDeliveryType.Email || type == MessageDeliveryType.EmailAndTextMessage;
+        }
 
-        private static MessageDeliveryType Delivery(bool email, bool text) =>
-            email && text ? MessageDeliveryType.EmailAndTextMessage : email ? MessageDeliveryType.Email : text ? MessageDeliveryType.TextMessage : MessageDeliveryType.None;
+        private static MessageDeliveryType Delivery(bool email, bool text)
+        {
+            return email && text ? MessageDeliveryType.EmailAndTextMessage : email ? MessageDeliveryType.Email : text ? MessageDeliveryType.TextMessage : MessageDeliveryType.None;
+        }
 
         private async Task SubmitClicked()
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using TorleLin.Helpers;
@@ -18,34 +17,236 @@ namespace TorleLin.ViewModels.FindAgentViewModels
     /// </summary>
     public class FindAgentPageViewModel : BaseViewModel
     {
-        private string _searchText, _countStart, _countEnd, _agenciesResponse;
-        private int _page, _countstart, _countend;
-        private bool _errorResult, _isVisibleShowingResults, _isVisibleBack, _isVisibleNext, _showMapStack, _isShowingUser;
+        #region Variables
+        private string _searchText;
+        private string _countStart;
+        private string _countEnd;
+        private string _agenciesResponse;
+        private int _page;
+        private int _countstart;
+        private int _countend;
+        private bool _errorResult;
+        private bool _isVisibleShowingResults;
+        private bool _isVisibleBack;
+        private bool _isVisibleNext;
+        private bool _showMapStack;
+        private bool _isShowingUser;
         private ObservableCollection<AgencyInformation> _agencyInfoList = new ObservableCollection<AgencyInformation>();
         private Position? _userPosition;
+        #endregion
 
-        public string SearchText { get => _searchText; set => Set(ref _searchText, value); }
-        public string CountStart { get => _countStart; set => Set(ref _countStart, value); }
-        public string CountEnd { get => _countEnd; set => Set(ref _countEnd, value); }
-        public string AgenciesResponse { get => _agenciesResponse; set => Set(ref _agenciesResponse, value); }
-        public bool ErrorResult { get => _errorResult; set => Set(ref _errorResult, value); }
-        public bool IsVisibleShowingResults { get => _isVisibleShowingResults; set => Set(ref _isVisibleShowingResults, value); }
-        public bool IsVisibleBack { get => _isVisibleBack; set => Set(ref _isVisibleBack, value); }
-        public bool IsVisibleNext { get => _isVisibleNext; set => Set(ref _isVisibleNext, value); }
-        public bool ShowMapStack { get => _showMapStack; set => Set(ref _showMapStack, value); }
-        public bool IsShowingUser { get => _isShowingUser; set => Set(ref _isShowingUser, value); }
-        public ObservableCollection<AgencyInformation> AgencyInfoList { get => _agencyInfoList; set => Set(ref _agencyInfoList, value); }
+        #region Properties
+        public string SearchText
+        {
+            get => _searchText;
+            set
+            {
+                if (string.Equals(_searchText, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+
+                _searchText = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public string CountStart
+        {
+            get => _countStart;
+            set
+            {
+                if (string.Equals(_countStart, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+
+                _countStart = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public string CountEnd
+        {
+            get => _countEnd;
+            set
+            {
+                if (string.Equals(_countEnd, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+
+                _countEnd = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public string AgenciesResponse
+        {
+            get => _agenciesResponse;
+            set
+            {
+                if (string.Equals(_agenciesResponse, value, StringComparison.Ordinal))
+                {
+                    return;
+                }
+
+                _agenciesResponse = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool ErrorResult
+        {
+            get => _errorResult;
+            set
+            {
+                if (_errorResult == value)
+                {
+                    return;
+                }
+
+                _errorResult = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool IsVisibleShowingResults
+        {
+            get => _isVisibleShowingResults;
+            set
+            {
+                if (_isVisibleShowingResults == value)
+                {
+                    return;
+                }
+
+                _isVisibleShowingResults = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool IsVisibleBack
+        {
+            get => _isVisibleBack;
+            set
+            {
+                if (_isVisibleBack == value)
+                {
+                    return;
+                }
+
+                _isVisibleBack = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool IsVisibleNext
+        {
+            get => _isVisibleNext;
+            set
+            {
+                if (_isVisibleNext == value)
+                {
+                    return;
+                }
+
+                _isVisibleNext = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool ShowMapStack
+        {
+            get => _showMapStack;
+            set
+            {
+                if (_showMapStack == value)
+                {
+                    return;
+                }
+
+                _showMapStack = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public bool IsShowingUser
+        {
+            get => _isShowingUser;
+            set
+            {
+                if (_isShowingUser == value)
+                {
+                    return;
+                }
+
+                _isShowingUser = value;
+                OnPropertyChanged();
+            }
+        }
+
+        public ObservableCollection<AgencyInformation> AgencyInfoList
+        {
+            get => _agencyInfoList;
+            set
+            {
+                if (Equals(_agencyInfoList, value))
+                {
+                    return;
+                }
+
+                _agencyInfoList = value;
+                OnPropertyChanged();
+            }
+        }
+
         public bool MoreResultsAvailable { get; set; }
-        public ImageSource PhoneNumberImage { get; }
-        public ImageSource DirectionsImage { get; }
-        public ImageSource MonitorImage { get; }
-        public ICommand SearchButtonClicked { get; }
-        public ICommand BackCommand { get; }
-        public ICommand NextCommand { get; }
-        public Command WebsiteUrCommand => new Command(p => { if (p != null) Device.OpenUri(new Uri(p.ToString())); });
-        public Command PhoneNumberCommand => new Command(p => CallPhoneNumber(p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "")));
-        public Command ShowDirectionsCommand => new Command(p => DeviceHelper.OpenMapAppForAddress(p.ToString()));
 
+        public ImageSource PhoneNumberImage { get; }
+
+        public ImageSource DirectionsImage { get; }
+
+        public ImageSource MonitorImage { get; }
+
+        public ICommand SearchButtonClicked { get; }
+
+        public ICommand BackCommand { get; }
+
+        public ICommand NextCommand { get; }
+
+        public Command WebsiteUrCommand
+        {
+            get
+            {
+                return new Command(p =>
+                {
+                    if (p != null)
+                    {
+                        Device.OpenUri(new Uri(p.ToString()));
+                    }
+                });
+            }
+        }
+
+        public Command PhoneNumberCommand
+        {
+            get
+            {
+                return new Command(p => CallPhoneNumber(p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "")));
+            }
+        }
+
+        public Command ShowDirectionsCommand
+        {
+            get
+            {
+                return new Command(p => DeviceHelper.OpenMapAppForAddress(p.ToString()));
+            }
+        }
+        #endregion
+
+        #region Constructors
         public FindAgentPageViewModel(INavigation navigation) : base(navigation)
         {
             IsBusy = false;
@@ -62,14 +263,9 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             BackCommand = new Command(async () => await OnPageCommandClicked(-1));
             NextCommand = new Command(async () => await OnPageCommandClicked(1));
         }
+        #endregion
 
-        private void Set<T>(ref T field, T value, [CallerMemberName] string name = null)
-        {
-            if (Equals(field, value)) return;
-            field = value;
-            OnPropertyChanged(name);
-        }
-
+        #region Private Methods
         private void SetPageCount()
         {
             _countstart = 1;
@@ -191,5 +387,6 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             }
             return list;
         }
+        #endregion
     }
 }
