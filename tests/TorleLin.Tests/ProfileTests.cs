@@ -158,6 +158,11 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: Change password");
             Assert.Contains("All data is read-only while impersonating users.", Phone.Do("tap", "button: Update password"));
             Phone.Answer("Ok");
+            Steps.Back();
+            Phone.Do("tap", "tap: Notifications");
+            Phone.Do("tap", "tap: Select all");
+            Assert.Contains("All data is read-only while impersonating users.", Phone.Do("tap", "button: Update settings"));
+            Phone.Answer("Ok");
 
             Phone.Do("tap", "toolbar: Menu");
             Assert.Contains("pat.jones@example.com", Phone.WaitFor("pat.jones@example.com"));

@@ -527,6 +527,12 @@ namespace TorleLin.ViewModels
 
         private async Task SubmitClicked()
         {
+            if (IsReadOnly)
+            {
+                await DisplayAlertAsync("Message", "All data is read-only while impersonating users.", "Ok");
+                return;
+            }
+
             IsBusy = true;
             try
             {
