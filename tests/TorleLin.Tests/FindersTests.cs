@@ -68,6 +68,7 @@ namespace TorleLin.Tests
             Assert.Equal("/finder/repairshops?search=Short%20North&zip=0&page=1", LastSent);
             Assert.Contains("Short North Auto Body", text);
             Assert.DoesNotContain("Downtown Collision Center", text);
+            Assert.DoesNotContain("button: Next", text);
             Assert.Contains("No shops found based on your search criteria.", Search("zzzz"));
         }
 
@@ -108,9 +109,11 @@ namespace TorleLin.Tests
             var text = Search("Buckeye & Co");
             Assert.Equal("/finder/agents?search=Buckeye%20%26%20Co&zip=0&page=1", LastSent);
             Assert.Contains("No agents found based on your search criteria.", text);
-            Assert.Contains("Lakeside Insurance Agency", Search("insurance agency"));
+            var few = Search("insurance agency");
+            Assert.Contains("Lakeside Insurance Agency", few);
+            Assert.DoesNotContain("button: Next", few);
 
-            Phone.Do("tap", "row: Lakeside");
+            Assert.DoesNotContain("0 mi", Phone.Do("tap", "row: Lakeside"));
             Assert.IsType<AgencyInformationPage>(Phone.Page);
             Assert.Contains("open tel:14195550148", Steps.Opened(() => Phone.Do("tap", "tap: 4195550148")));
             Assert.Contains("open geo:0,0?q=300+Madison+Avenue+Toledo%2C+OH+43604", Steps.Opened(() => Phone.Do("tap", "tap: Directions")));

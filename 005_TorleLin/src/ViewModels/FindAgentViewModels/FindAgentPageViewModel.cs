@@ -271,7 +271,6 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             _countstart = 1;
             _countend = 10;
             IsVisibleBack = false;
-            IsVisibleNext = true;
             CountStart = $"{_countstart}";
             CountEnd = $"{_countend}";
         }
@@ -302,6 +301,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             try
             {
                 await DoSearch(_page);
+                IsVisibleNext = MoreResultsAvailable && AgencyInfoList.Any();
             }
             catch (Exception)
             {

@@ -430,7 +430,6 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             _countstart = 1;
             _countend = 10;
             IsVisibleBack = false;
-            IsVisibleNext = true;
         }
 
         private void SetPageCount()
@@ -541,6 +540,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             try
             {
                 await DoSearch(_page);
+                IsVisibleNext = MoreResultsAvailable && RepairShopInfoList.Any();
             }
             catch (Exception)
             {
