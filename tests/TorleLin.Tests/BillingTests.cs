@@ -94,6 +94,7 @@ namespace TorleLin.Tests
             Assert.Contains("Policy This policy was cancelled on 11/15/2026.", cancelled);
             Assert.Contains("Brameren Insurance Customer Support", cancelled);
             Assert.DoesNotContain("View billing schedule", cancelled);
+            Assert.Contains("open geo:0,0?q=250+N+High+Street+Columbus%2C+OH+43215", Steps.Opened(() => Phone.Do("tap", "tap: 250 N High Street")));
         }
 
         [Fact]

@@ -1041,6 +1041,8 @@ namespace TorleLin.ViewModels
             CallPhoneNumber(phoneNumber);
         });
 
+        public Command UrlAgentLocationClicked => new Command(ShowDirections);
+
         /// <summary>
         /// Opens the payment schedule for one policy number taken from the linked-policies list.
         /// IsBusy is set before the await and is always cleared in finally, even on error.
