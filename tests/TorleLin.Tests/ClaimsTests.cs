@@ -92,7 +92,7 @@ namespace TorleLin.Tests
             foreach (var text in new[] { "REPORT A CLAIM", "8005550111", "8005550112", "Safelite website", "Personal Auto" })
                 Assert.Contains(text, report);
 
-            Phone.Do("tap", "tap: [auto.png] Personal Auto");
+            Assert.Contains("[1] button: No", Phone.Do("tap", "tap: [auto.png] Personal Auto"));
             var form = Phone.Do("tap", "button: No");
             Assert.IsType<SubmitClaimPage>(Phone.Page);
             Assert.Contains("[2] entry \"\": pat.jones@example.com", form);
