@@ -140,6 +140,9 @@ namespace TorleLin.Tests
             Phone.Start();
             Assert.Contains("The e-mail address or password you entered is incorrect.", Phone.SignIn("", "Passw0rd!"));
             Assert.IsType<LoginPage>(Phone.Page);
+            var signingIn = Phone.SignIn("pat.jones@example.com", "Passw0rd!");
+            Assert.Contains("Touch Id Settings", signingIn);
+            Assert.DoesNotContain("is incorrect", signingIn);
         }
 
         [Fact]
