@@ -47,6 +47,7 @@ namespace TorleLin.Tests
             Assert.Contains("Passwords don't match", Phone.Do("type", "4", "Abcdefgh1!y"));
             Phone.Do("type", "4", "Abcdefgh1!x");
             Assert.Contains("Check your inbox", Phone.Do("tap", "button: Finish"));
+            Assert.Contains("[paper_airplane.png]", Phone.Screen);
             Assert.Contains("entry \"Email\": chris.doe@example.com", Phone.Do("tap", "button: OK"));
 
             Phone.SignIn("chris.doe@example.com", "Abcdefgh1!x");
@@ -59,6 +60,7 @@ namespace TorleLin.Tests
         {
             Phone.Start();
             Assert.Contains("We couldn't find a policy with that number", FindPolicy("Z9999999"));
+            Assert.Contains("[registration_failed.png]", Phone.Screen);
             Phone.Do("tap", "button: Try again");
             Phone.Do("type", "entry", "A1000007");
             Phone.Do("tap", "button: Next");
@@ -69,6 +71,7 @@ namespace TorleLin.Tests
             Phone.Start();
             FindPolicy("A1000001");
             Assert.Contains("An account is already registered for this policy", Verify("1980-04-12", "43215"));
+            Assert.Contains("[registration_exists.png]", Phone.Screen);
             Phone.Do("tap", "button: Log in");
             Assert.IsType<LoginPage>(Phone.Page);
         }
