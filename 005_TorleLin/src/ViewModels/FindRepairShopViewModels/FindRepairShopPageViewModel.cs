@@ -430,7 +430,6 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             _countstart = 1;
             _countend = 10;
             IsVisibleBack = false;
-            IsVisibleNext = true;
         }
 
         private void SetPageCount()
@@ -541,6 +540,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             try
             {
                 await DoSearch(_page);
+                IsVisibleNext = MoreResultsAvailable && RepairShopInfoList.Any();
             }
             catch (Exception)
             {
@@ -662,7 +662,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 if (await DeviceHelper.CheckSetLocationPermissionStatus())
                 {
                     // Waits for a fix up to the value passed to CurrentPosition, which is 10000.
-                    Position position = await DeviceHelper.CurrentPosition(10000);
+                    Position? position = await DeviceHelper.CurrentPosition(10000);
                     _userPosition = position;
                 }
             }
