@@ -87,6 +87,7 @@ namespace TorleLin.Tests
             Assert.Equal("Dublin Auto Body", map.Pins[0].Label);
             Steps.OnLoop(() => map.Pins[0].SendMarkerClick());
             Assert.IsType<RepairShopInformationPage>(Phone.Page);
+            Assert.Contains("Dublin, OH 43017 1 mi", Phone.Screen);
             Assert.Contains("open tel:16145550167", Steps.Opened(() => Phone.Do("tap", "tap: 6145550167")));
             Assert.Contains("open geo:0,0?q=6000+Frantz+Road+Dublin%2C+OH+43017", Steps.Opened(() => Phone.Do("tap", "tap: Directions")));
             Assert.Contains("/pages/home", Steps.Opened(() => Phone.Do("tap", "tap: Website")));

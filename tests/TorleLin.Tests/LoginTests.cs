@@ -170,6 +170,8 @@ namespace TorleLin.Tests
             Phone.Start(restart: true);
             Assert.Contains("fingerprint dialog", Phone.Screen);
             Assert.Contains("tabs: 1 Policies *", Phone.Answer("touch the sensor"));
+            Phone.Start(restart: true);
+            Assert.Contains("We could not authenticate you", Phone.Answer("touch it with another finger"));
         }
 
         [Fact]

@@ -531,6 +531,7 @@ namespace TorleLin.ViewModels
                 }
                 else
                 {
+                    ErrorResult = true;
                     LoginResponse = "We could not authenticate you. Try email and password?";
                 }
             }

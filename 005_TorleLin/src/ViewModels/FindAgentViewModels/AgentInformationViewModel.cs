@@ -128,6 +128,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
                 Name = selectedagency.Name,
                 AddressLine1 = selectedagency.AddressLine1,
                 Distance = selectedagency.Distance ?? "",
+                ShowDistance = selectedagency.ShowDistance,
                 AddressLine2 = selectedagency.AddressLine2,
                 PhoneNumber = selectedagency.PhoneNumber,
                 WebsiteUrl = selectedagency.WebsiteUrl,

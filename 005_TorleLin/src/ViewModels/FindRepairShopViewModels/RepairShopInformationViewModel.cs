@@ -114,7 +114,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
         #region Methods
         /// <summary>
         /// Copies the selected shop into a new item; a null Distance becomes an empty string so the
-        /// view never binds null. ShowDistance is not copied.
+        /// view never binds null.
         /// </summary>
         private void RepairShopInformation(RepairShopInformation selectedRepairShop)
         { 
@@ -128,6 +128,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 Name = selectedRepairShop.Name,
                 AddressLine1 = selectedRepairShop.AddressLine1,
                 Distance = selectedRepairShop.Distance ?? "",
+                ShowDistance = selectedRepairShop.ShowDistance,
                 AddressLine2 = selectedRepairShop.AddressLine2,
                 PhoneNumber = selectedRepairShop.PhoneNumber,
                 WebsiteUrl = selectedRepairShop.WebsiteUrl,
