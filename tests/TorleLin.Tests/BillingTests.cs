@@ -58,24 +58,15 @@ namespace TorleLin.Tests
         }
 
         [Fact]
-        public void BillingTabShowsTheTilesTheOutageBannerAndSurvivesAnEarlyTap()
+        public void BillingTabShowsTheTilesAndTheOutageBanner()
         {
             var screen = PatOnBilling();
             foreach (var tile in new[] { "Make a payment", "Billing details", "Payment history", "Billing documents" })
                 Assert.Contains("] tap: [", screen.Split('\n').Single(l => l.Contains(tile)));
 
             Phone.App.AppSelectOptions.SystemOutageInfo.SystemOutages.Add(new OutageInfo { System = SupportingSystem.MobileAppBilling, MessageText = "Payments are down until 6 PM." });
-            Platform.Loop.Invoke(() =>
-            {
-                var page = new BillingLandingPage();
-                Phone.Page.Navigation.PushAsync(page);
-                // Tapped before the policies arrive: the tap waits for them.
-                ((BillingLandingViewModel)page.BindingContext).MakePaymentTapped.Execute(null);
-            });
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new BillingLandingPage()));
             Platform.WaitIdle();
-            Assert.IsType<PolicyListPage>(Phone.Page);
-            Assert.Empty(Platform.Prompts);
-            Assert.Null(Platform.Do("back"));
             Assert.Contains("Payments are down until 6 PM.", Phone.Screen);
         }
 

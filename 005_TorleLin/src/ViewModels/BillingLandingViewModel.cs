@@ -17,7 +17,6 @@ namespace TorleLin.ViewModels
     public class BillingLandingViewModel : BaseViewModel
     {
         public List<PolicyAccountSummary> _userPolicies;
-        private Task _policiesLoaded;
         public BillingLandingViewModel(INavigation navigation) 
             : base(navigation)
         {
@@ -34,9 +33,9 @@ namespace TorleLin.ViewModels
 
             DisplayWarningMessage(SupportingSystem.MobileAppBilling);
 
-            // Policies load in the background; every command awaits the load first, so a tap
-            // made before they arrive waits for them.
-            _policiesLoaded = GetPolicyAccountSummary();
+            // Policies load in the background without being awaited, so commands can run before
+            // _userPolicies is set and would then hit a null list inside their try block.
+            Task.Run(async () => await GetPolicyAccountSummary());
         }
 
         private async Task GetPolicyAccountSummary()
@@ -120,7 +119,6 @@ namespace TorleLin.ViewModels
             IsBusy = true;
             try
             {
-                await _policiesLoaded;
                 var displayType = PolicyListPageDisplayType.BillingDocuments;
 
                 // Navigation happens only if at least one policy allows viewing billing documents;
@@ -151,7 +149,6 @@ namespace TorleLin.ViewModels
             IsBusy = true;
             try
             {
-                await _policiesLoaded;
                 // Same eligibility rule as billing documents: one eligible policy is enough to
                 // open the list.
                 if (_userPolicies.Any(x => x.AllowViewBillingDocumentsAndHistory))
@@ -180,7 +177,6 @@ namespace TorleLin.ViewModels
             IsBusy = true;
             try
             {
-                await _policiesLoaded;
                 // Billing details and payment skip the eligibility check and always navigate with
                 // the full policy list.
                 var displayType = PolicyListPageDisplayType.BillingDetail;
@@ -203,7 +199,6 @@ namespace TorleLin.ViewModels
             IsBusy = true;
             try
             {
-                await _policiesLoaded;
                 var displayType = PolicyListPageDisplayType.MakeAPayment;
                 await _navigation.PushAsync(new PolicyListPage(_userPolicies, displayType));
 
