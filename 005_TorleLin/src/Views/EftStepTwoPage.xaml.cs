@@ -14,7 +14,6 @@ namespace TorleLin.Views
         public EftStepTwoPage(PolicyAccountSummary policyAccountSummary, EftType eftType, EftSetupAccountInfo eftSetupAccountInfo, EftSetupVerifyInfo eftSetupVerifyInfo)
         {
             InitializeComponent();
-            lstpolicies.ItemTemplate = CreatePolicyItemTemplate();
 
             // Every XAML binding on this page, including the commands, resolves against
             // the view model.
