@@ -224,6 +224,21 @@ namespace TorleLin.Tests
             Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
         }
 
+        [Fact]
+        public void EftVerifyAndRemovalListTheAccountsPolicies()
+        {
+            Phone.Start();
+            var policies = new System.Collections.Generic.List<BillingAccountPolicy> { new BillingAccountPolicy { Name = "Personal Auto", PolicyNumber = "A1000001" } };
+            var summary = new PolicyAccountSummary { Number = "B6000008", Name = "Business account", ProductIcon = "auto" };
+            var account = new EftSetupAccountInfo { AccountPoliciesVisible = true, AccountPolicies = policies };
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new EftStepTwoPage(summary, Models.EftType.Modify, account, new EftSetupVerifyInfo())));
+            Platform.WaitIdle();
+            Assert.Contains("row: Personal Auto A1000001", Phone.Screen);
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new EftRemovalPage(summary, new RemoveEftInfo { Messages = new(), AccountPoliciesVisible = true, AccountPolicies = policies })));
+            Platform.WaitIdle();
+            Assert.Contains("row: Personal Auto A1000001", Phone.Screen);
+        }
+
         [Theory]
         [InlineData("", "", "123456789", "123456789", "valid routing number")]
         [InlineData("511234567", "511234567", "123456789", "123456789", "valid routing number")]

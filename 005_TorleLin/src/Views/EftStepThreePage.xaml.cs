@@ -545,10 +545,10 @@ namespace TorleLin.Views
         /// Builds each policy row in code: one Grid with the bound Name on the left and
         /// PolicyNumber on the right, wrapped in a ViewCell for the list.
         /// </summary>
-        private sealed class PolicyItemTemplate
+        internal sealed class PolicyItemTemplate
         {
             internal object[] parentValues;
-            internal EftStepThreePage root;
+            internal ContentPage root;
 
             internal object LoadDataTemplate()
             {
