@@ -5,7 +5,6 @@ using TorleLin.Helpers;
 using TorleLin.UI;
 using TorleLin.UI.CustomUI;
 using TorleLin.UI.Themes;
-using TorleLin.ViewModels;
 using TorleLin.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -30,7 +29,6 @@ namespace TorleLin
         public bool IsFaceId { get; set; }
         public bool AllowFeedback { get; set; }
         public bool AllowEftFeedback { get; set; }
-        public EftRemovalViewModel CurrentEftRemovalViewModel { get; set; }
         public int ScreenWidth => (int)(DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density);
         public int ScreenHeight => (int)(DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density);
 
