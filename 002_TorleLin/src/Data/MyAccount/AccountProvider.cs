@@ -32,7 +32,7 @@ namespace TorleLin.Data.MyAccount
         private readonly string _BaseUrlSITIntegrity = "https://testdata.carrier.example/MyAccountServicesIntegrityC4/";
         private readonly string _BaseUrlMocked = "https://testdata.carrier.example/Prism/";
         private readonly string _BaseUrlDev = "https://testdata.carrier.example/MyAccountServicesDEV/";
-        private readonly string _BaseUrlLocalhost = Environment.GetEnvironmentVariable("TORLELIN_LOCALHOST_URL") ?? "http://localhost/MyAccountServices/";
+        private readonly string _BaseUrlLocalhost = Environment.GetEnvironmentVariable("TORLELIN_LOCALHOST_URL") ?? "http://192.168.101.119:80/MyAccountServices/";
         private readonly string _BaseUrlProd = "https://data.carrier.example/MyAccountServices/";
         private readonly string _BaseUrlProdIntegrity = "https://data.carrier.example/MyAccountServicesIntegrity/";
 
