@@ -8,8 +8,8 @@ namespace TorleLin.Views
 {
     /// <summary>
     /// Billing details of one policy or account, or the start of a payment when isMakingPayment
-    /// is set. BillingDetailPage.xaml.cs and .2.xaml.cs hold another app's page of the same name
-    /// and stay out of the build.
+    /// is set. BillingDetailPage.xaml.cs and .2.xaml.cs stay out of the build: their layout is the
+    /// one BillingDetailPage.xaml carries, and the rest names another app's types.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillingDetailPage : ContentPage
@@ -23,10 +23,19 @@ namespace TorleLin.Views
             BindingContext = viewModel;
         }
 
-        async void OnUpdatePaymentTapped(object sender, EventArgs e) => await viewModel.UpdatePaymentItemSelected();
+        async void OnUpdatePaymentTapped(object sender, EventArgs e)
+        {
+            await viewModel.UpdatePaymentItemSelected();
+        }
 
-        async void OnPayNowTapped(object sender, EventArgs e) => await viewModel.PayNowItemSelected();
+        async void OnPayNowTapped(object sender, EventArgs e)
+        {
+            await viewModel.PayNowItemSelected();
+        }
 
-        async void OnTapGestureRecognizerTapped(object sender, EventArgs e) => await viewModel.ItemSelected(((TappedEventArgs)e).Parameter.ToString());
+        async void OnTapGestureRecognizerTapped(object sender, EventArgs e)
+        {
+            await viewModel.ItemSelected(((TappedEventArgs)e).Parameter.ToString());
+        }
     }
 }
