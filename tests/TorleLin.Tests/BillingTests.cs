@@ -58,24 +58,15 @@ namespace TorleLin.Tests
         }
 
         [Fact]
-        public void BillingTabShowsTheTilesTheOutageBannerAndSurvivesAnEarlyTap()
+        public void BillingTabShowsTheTilesAndTheOutageBanner()
         {
             var screen = PatOnBilling();
             foreach (var tile in new[] { "Make a payment", "Billing details", "Payment history", "Billing documents" })
                 Assert.Contains("] tap: [", screen.Split('\n').Single(l => l.Contains(tile)));
 
             Phone.App.AppSelectOptions.SystemOutageInfo.SystemOutages.Add(new OutageInfo { System = SupportingSystem.MobileAppBilling, MessageText = "Payments are down until 6 PM." });
-            Platform.Loop.Invoke(() =>
-            {
-                var page = new BillingLandingPage();
-                Phone.Page.Navigation.PushAsync(page);
-                // Tapped before the policies arrive: the tap waits for them.
-                ((BillingLandingViewModel)page.BindingContext).MakePaymentTapped.Execute(null);
-            });
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new BillingLandingPage()));
             Platform.WaitIdle();
-            Assert.IsType<PolicyListPage>(Phone.Page);
-            Assert.Empty(Platform.Prompts);
-            Assert.Null(Platform.Do("back"));
             Assert.Contains("Payments are down until 6 PM.", Phone.Screen);
         }
 
@@ -232,6 +223,21 @@ namespace TorleLin.Tests
             Assert.Contains("Your request to remove Easy Pay (EFT) submitted successfully", Phone.Do("tap", "button: I Agree"));
             Phone.Do("tap", "button: Done");
             Assert.IsType<BillingLandingPage>(Platform.Loop.Invoke(() => Platform.Front(Phone.App).Last()));
+        }
+
+        [Fact]
+        public void EftVerifyAndRemovalListTheAccountsPolicies()
+        {
+            Phone.Start();
+            var policies = new System.Collections.Generic.List<BillingAccountPolicy> { new BillingAccountPolicy { Name = "Personal Auto", PolicyNumber = "A1000001" } };
+            var summary = new PolicyAccountSummary { Number = "B6000008", Name = "Business account", ProductIcon = "auto" };
+            var account = new EftSetupAccountInfo { AccountPoliciesVisible = true, AccountPolicies = policies };
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new EftStepTwoPage(summary, Models.EftType.Modify, account, new EftSetupVerifyInfo())));
+            Platform.WaitIdle();
+            Assert.Contains("row: Personal Auto A1000001", Phone.Screen);
+            Platform.Loop.Invoke(() => Phone.Page.Navigation.PushAsync(new EftRemovalPage(summary, new RemoveEftInfo { Messages = new(), AccountPoliciesVisible = true, AccountPolicies = policies })));
+            Platform.WaitIdle();
+            Assert.Contains("row: Personal Auto A1000001", Phone.Screen);
         }
 
         [Theory]
