@@ -175,9 +175,9 @@ namespace Backend
             g.MapPost("/profile/UpdateEmail", (UserProfile b, HttpContext c) =>
             {
                 var u = U(c); var e = b.Email?.Trim();
-                if (!IsEmail(e)) return Err("Please enter a valid e-mail address.");
-                if (!Same(e, b.EmailVerify)) return Err("The e-mail addresses don't match.");
-                if (byEmail(e) != null) return Err("That e-mail address is already in use.");
+                if (!IsEmail(e)) return Failed("Please enter a valid e-mail address.");
+                if (!Same(e, b.EmailVerify)) return Failed("The e-mail addresses don't match.");
+                if (byEmail(e) != null) return Failed("That e-mail address is already in use.");
                 u.Profile.HasPendingEmailChange = true; u.Profile.PendingEmailAddress = e; u.EmailCode = Code(16);
                 SendConfirm(c, u);
                 return Ok($"We sent a link to {e}. Your sign-in e-mail changes when you open it.");
@@ -265,7 +265,7 @@ namespace Backend
             g.MapPost("/profile/SubmitVerificationForMobileNumber", (UserProfile b, HttpContext c) =>
             {
                 var u = U(c);
-                if (u.SmsCode == null || u.SmsExpires < DateTime.UtcNow || b.MobileNumberConfirmationCode?.Trim() != u.SmsCode) return Err("Invalid or expired code.");
+                if (u.SmsCode == null || u.SmsExpires < DateTime.UtcNow || b.MobileNumberConfirmationCode?.Trim() != u.SmsCode) return Failed("Invalid or expired code.");
                 u.Profile.MobilePhone = u.SmsPhone; u.Profile.HasVerifiedMobileNumber = true; u.SmsCode = null;
                 return Ok("Your mobile number is verified.");
             });
@@ -660,9 +660,9 @@ namespace Backend
             g.MapPost("/inspection/SubmitInspection/{id:int}", (HttpContext c, int id) =>
             {
                 var p = Insp(c, id); var s = p.Summary.DiyInspectionSummary;
-                if (!s.IsActive) return Err("This inspection is closed.");
+                if (!s.IsActive) return Failed("This inspection is closed.");
                 var missing = db.PhotoTypes.PhotoTypes.Where(t => t.IsMandatory == true && p.Inspection.PhotoList.Count(x => x.PhotoTypeId == t.PhotoTypeId) < Math.Max(1, t.MinimumNumberPhotos ?? 1)).Select(t => t.Name).ToList();
-                if (missing.Any()) return Err("Please add photos of: " + string.Join(", ", missing) + ".");
+                if (missing.Any()) return Failed("Please add photos of: " + string.Join(", ", missing) + ".");
                 p.Inspection.DateTimeUserSubmittedPhotos = s.DateTimeUserSubmittedPhotos = DateTime.Now;
                 s.IsActive = false; s.IsViewPhotosOnly = true; s.DiyActionButtonText = "View photos"; s.DiyActionButtonMessage = $"You sent your photos on {DateTime.Today:MM/dd/yyyy}."; s.DaysRemainingMessage = "Photos sent";
                 Console.WriteLine($"[inspection {id}] {p.Number}: {p.Inspection.PhotoList.Count} photos submitted");
@@ -739,7 +739,9 @@ namespace Backend
         }
 
         static SubmitResult Ok(string message = null) => new() { Status = SubmitResultStatus.Success, Message = message };
-        static SubmitResult Err(string message) => new() { Status = SubmitResultStatus.Error, Message = message };
+        /// <summary>A refused submission; Failed where the app's handler reads an Error status as the refusal (e-mail change, code check, inspection submit).</summary>
+        static SubmitResult Err(string message) => new() { Status = SubmitResultStatus.InvalidSubmission, Message = message };
+        static SubmitResult Failed(string message) => new() { Status = SubmitResultStatus.Error, Message = message };
         static bool Same(string a, string b) => a != null && b != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
         static bool IsEmail(string s) => s != null && Regex.IsMatch(s.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         static string PasswordRule(string s) => s != null && s.Length >= 8 && s.Any(char.IsLetter) && s.Any(char.IsDigit) ? null : "Passwords need at least 8 characters, with a letter and a number.";

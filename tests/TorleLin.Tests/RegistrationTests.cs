@@ -122,6 +122,11 @@ namespace TorleLin.Tests
             Assert.Contains("Email is required", Phone.Do("tap", "button: Submit"));
             Phone.Answer("Ok");
 
+            Phone.Do("type", "entry", "nobody@example.com");
+            Assert.Contains("We couldn't find an account with that e-mail address.", Phone.Do("tap", "button: Submit"));
+            Phone.WaitFor("LoginPage");
+            Phone.Do("tap", "Help");
+            Phone.Do("tap", "tap: I forgot my password");
             Phone.Do("type", "entry", "sam.lee@example.com");
             Assert.Contains("We sent a temporary password to sam.lee@example.com.", Phone.Do("tap", "button: Submit"));
         }
