@@ -689,7 +689,7 @@ namespace Backend
             var q = c.Request.Query;
             double Q(string k) => double.TryParse(q[k], NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0;
             string s = q["search"].ToString().Trim(); var zip = (int)Q("zip"); var page = Math.Max(1, (int)Q("page"));
-            var (lat, lng) = Q("userLat") != 0 ? (Q("userLat"), Q("userLng")) : Q("zipLat") != 0 ? (Q("zipLat"), Q("zipLng")) : (Q("centerLat"), Q("centerLng"));
+            var (lat, lng) = Q("zipLat") != 0 ? (Q("zipLat"), Q("zipLng")) : Q("userLat") != 0 ? (Q("userLat"), Q("userLng")) : (Q("centerLat"), Q("centerLng"));
             var rows = all.Where(p => s == "" || $"{p.Name} {p.AddressLine1} {p.AddressLine2}".Contains(s, StringComparison.OrdinalIgnoreCase))
                 .Where(p => zip == 0 || p.AddressLine2.Contains(zip.ToString("D5")) || Q("zipLat") != 0 && Miles(p, Q("zipLat"), Q("zipLng")) <= 25)
                 .Where(p => Q("neLng") == 0 || p.Latitude <= Q("neLat") && p.Latitude >= Q("swLat")
