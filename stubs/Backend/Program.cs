@@ -11,6 +11,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -93,7 +94,11 @@ namespace Backend
         /// <summary>Starts the backend on url (port 0 picks a free one; app.Urls then tells which) with fresh state from data.json.</summary>
         public static WebApplication Start(string url)
         {
-            var db = JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), JsonOptions);
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), new JsonNodeOptions { PropertyNameCaseInsensitive = true }, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
+            // Each brand talks to its own servers: the select options of the brand named by TORLELIN_BRAND, as the app reads it.
+            if (seed["Brands"]?[Environment.GetEnvironmentVariable("TORLELIN_BRAND") ?? ""] is JsonObject brand)
+                foreach (var (k, v) in brand) seed["SelectOptions"][k] = v?.DeepClone();
+            var db = seed.Deserialize<Data>(JsonOptions);
             foreach (var p in db.Policies)
             {
                 p.Summary.Agency ??= db.Agency;

@@ -185,6 +185,19 @@ namespace TorleLin.Tests
         }
 
         [Fact]
+        public void PaperlessSyncListsTheEmailsAndSavesThePickedOne()
+        {
+            Phone.Start();
+            Phone.SignIn("kim.park@example.com", "Garden123");
+            Phone.Answer("No");
+            Assert.Contains("Select your email address", Phone.Screen);
+
+            Phone.Do("tap", "kim.bills@example.com");
+            Assert.Contains("tabs: 1 Policies *", Phone.Do("tap", "button: Continue"));
+            Assert.All(Phone.App.AccountProvider.GetProfile().Result.PaperlessSettings, s => Assert.Equal("kim.bills@example.com", s.AccountEmail));
+        }
+
+        [Fact]
         public void TermsPopupsShowTheirTextAndReturnTheChoice()
         {
             Phone.Start();
