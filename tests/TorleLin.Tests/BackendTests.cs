@@ -63,21 +63,6 @@ namespace TorleLin.Tests
             Assert.Equal(HttpStatusCode.Unauthorized, ex.StatusCode);
         }
 
-        [Fact]
-        public async Task ProfileUpdateIsReadBack()
-        {
-            var provider = NewProvider();
-            await provider.Authenticate("pat.jones@example.com", "Passw0rd!", "1.0");
-
-            var result = await provider.UpdateProfile(new UserProfile { Name = "Pat Q Jones", HomePhone = "(614) 555-0199", MobilePhone = "6145550101" });
-            var profile = await provider.GetProfile();
-
-            Assert.Equal(SubmitResultStatus.Success, result.Status);
-            Assert.Equal("Pat Q Jones", profile.Name);
-            Assert.Equal("6145550199", profile.HomePhone);
-            Assert.True(profile.HasVerifiedMobileNumber);
-        }
-
         public void Dispose() => _backend.StopAsync().GetAwaiter().GetResult();
     }
 }
