@@ -11,6 +11,7 @@ using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -93,7 +94,11 @@ namespace Backend
         /// <summary>Starts the backend on url (port 0 picks a free one; app.Urls then tells which) with fresh state from data.json.</summary>
         public static WebApplication Start(string url)
         {
-            var db = JsonSerializer.Deserialize<Data>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), JsonOptions);
+            var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), new JsonNodeOptions { PropertyNameCaseInsensitive = true }, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
+            // Each brand talks to its own servers: the select options of the brand named by TORLELIN_BRAND, as the app reads it.
+            if (seed["Brands"]?[Environment.GetEnvironmentVariable("TORLELIN_BRAND") ?? ""] is JsonObject brand)
+                foreach (var (k, v) in brand) seed["SelectOptions"][k] = v?.DeepClone();
+            var db = seed.Deserialize<Data>(JsonOptions);
             foreach (var p in db.Policies)
             {
                 p.Summary.Agency ??= db.Agency;
@@ -175,9 +180,9 @@ namespace Backend
             g.MapPost("/profile/UpdateEmail", (UserProfile b, HttpContext c) =>
             {
                 var u = U(c); var e = b.Email?.Trim();
-                if (!IsEmail(e)) return Err("Please enter a valid e-mail address.");
-                if (!Same(e, b.EmailVerify)) return Err("The e-mail addresses don't match.");
-                if (byEmail(e) != null) return Err("That e-mail address is already in use.");
+                if (!IsEmail(e)) return Failed("Please enter a valid e-mail address.");
+                if (!Same(e, b.EmailVerify)) return Failed("The e-mail addresses don't match.");
+                if (byEmail(e) != null) return Failed("That e-mail address is already in use.");
                 u.Profile.HasPendingEmailChange = true; u.Profile.PendingEmailAddress = e; u.EmailCode = Code(16);
                 SendConfirm(c, u);
                 return Ok($"We sent a link to {e}. Your sign-in e-mail changes when you open it.");
@@ -265,7 +270,7 @@ namespace Backend
             g.MapPost("/profile/SubmitVerificationForMobileNumber", (UserProfile b, HttpContext c) =>
             {
                 var u = U(c);
-                if (u.SmsCode == null || u.SmsExpires < DateTime.UtcNow || b.MobileNumberConfirmationCode?.Trim() != u.SmsCode) return Err("Invalid or expired code.");
+                if (u.SmsCode == null || u.SmsExpires < DateTime.UtcNow || b.MobileNumberConfirmationCode?.Trim() != u.SmsCode) return Failed("Invalid or expired code.");
                 u.Profile.MobilePhone = u.SmsPhone; u.Profile.HasVerifiedMobileNumber = true; u.SmsCode = null;
                 return Ok("Your mobile number is verified.");
             });
@@ -660,9 +665,9 @@ namespace Backend
             g.MapPost("/inspection/SubmitInspection/{id:int}", (HttpContext c, int id) =>
             {
                 var p = Insp(c, id); var s = p.Summary.DiyInspectionSummary;
-                if (!s.IsActive) return Err("This inspection is closed.");
+                if (!s.IsActive) return Failed("This inspection is closed.");
                 var missing = db.PhotoTypes.PhotoTypes.Where(t => t.IsMandatory == true && p.Inspection.PhotoList.Count(x => x.PhotoTypeId == t.PhotoTypeId) < Math.Max(1, t.MinimumNumberPhotos ?? 1)).Select(t => t.Name).ToList();
-                if (missing.Any()) return Err("Please add photos of: " + string.Join(", ", missing) + ".");
+                if (missing.Any()) return Failed("Please add photos of: " + string.Join(", ", missing) + ".");
                 p.Inspection.DateTimeUserSubmittedPhotos = s.DateTimeUserSubmittedPhotos = DateTime.Now;
                 s.IsActive = false; s.IsViewPhotosOnly = true; s.DiyActionButtonText = "View photos"; s.DiyActionButtonMessage = $"You sent your photos on {DateTime.Today:MM/dd/yyyy}."; s.DaysRemainingMessage = "Photos sent";
                 Console.WriteLine($"[inspection {id}] {p.Number}: {p.Inspection.PhotoList.Count} photos submitted");
@@ -689,7 +694,7 @@ namespace Backend
             var q = c.Request.Query;
             double Q(string k) => double.TryParse(q[k], NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0;
             string s = q["search"].ToString().Trim(); var zip = (int)Q("zip"); var page = Math.Max(1, (int)Q("page"));
-            var (lat, lng) = Q("userLat") != 0 ? (Q("userLat"), Q("userLng")) : Q("zipLat") != 0 ? (Q("zipLat"), Q("zipLng")) : (Q("centerLat"), Q("centerLng"));
+            var (lat, lng) = Q("zipLat") != 0 ? (Q("zipLat"), Q("zipLng")) : Q("userLat") != 0 ? (Q("userLat"), Q("userLng")) : (Q("centerLat"), Q("centerLng"));
             var rows = all.Where(p => s == "" || $"{p.Name} {p.AddressLine1} {p.AddressLine2}".Contains(s, StringComparison.OrdinalIgnoreCase))
                 .Where(p => zip == 0 || p.AddressLine2.Contains(zip.ToString("D5")) || Q("zipLat") != 0 && Miles(p, Q("zipLat"), Q("zipLng")) <= 25)
                 .Where(p => Q("neLng") == 0 || p.Latitude <= Q("neLat") && p.Latitude >= Q("swLat")
@@ -739,7 +744,9 @@ namespace Backend
         }
 
         static SubmitResult Ok(string message = null) => new() { Status = SubmitResultStatus.Success, Message = message };
-        static SubmitResult Err(string message) => new() { Status = SubmitResultStatus.Error, Message = message };
+        /// <summary>A refused submission; Failed where the app's handler reads an Error status as the refusal (e-mail change, code check, inspection submit).</summary>
+        static SubmitResult Err(string message) => new() { Status = SubmitResultStatus.InvalidSubmission, Message = message };
+        static SubmitResult Failed(string message) => new() { Status = SubmitResultStatus.Error, Message = message };
         static bool Same(string a, string b) => a != null && b != null && string.Equals(a.Trim(), b.Trim(), StringComparison.OrdinalIgnoreCase);
         static bool IsEmail(string s) => s != null && Regex.IsMatch(s.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
         static string PasswordRule(string s) => s != null && s.Length >= 8 && s.Any(char.IsLetter) && s.Any(char.IsDigit) ? null : "Passwords need at least 8 characters, with a letter and a number.";

@@ -125,6 +125,11 @@ namespace TorleLin.Tests
             Assert.Contains("Email is required", Phone.Do("tap", "button: Submit"));
             Phone.Answer("Ok");
 
+            Phone.Do("type", "entry", "nobody@example.com");
+            Assert.Contains("We couldn't find an account with that e-mail address.", Phone.Do("tap", "button: Submit"));
+            Phone.WaitFor("LoginPage");
+            Phone.Do("tap", "Help");
+            Phone.Do("tap", "tap: I forgot my password");
             Phone.Do("type", "entry", "sam.lee@example.com");
             Assert.Contains("We sent a temporary password to sam.lee@example.com.", Phone.Do("tap", "button: Submit"));
         }
@@ -180,6 +185,19 @@ namespace TorleLin.Tests
             Assert.Contains("Your Paperless email notifications will now be sent to sam.lee@example.com", Phone.Screen);
 
             Assert.Contains("tabs: 1 Policies *", Phone.Do("tap", "button: Continue"));
+        }
+
+        [Fact]
+        public void PaperlessSyncListsTheEmailsAndSavesThePickedOne()
+        {
+            Phone.Start();
+            Phone.SignIn("kim.park@example.com", "Garden123");
+            Phone.Answer("No");
+            Assert.Contains("Select your email address", Phone.Screen);
+
+            Phone.Do("tap", "kim.bills@example.com");
+            Assert.Contains("tabs: 1 Policies *", Phone.Do("tap", "button: Continue"));
+            Assert.All(Phone.App.AccountProvider.GetProfile().Result.PaperlessSettings, s => Assert.Equal("kim.bills@example.com", s.AccountEmail));
         }
 
         [Fact]
