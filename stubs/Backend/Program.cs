@@ -256,6 +256,8 @@ namespace Backend
             g.MapGet("/profile/RemoveMobilePhoneNumber", (HttpContext c) =>
             {
                 var pr = U(c).Profile; pr.MobilePhone = ""; pr.HasVerifiedMobileNumber = false;
+                MessageDeliveryType NoText(MessageDeliveryType a) => a switch { MessageDeliveryType.TextMessage => MessageDeliveryType.None, MessageDeliveryType.EmailAndTextMessage => MessageDeliveryType.Email, _ => a };
+                (pr.AlertBillIsReady, pr.AlertPolicyCancel, pr.AlertPaymentReceived, pr.AlertPaymentReminder, pr.AlertClaimsStatus) = (NoText(pr.AlertBillIsReady), NoText(pr.AlertPolicyCancel), NoText(pr.AlertPaymentReceived), NoText(pr.AlertPaymentReminder), NoText(pr.AlertClaimsStatus));
                 return Ok("Your mobile number was removed.");
             });
             g.MapPost("/profile/SendVerificationForMobileNumber", (UserProfile b, HttpContext c) =>

@@ -113,13 +113,22 @@ namespace TorleLin.Tests
         }
 
         [Fact]
-        public void ReportAGlassClaimYesOpensTheGlassClaimSite()
+        public void ReportAGlassClaimYesOpensTheGlassClaimSiteAndAPolicyNotReportedOnlineShowsTheCallInPopup()
         {
             PatOnPolicies();
             Detail("Personal Auto");
             Phone.Do("tap", "button: Report a claim");
             Assert.Contains("popup CustomPopupPage", Phone.Screen);
             Assert.Contains("/pages/glass-claim", Opened(() => Phone.Do("tap", "Yes")));
+
+            Phone.Start();
+            Phone.SignIn("kim.park@example.com", "Garden123");
+            Phone.Answer("No");
+            Phone.Do("tap", "button: Continue");
+            Phone.Answer("Later");
+            Detail("Dwelling Fire");
+            Assert.Contains("To report a claim, please contact\u00A0our 24-hour Loss Reporting Center or contact your agent.\n24-Hour Loss Reporting Center", Phone.Do("tap", "button: Report a claim"));
+            Assert.Contains("open tel:18005550111", Opened(() => Phone.Do("tap", "8005550111")));
         }
 
         [Fact]

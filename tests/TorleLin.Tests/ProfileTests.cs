@@ -96,6 +96,7 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: Finish");
             Assert.IsType<AlertsPage>(Phone.Page);
             Assert.Contains("Texts are sent to 6145550199", Phone.Screen);
+            Assert.Contains("[checkbox_unchecked.png] Claim status updates", Phone.Screen);
 
             Steps.Back();
             Assert.Contains("6145550199", Phone.WaitFor("6145550199"));
