@@ -12,7 +12,7 @@ namespace TorleLin.Contracts.MyAccount
 
         public override string ToString()
         {
-            return Line1 + Line2 + ", " + City + ", " + StateAbbreviation+ "  " + ZipCode;
+            return Line1 + (string.IsNullOrEmpty(Line2) ? "" : " " + Line2) + ", " + City + ", " + StateAbbreviation+ "  " + ZipCode;
         }
     }
 }
