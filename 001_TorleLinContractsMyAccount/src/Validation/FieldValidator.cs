@@ -20,6 +20,7 @@ namespace TorleLin.Contracts.MyAccount.Validation
             this.Value = value == null ? String.Empty : value.Trim();
             this.FieldName = fieldName;
             FieldArticle = String.IsNullOrWhiteSpace(FieldName) || _Vowels.Contains(FieldName[0]) ? "an" : "a";
+            this.IsValid = true;
             
         }
 
