@@ -215,6 +215,7 @@ namespace TorleLin.Data.MyAccount
             await Task.Run(() =>
             {
                 _Token = null;
+                _Client?.Dispose();
                 _Client = null;
                 _Service = null;
             });
@@ -865,9 +866,10 @@ namespace TorleLin.Data.MyAccount
         /// </summary>
         IAccountProviderApi GetService()
         {
+            var client = GetClient();
             if (_Service == null)
             {
-                _Service = RestService.For<IAccountProviderApi>(GetClient());
+                _Service = RestService.For<IAccountProviderApi>(client);
             }
 
             return _Service;
