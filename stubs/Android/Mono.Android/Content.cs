@@ -35,13 +35,18 @@ namespace Android.Content
         public void StartActivity(Intent intent)
         {
             var viewer = PackageManager.QueryIntentActivities(intent, PM.PackageInfoFlags.MatchDefaultOnly);
-            if (viewer.Count == 0) throw new InvalidOperationException("No Activity found to handle " + intent.Action);
+            if (viewer.Count == 0) throw new ActivityNotFoundException("No Activity found to handle " + intent.Action);
             var uri = intent.Data;
             if (uri.Scheme == "content" && (intent.Flags & ActivityFlags.GrantReadUriPermission) == 0
                 && !_granted.Contains(viewer[0].ActivityInfo.PackageName + " " + uri))
                 throw new UnauthorizedAccessException("Permission Denial: " + uri);
             Console.WriteLine($"view {uri.File} as {intent.Type}");
         }
+    }
+
+    public class ActivityNotFoundException : Exception
+    {
+        public ActivityNotFoundException(string message) : base(message) { }
     }
 
     [Flags]

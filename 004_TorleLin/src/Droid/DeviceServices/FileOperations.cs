@@ -91,9 +91,13 @@ namespace TorleLin.Droid.DeviceServices
                         "Can not access storage on this device, try again.", "OK");
                 }
             }
-            catch (Exception)
+            catch (ActivityNotFoundException)
             {
                 Toast.MakeText(CurrentContext, "No Application Available to View PDF", ToastLength.Short).Show();
+            }
+            catch (Exception ex)
+            {
+                Toast.MakeText(CurrentContext, ex.Message ?? ex.GetType().Name, ToastLength.Short).Show();
             }
         }
 
