@@ -78,12 +78,7 @@ namespace TorleLin.Behaviors
         protected override void OnAttachedTo(Entry bindable)
         {
             // Transfers over the target elements BindingContext
-            bindable.BindingContextChanged += (sender, e) =>
-            {
-                // Behaviors do not inherit the entry's BindingContext, so bindings set on this
-                // behavior would otherwise have no source.
-                BindingContext = ((BindableObject)sender).BindingContext; // sender is the this.Target element
-            };
+            bindable.BindingContextChanged += Bindable_BindingContextChanged;
 
             bindable.TextChanged += HandleTextChanged;
             bindable.Unfocused += Bindable_Unfocused;
@@ -102,6 +97,13 @@ namespace TorleLin.Behaviors
             SetColor((Entry)sender, IsValid);
         }
 
+        private void Bindable_BindingContextChanged(object sender, EventArgs e)
+        {
+            // Behaviors do not inherit the entry's BindingContext, so bindings set on this
+            // behavior would otherwise have no source.
+            BindingContext = ((BindableObject)sender).BindingContext; // sender is the this.Target element
+        }
+
         private void HandleTextChanged(object sender, TextChangedEventArgs e)
         {
             IsValid = Validate((Entry)sender);
@@ -112,6 +114,7 @@ namespace TorleLin.Behaviors
         {
             bindable.TextChanged -= HandleTextChanged;
             bindable.Unfocused -= Bindable_Unfocused;
+            bindable.BindingContextChanged -= Bindable_BindingContextChanged;
         }
 
         public bool Validate(Entry entry)
