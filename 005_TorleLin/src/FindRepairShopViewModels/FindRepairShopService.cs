@@ -1,6 +1,7 @@
 using TorleLin.Models;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
@@ -131,14 +132,15 @@ namespace TorleLin.FindRepairShopViewModels
         }
 
         /// <summary>
-        /// The zip is an int, so leading zeros are dropped: "02134" is geocoded and sent as 2134.
+        /// The zip is an int, so leading zeros are dropped when stored: "02134" is geocoded as
+        /// "02134" but sent as 2134.
         /// The first geocoder match is used. With no match, an empty request comes back (zip 0,
         /// page 0, no search text).
         /// </summary>
         private async Task<FindRepairShopInformationRequest> GetLocationRequest(int page, int zip)
         {
             var requestData = new FindRepairShopInformationRequest();
-            var possiblePositions = (await new Geocoder().GetPositionsForAddressAsync(zip.ToString())).ToList();
+            var possiblePositions = (await new Geocoder().GetPositionsForAddressAsync(zip.ToString("D5"))).ToList();
 
             if (possiblePositions.Any())
             {
@@ -194,30 +196,30 @@ namespace TorleLin.FindRepairShopViewModels
 
             if (!parameters.zipLat.Equals(0))
             {
-                GETvariables += "&zipLat=" + parameters.zipLat.ToString();
-                GETvariables += "&zipLng=" + parameters.zipLng.ToString();
+                GETvariables += "&zipLat=" + parameters.zipLat.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&zipLng=" + parameters.zipLng.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!parameters.userLng.Equals(0))
             {
-                GETvariables += "&userLng=" + parameters.userLng.ToString();
-                GETvariables += "&userLat=" + parameters.userLat.ToString();
+                GETvariables += "&userLng=" + parameters.userLng.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&userLat=" + parameters.userLat.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!parameters.centerLng.Equals(0))
             {
-                GETvariables += "&centerLng=" + parameters.centerLng.ToString();
-                GETvariables += "&centerLat=" + parameters.centerLat.ToString();
+                GETvariables += "&centerLng=" + parameters.centerLng.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&centerLat=" + parameters.centerLat.ToString(CultureInfo.InvariantCulture);
             }
 
             // Only neLng is checked; the other three corners are sent with it, since they are
             // always set together.
             if (!parameters.neLng.Equals(0))
             {
-                GETvariables += "&neLng=" + parameters.neLng.ToString();
-                GETvariables += "&neLat=" + parameters.neLat.ToString();
-                GETvariables += "&swLat=" + parameters.swLat.ToString();
-                GETvariables += "&swLng=" + parameters.swLng.ToString();
+                GETvariables += "&neLng=" + parameters.neLng.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&neLat=" + parameters.neLat.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&swLat=" + parameters.swLat.ToString(CultureInfo.InvariantCulture);
+                GETvariables += "&swLng=" + parameters.swLng.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!parameters.page.Equals(0))
