@@ -302,10 +302,12 @@ namespace TorleLin.Helpers
         {
             using (var output = new MemoryStream())
             {
-                var stream = file.GetStreamWithImageRotatedForExternalStorage();
-                // The media file is disposed once its bytes are copied, so it must not be used
-                // afterwards.
-                stream.CopyTo(output);
+                using (var stream = file.GetStreamWithImageRotatedForExternalStorage())
+                {
+                    // The media file is disposed once its bytes are copied, so it must not be used
+                    // afterwards.
+                    stream.CopyTo(output);
+                }
                 file.Dispose();
                 return output.ToArray();
             }
