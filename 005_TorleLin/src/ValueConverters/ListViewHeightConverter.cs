@@ -30,8 +30,8 @@ namespace TorleLin.ValueConverters
             if (!string.IsNullOrEmpty(stringParameter))
             {
                 var parameters = stringParameter.Split('|');
-                height = Double.Parse(parameters[0]);
-                rowPadding = Double.Parse(parameters[1]);
+                height = Double.Parse(parameters[0], CultureInfo.InvariantCulture);
+                rowPadding = Double.Parse(parameters[1], CultureInfo.InvariantCulture);
             }
 
             return totalRows * height + rowPadding;
