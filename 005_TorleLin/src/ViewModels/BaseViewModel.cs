@@ -262,7 +262,7 @@ namespace TorleLin.ViewModels
         {
             if (ex != null && DevMode)
             {
-                 ShowErrorDetail(ex);
+                 await ShowErrorDetail(ex);
             }
             else
             {
@@ -280,7 +280,14 @@ namespace TorleLin.ViewModels
                     if (app != null)
                         ex.Data.Add("ErrorSource.User", app.CurrentUser);
 
-                    await SubmitErrorLog(ex);
+                    try
+                    {
+                        await SubmitErrorLog(ex);
+                    }
+                    catch (Exception)
+                    {
+                        // The error alert below is still shown when the log cannot be sent.
+                    }
                 }
             }
             await Application.Current.MainPage.DisplayAlert("Error", Theme.Text.GetMessage(m), "Ok");
@@ -947,7 +954,7 @@ namespace TorleLin.ViewModels
                     }
                 }
 
-                var result = await AccountProvider.UpdateImage(inspectionPhotoUpdateRequest).ConfigureAwait(false);
+                var result = await AccountProvider.UpdateImage(inspectionPhotoUpdateRequest);
                 if(result.Status == SubmitResultStatus.Success)
                 {
                     // newPhoto used to render updated image in UI
