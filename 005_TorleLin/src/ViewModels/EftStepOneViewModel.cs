@@ -570,8 +570,8 @@ namespace TorleLin.ViewModels
             ContinueCommand = new Command(async () => await Continue());
             HelpCommand = new Command(async () => await ShowHelp());
 
-            // When a list is empty, its collection stays null. PopulateFields then calls
-            // FirstOrDefault on it.
+            // When a list is empty, its collection stays null. PopulateFields then leaves the
+            // matching selection null.
             if (_eftSetupAccountInfo.AccountTypesOptions.Any())
             {
                 AccountTypes = new ObservableCollection<SelectOption>(_eftSetupAccountInfo.AccountTypesOptions);
@@ -662,8 +662,8 @@ namespace TorleLin.ViewModels
                 ShowRemoveEft = _eftSetupAccountInfo.AllowRemoveEft;
                 // Picks the option the server marked Selected. If none is marked, the result is
                 // null.
-                SelectedAccountType = AccountTypes.FirstOrDefault(x => x.Selected);
-                SelectedWithdrawalDay = WithdrawlDays.FirstOrDefault(x => x.Selected);
+                SelectedAccountType = AccountTypes?.FirstOrDefault(x => x.Selected);
+                SelectedWithdrawalDay = WithdrawlDays?.FirstOrDefault(x => x.Selected);
                 WithdrawalDayNote = _eftSetupAccountInfo.WithdrawalDayChangeNote;
                 WithdrawalDayEnabled = _eftSetupAccountInfo.AllowWithdrawalDayEdit;
                 // Server messages are joined one per line. An empty list gives an empty string.
@@ -868,14 +868,13 @@ namespace TorleLin.ViewModels
                 return "Please enter a valid account number that does not exceed 17 digits. The account numbers must match.";
             }
 
-            // SelectedAccountType and SelectedWithdrawalDay must be non-null here, since only
-            // their Value is checked.
-            if (string.IsNullOrEmpty(SelectedAccountType.Value))
+            // A null SelectedAccountType or SelectedWithdrawalDay counts as nothing selected.
+            if (string.IsNullOrEmpty(SelectedAccountType?.Value))
             {
                 return "Please select an account type.";
             }
 
-            if (string.IsNullOrEmpty(SelectedWithdrawalDay.Value))
+            if (string.IsNullOrEmpty(SelectedWithdrawalDay?.Value))
             {
                 return "Please select a withdrawal day.";
             }
