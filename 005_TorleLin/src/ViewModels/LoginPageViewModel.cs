@@ -368,6 +368,7 @@ namespace TorleLin.ViewModels
                 {
                     app.EnvironmentMode = EnvironmentMode.Development;
                     await LoginSuccess();
+                    return;
                 }
 
                 var result = await AccountProvider.Authenticate(Email, UserPassText, versionNumber);
@@ -624,7 +625,7 @@ namespace TorleLin.ViewModels
             var feedbackStatus = await AccountProvider.GetFeedbackStatus();
             app.AllowFeedback = feedbackStatus.IsEligible;
 
-            AccountProvider.LoadAccount(policies, AppSelectOptions.RoadsideEnabled);
+            AccountProvider.LoadAccount(policies, AppSelectOptions?.RoadsideEnabled ?? false);
 
             var idCards = new List<IdCardData>();
             // Only eligible policies get a card request. A policy whose card comes back null is
