@@ -44,9 +44,11 @@ namespace TorleLin.ViewModels
                 var userProfile = await (Application.Current as App).AccountProvider.GetProfile();
                 if (userProfile != null)
                 {
-                    UserName = userProfile.Name;
-                    UserEmail = userProfile.Email;
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        UserName = userProfile.Name;
+                        UserEmail = userProfile.Email;
+                    });
                 }
             });
         }
