@@ -338,10 +338,10 @@ namespace TorleLin.ViewModels
         //For terms & conditions link
         void TermsConditionsLinkCommandTapped()
         {
-            // A missing terms URL becomes an empty string, and new Uri then throws
-            // UriFormatException. Nothing in this handler catches it.
+            // A missing terms URL becomes an empty string, and then nothing is opened.
             var termsUrl = GetDomainUrl(UrlType.Terms).Url ?? "";
-            var newEmailUrl = new Uri(termsUrl);
+            if (!Uri.TryCreate(termsUrl, UriKind.Absolute, out var newEmailUrl))
+                return;
             Device.OpenUri(newEmailUrl);
         }
         public async Task ShowTermsPopup()
