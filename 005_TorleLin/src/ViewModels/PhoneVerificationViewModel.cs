@@ -643,6 +643,12 @@ namespace TorleLin.ViewModels
             }
         }
 
+        private void RestoreNumberOnProfile(string number)
+        {
+            if (this.PhoneType == PhoneVerificationType.Mobile) this._userProfile.MobilePhone = number;
+            else this._userProfile.HomePhone = number;
+        }
+
         /// <summary>
         /// Handles the submit on step zero. A mobile number is only staged on the in-memory profile
         /// and goes on to the code steps; nothing is sent to the server yet. A home number is saved
@@ -843,8 +849,7 @@ namespace TorleLin.ViewModels
         /// <summary>
         /// Removes the stored number. Mobile has its own remove call. Home is removed by blanking
         /// the field and sending the whole shared profile. The local field is cleared before the
-        /// call, so the in-memory profile already shows the number as removed whatever the server
-        /// answers.
+        /// call and put back if the server does not answer with Success.
         /// </summary>
         private async Task StepRemoveCommandClicked()
         {
@@ -853,6 +858,8 @@ namespace TorleLin.ViewModels
             try
             {
                 this.TrackEvent($"Remove {this.PhoneType.ToString()} Phone Finish Clicked");
+
+                var previousNumber = GetNumberFromProfile(this._userProfile, this.PhoneType);
 
                 SubmitResult result;
 
@@ -893,8 +900,13 @@ namespace TorleLin.ViewModels
                     }
                 }
 
-                // The refresh, the Success flag and the close all run after the result switch
-                // whatever its outcome. Only an exception skips them.
+                if (result?.Status != SubmitResultStatus.Success)
+                {
+                    this.RestoreNumberOnProfile(previousNumber);
+                    return;
+                }
+
+                // The refresh, the Success flag and the close run only after a Success result.
                 MessagingCenter.Send("ProfilePage", "RefreshProfile");
 
                 this.Success = true;
@@ -945,7 +957,7 @@ namespace TorleLin.ViewModels
         {
             if (string.IsNullOrEmpty(this.VerificationCode)) return false;
             if (this.VerificationCode.Length != 6) return false;
-            if (!System.Text.RegularExpressions.Regex.IsMatch(this.VerificationCode, @"^\d+$")) return false;
+            if (!System.Text.RegularExpressions.Regex.IsMatch(this.VerificationCode, @"^[0-9]+$")) return false;
 
             return true;
         }
