@@ -912,7 +912,7 @@ namespace TorleLin.ViewModels
                 ShowContactCardForCancelled = true;
             }
             // The agent section is shown only when an agency exists. PopulateFields and
-            // SetBasePolicyDetails still read Agency members directly.
+            // SetBasePolicyDetails read Agency members through null-conditional access.
             ShowAgentInfo = _policyAccountSummary.Agency != null;
             // Roadside help needs both the policy's own eligibility and the app-wide
             // RoadsideVisible switch.
@@ -943,8 +943,8 @@ namespace TorleLin.ViewModels
                 var policies = await AccountProvider.GetPolicyAccountSummary();
 
                 // FirstOrDefault yields null when the policy is no longer in the list.
-                // ProcessDIYInspection then reads from that null summary.
-                _policyAccountSummary = policies.FirstOrDefault(x => x.Number == _policyAccountSummary.Number);
+                // The current summary is kept in that case.
+                _policyAccountSummary = policies.FirstOrDefault(x => x.Number == _policyAccountSummary.Number) ?? _policyAccountSummary;
 
                 ProcessDIYInspection();
             }
@@ -960,8 +960,8 @@ namespace TorleLin.ViewModels
 
         /// <summary>
         /// Turns the DIY section on and copies its button text and state, but only when the policy
-        /// is eligible and has a summary. Otherwise it changes nothing: flags set by an earlier
-        /// call stay as they were, because nothing here sets them back to false.
+        /// is eligible and has a summary. Otherwise it hides the section and sets the active and
+        /// photos-only flags back to false.
         /// </summary>
         private void ProcessDIYInspection()
         {
@@ -972,6 +972,12 @@ namespace TorleLin.ViewModels
                 DiyInspectionButtonMessage = _policyAccountSummary.DiyInspectionSummary.DiyActionButtonMessage;
                 IsActiveDIYInspection = _policyAccountSummary.DiyInspectionSummary.IsActive;
                 IsViewDIYPhotosOnly = _policyAccountSummary.DiyInspectionSummary.IsViewPhotosOnly;
+            }
+            else
+            {
+                ShowDiyInspection = false;
+                IsActiveDIYInspection = false;
+                IsViewDIYPhotosOnly = false;
             }
         }
 
@@ -992,7 +998,7 @@ namespace TorleLin.ViewModels
 
             // A whitespace-only URL counts as no website. It hides the link, and WebsiteUrl is
             // left unset.
-            ShouldVisibleAgencyWebsite = !string.IsNullOrWhiteSpace(_policyAccountSummary.Agency.WebsiteUrl);
+            ShouldVisibleAgencyWebsite = !string.IsNullOrWhiteSpace(_policyAccountSummary.Agency?.WebsiteUrl);
             if (ShouldVisibleAgencyWebsite)
             {
                 WebsiteUrl = _policyAccountSummary.Agency.WebsiteUrl;
@@ -1111,8 +1117,8 @@ namespace TorleLin.ViewModels
         }
 
         /// <summary>
-        /// Copies the headline fields. Agency is read without a null check, so this needs an agency
-        /// on the summary.
+        /// Copies the headline fields. The agent fields stay empty when the summary has no
+        /// agency.
         /// </summary>
         private void SetBasePolicyDetails()
         {
@@ -1121,11 +1127,11 @@ namespace TorleLin.ViewModels
             EffectiveDateText = _policyAccountSummary.PolicyDetail.EffectiveDate;
             ExpirationDateText = _policyAccountSummary.PolicyDetail.ExpirationDate;
             PolicyHolderText = _policyAccountSummary.PolicyDetail.Policyholder;
-            AgentNameText = _policyAccountSummary.Agency.Name;
+            AgentNameText = _policyAccountSummary.Agency?.Name;
             // The two address lines are joined with a space. An empty second line leaves a
             // trailing space, and the result is also the parameter handed to the map app.
-            AgentLocationLinkText = _policyAccountSummary.Agency.AddressLine1 + " " + _policyAccountSummary.Agency.AddressLine2;
-            PhoneNoLinkText = _policyAccountSummary.Agency.PhoneNumber;
+            AgentLocationLinkText = _policyAccountSummary.Agency?.AddressLine1 + " " + _policyAccountSummary.Agency?.AddressLine2;
+            PhoneNoLinkText = _policyAccountSummary.Agency?.PhoneNumber;
         }
 
         /// <summary>
