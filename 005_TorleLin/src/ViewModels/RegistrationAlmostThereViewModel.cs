@@ -283,8 +283,8 @@ namespace TorleLin.ViewModels
                         break;
                     case SubmitResultStatus.Error:
                         // Error flags are checked in this order and only the first match acts; an
-                        // error with none of them set leaves the user on this page with no
-                        // message.
+                        // error with none of them set shows the server message, or the generic
+                        // page error when there is none.
                         if (result.IsPolicyInvalid || result.IsPolicyMissingPIN)
                         {
                             await _navigation.PushAsync(new RegistrationFailed(RegistrationFailedViewModel.RegistrationFailReason.NotValid, string.Empty));
@@ -313,6 +313,10 @@ namespace TorleLin.ViewModels
                             break;
                         }
 
+                        if (string.IsNullOrWhiteSpace(result.Message))
+                            await HandlePageError();
+                        else
+                            await HandlePageMessageAsync(PageDefaultTitle, result.Message);
                         break;
                     case SubmitResultStatus.Success:
                         // Only insureds not yet registered count, so a policy with one remaining
