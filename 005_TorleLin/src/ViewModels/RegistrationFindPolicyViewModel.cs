@@ -127,9 +127,8 @@ namespace TorleLin.ViewModels
                 var policyResult = await AccountProvider.FindPolicy(reg);
                 if (policyResult == null)
                 {
-                    // A null result is reported with no exception, and the task this returns is
-                    // not awaited.
-                    HandlePageError((Exception)null);
+                    // A null result is reported with no exception.
+                    await HandlePageError((Exception)null);
                     return;
                 }
                 switch (policyResult.Status)
