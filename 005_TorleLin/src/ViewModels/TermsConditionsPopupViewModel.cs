@@ -156,7 +156,7 @@ namespace TorleLin.ViewModels
                 // The sender "PaperLessPage" and message "Agreed" must exactly match the
                 // subscriber's strings, or the message is not received.
                 MessagingCenter.Send("PaperLessPage", "Agreed");
-                Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
+                await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
             }
             catch (Exception ex)
             {
@@ -176,7 +176,7 @@ namespace TorleLin.ViewModels
                 // Uses the same sender as Agree. Only the message text, "Declined", tells the
                 // subscriber the user said no.
                 MessagingCenter.Send("PaperLessPage", "Declined");
-                Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
+                await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
             }
             catch (Exception ex)
             {
