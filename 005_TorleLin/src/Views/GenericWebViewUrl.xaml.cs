@@ -32,9 +32,9 @@ namespace TorleLin.Views
                 // dials tel:15551234567.
                 e.Cancel = true;
                 //Get the phone number
-                var formattedPhone = e.Url.Replace("tel:", "");
+                var formattedPhone = e.Url.Replace("tel:", "").Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "");
                 //Navigate user to their phone app with the number
-                Device.OpenUri(new Uri(String.Format("tel:1{0}", formattedPhone.Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", ""))));
+                Device.OpenUri(new Uri(String.Format((formattedPhone.StartsWith("1") || formattedPhone.StartsWith("+")) ? "tel:{0}" : "tel:1{0}", formattedPhone)));
             }
             else
             {
