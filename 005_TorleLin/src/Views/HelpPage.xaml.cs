@@ -21,6 +21,8 @@ namespace TorleLin.Views
         /// </summary>
         private HelpViewModel helpViewModel;
 
+        private bool isOpeningOption;
+
         public event EventHandler<MenuItem> OnNewMenuClicked;
 
         public HelpPage()
@@ -34,8 +36,8 @@ namespace TorleLin.Views
         }
 
         /// <summary>
-        /// Both a row selection and a tap on the row's gesture recognizer raise OnNewMenuClicked,
-        /// so one touch can open the same option twice.
+        /// Both a row selection and a tap on the row's gesture recognizer raise OnNewMenuClicked;
+        /// only the first opens an option, since every option removes this page.
         /// </summary>
         private void ListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
@@ -45,6 +47,9 @@ namespace TorleLin.Views
 
         private async void MenuPopup_OnNewMenuClicked(object sender, MenuItem e)
         {
+            if (isOpeningOption)
+                return;
+            isOpeningOption = true;
             await GoToSelectedOption(e.MenuItemType, Navigation);
         }
 
