@@ -22,11 +22,11 @@ namespace TorleLin.Views
 
 			BindingContext = inspectionLandingViewModel;
 
-			MessagingCenter.Subscribe<string>("DIYInspection", "RefreshDetail", (sender) =>
+			MessagingCenter.Subscribe<string>(this, "RefreshDetail", async (sender) =>
 			{
 				try
 				{
-					Task.Run(async () => await inspectionLandingViewModel.UpdateDIYDetailFromCache());
+					await Task.Run(async () => await inspectionLandingViewModel.UpdateDIYDetailFromCache());
 
 				}
 				finally
