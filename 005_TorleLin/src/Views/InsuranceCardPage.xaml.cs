@@ -33,7 +33,7 @@ namespace TorleLin.Views
             // zero or one card it stays hidden.
             indicatorView.IsVisible = _insuranceCardViewModels.Count > 1;
             CarouselCards.ItemsSource = _insuranceCardViewModels;
-            CarouselCards.HeightRequest = DeviceDisplay.MainDisplayInfo.Height;
+            CarouselCards.HeightRequest = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density;
         }
 
         protected override void OnDisappearing()
