@@ -41,7 +41,7 @@ namespace TorleLin.Views
                 e.Cancel = true;
                 // The transfer terms open in the device browser, and the web view stays on its
                 // current page.
-                Device.OpenUri(new Uri(url));
+                Device.OpenUri(new Uri(e.Url));
             }
         }
 
