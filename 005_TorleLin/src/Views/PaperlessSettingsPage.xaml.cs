@@ -24,13 +24,17 @@ namespace TorleLin.Views
 			BindingContext = _paperlessSettingsViewModel;
 			_paperlessSettingsViewModel.PopulateFields();
 
-            MessagingCenter.Subscribe<string>("PaperLessPage", "Agreed", (sender) =>
+            MessagingCenter.Unsubscribe<string>("PaperLessPage", "Agreed");
+            MessagingCenter.Unsubscribe<string>("PaperLessPage", "Declined");
+            MessagingCenter.Unsubscribe<string>("PaperLessPage", "EmailChanged");
+
+            MessagingCenter.Subscribe<string>("PaperLessPage", "Agreed", async (sender) =>
             {
                 _paperlessSettingsViewModel.IsBusy = true;
 
                 try
                 {
-                    var task = Task.Run(async () => await _paperlessSettingsViewModel.SubmitPaperlessUpdate());
+                    await Task.Run(async () => await _paperlessSettingsViewModel.SubmitPaperlessUpdate());
                 }
                 finally
                 {
