@@ -31,10 +31,10 @@ namespace TorleLin.Views
             }
             foreach (RegistrationSelectedInsuredViewModel.InsuredSelectModel insured in _viewModel.Insureds)
             {
-                // Matching is by name, ignoring case, so every insured sharing the tapped name
-                // gets marked, even an already registered one. The count below is then not 1, and
-                // Next stays disabled.
-                insured.Selected = insured.InsuredName.Equals(model.InsuredName, StringComparison.InvariantCultureIgnoreCase);
+                // Matching is by instance, so only the tapped insured gets marked, even when
+                // another insured shares its name. The count below is then 1, and
+                // Next is enabled.
+                insured.Selected = ReferenceEquals(insured, model);
             }
             _viewModel.IsFormValid = _viewModel.Insureds.Count(i=>i.Selected) == 1;
             // Clearing first forces the item views to be rebuilt. Setting the same collection
