@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -154,7 +155,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             {
                 if (zip != 0)
                 {
-                    var possibleAddresses = (await geoCoder.GetPositionsForAddressAsync(zip.ToString())).ToList();
+                    var possibleAddresses = (await geoCoder.GetPositionsForAddressAsync(zip.ToString("D5"))).ToList();
 
                     // If the geocoder finds nothing, no field is set, page included, so the query
                     // carries only an empty search and zip 0.
@@ -182,7 +183,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             {
                 if (zip != 0)
                 {
-                    var possibleAddresses = (await geoCoder.GetPositionsForAddressAsync(zip.ToString())).ToList();
+                    var possibleAddresses = (await geoCoder.GetPositionsForAddressAsync(zip.ToString("D5"))).ToList();
 
                     if (possibleAddresses.Any())
                     {
@@ -261,29 +262,29 @@ namespace TorleLin.ViewModels.FindAgentViewModels
             // Each pair is gated by one of its two values; zipLat of 0 drops zipLng too.
             if(!parameters.zipLat.Equals(0))
             {
-                result += "&zipLat=" + parameters.zipLat.ToString();
-                result += "&zipLng=" + parameters.zipLng.ToString();
+                result += "&zipLat=" + parameters.zipLat.ToString(CultureInfo.InvariantCulture);
+                result += "&zipLng=" + parameters.zipLng.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!parameters.userLng.Equals(0))
             {
-                result += "&userLng=" + parameters.userLng.ToString();
-                result += "&userLat=" + parameters.userLat.ToString();
+                result += "&userLng=" + parameters.userLng.ToString(CultureInfo.InvariantCulture);
+                result += "&userLat=" + parameters.userLat.ToString(CultureInfo.InvariantCulture);
             }
 
             if (!parameters.centerLng.Equals(0))
             {
-                result += "&centerLng=" + parameters.centerLng.ToString();
-                result += "&centerLat=" + parameters.centerLat.ToString();
+                result += "&centerLng=" + parameters.centerLng.ToString(CultureInfo.InvariantCulture);
+                result += "&centerLat=" + parameters.centerLat.ToString(CultureInfo.InvariantCulture);
             }
 
             // neLng alone decides whether all four corner values are sent.
             if (!parameters.neLng.Equals(0))
             {
-                result += "&neLng=" + parameters.neLng.ToString();
-                result += "&neLat=" + parameters.neLat.ToString();
-                result += "&swLat=" + parameters.swLat.ToString();
-                result += "&swLng=" + parameters.swLng.ToString();
+                result += "&neLng=" + parameters.neLng.ToString(CultureInfo.InvariantCulture);
+                result += "&neLat=" + parameters.neLat.ToString(CultureInfo.InvariantCulture);
+                result += "&swLat=" + parameters.swLat.ToString(CultureInfo.InvariantCulture);
+                result += "&swLng=" + parameters.swLng.ToString(CultureInfo.InvariantCulture);
             }
 
             // Page 0 is never sent.
