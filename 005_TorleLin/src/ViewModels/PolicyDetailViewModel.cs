@@ -849,13 +849,14 @@ namespace TorleLin.ViewModels
 
         /// <summary>
         /// A new Command is built on every read of this property. A null parameter is ignored; any
-        /// other value is turned into a Uri with ToString and opened outside the app.
+        /// other value is turned into a Uri with ToString, as http when it has no scheme, and
+        /// opened outside the app.
         /// </summary>
         public Command AgentWebsiteClicked =>
             new Command(p =>
             {
-                if (p != null)
-                    Device.OpenUri(new Uri(p.ToString()));
+                if (p != null && (Uri.TryCreate(p.ToString(), UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + p, UriKind.Absolute, out uri)))
+                    Device.OpenUri(uri);
             });
 
         public Command UrlPhoneNoClicked => new Command(CallPhoneNumber);

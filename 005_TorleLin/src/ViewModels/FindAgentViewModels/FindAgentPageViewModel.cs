@@ -223,7 +223,9 @@ namespace TorleLin.ViewModels.FindAgentViewModels
                 {
                     if (p != null)
                     {
-                        Device.OpenUri(new Uri(p.ToString()));
+                        string url = p.ToString();
+                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
+                            Device.OpenUri(uri);
                     }
                 });
             }
@@ -233,7 +235,11 @@ namespace TorleLin.ViewModels.FindAgentViewModels
         {
             get
             {
-                return new Command(p => CallPhoneNumber(p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "")));
+                return new Command(p =>
+                {
+                    if (p != null)
+                        CallPhoneNumber(p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", ""));
+                });
             }
         }
 

@@ -343,8 +343,8 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
         }
 
         /// <summary>
-        /// A new Command is built on every get; a null parameter does nothing, while a non-null
-        /// value that is not an absolute URI makes the Uri constructor throw.
+        /// A new Command is built on every get; a null parameter does nothing, a value without a
+        /// scheme is opened as http, and a value that is still not an absolute URI is ignored.
         /// </summary>
         public Command WebsiteUrCommand
         {
@@ -354,7 +354,9 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 {
                     if (p != null)
                     {
-                        Device.OpenUri(new Uri(p.ToString()));
+                        string url = p.ToString();
+                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
+                            Device.OpenUri(uri);
                     }
                 });
             }
@@ -368,7 +370,9 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 {
                     // Strips brackets, dashes and spaces, so "(555) 123-4567" becomes
                     // "5551234567"; other characters such as dots or a leading plus are kept. A
-                    // null parameter throws here.
+                    // null parameter is ignored.
+                    if (p == null)
+                        return;
                     string phoneNumber = $"{p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "")}";
                     CallPhoneNumber(phoneNumber);
                 });

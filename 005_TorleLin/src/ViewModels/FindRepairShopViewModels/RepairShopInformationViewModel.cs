@@ -60,8 +60,8 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
         }
 
         /// <summary>
-        /// The Uri constructor throws when the value is not an absolute URI; a null value is
-        /// ignored.
+        /// A value without a scheme is opened as http; a value that is still not an absolute
+        /// URI, or a null value, is ignored.
         /// </summary>
         public Command WebsiteUrCommand
         {
@@ -71,7 +71,9 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 {
                     if (p != null)
                     {
-                        Device.OpenUri(new Uri(p.ToString()));
+                        string url = p.ToString();
+                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
+                            Device.OpenUri(uri);
                     }
                 });
             }
@@ -84,7 +86,9 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 return new Command(p =>
                 {
                     // Removes brackets, dashes and spaces before dialling; a null parameter
-                    // throws.
+                    // is ignored.
+                    if (p == null)
+                        return;
                     string phoneNumber = $"{p.ToString().Replace("(", "").Replace(")", "").Replace("-", "").Replace(" ", "")}";
                     CallPhoneNumber(phoneNumber);
                 });
