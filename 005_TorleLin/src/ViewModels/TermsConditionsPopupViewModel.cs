@@ -142,9 +142,10 @@ namespace TorleLin.ViewModels
         private void TermsConditionsLinkCommandTapped()
         {
             string url = GetDomainUrl(UrlType.PaperlessTermsConditions).Url;
-            // A null URL becomes an empty string, which the Uri constructor rejects. Any exception
-            // thrown here is not caught in this method.
-            Device.OpenUri(new Uri(url ?? string.Empty));
+            // A null URL becomes an empty string, and then nothing is opened.
+            if (!Uri.TryCreate(url ?? string.Empty, UriKind.Absolute, out var termsUrl))
+                return;
+            Device.OpenUri(termsUrl);
         }
         
 
