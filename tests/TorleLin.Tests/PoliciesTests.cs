@@ -256,6 +256,7 @@ namespace TorleLin.Tests
             var life = Summary("L", life: true);
             var closed = Summary("X", status: "Cancelled");
             closed.PolicyDetail.ShowPolicyDetail = false;
+            closed.Agency = null;
             var rider = new LifePolicyRider { Name = "Rider", Parties = new List<LifePolicyAssociatedParty>() };
             var (l, x) = OnApp(new List<PolicyAccountSummary> { life, closed }, () =>
             {
@@ -268,7 +269,7 @@ namespace TorleLin.Tests
             Assert.True(l.ShowLifeDetail && !l.ShowPolicyDetail && l.ShowLifeRiders && l.ShowLifeDisclaimer);
             Assert.Equal(170, l.RidersListHeight);
             Assert.Equal(("How to make a payment", "How to report a claim"), (l.MakePaymentText, l.ClaimButtonText));
-            Assert.True(x.ShowContactCardForCancelled && !x.ShowClaimsDocumentsButtons && !x.ShowLifeDetail);
+            Assert.True(x.ShowContactCardForCancelled && !x.ShowClaimsDocumentsButtons && !x.ShowLifeDetail && !x.ShowAgentInfo);
             Assert.Equal("Policy Cancelled", x.ContactCardHeaderPartialViewModel.ContactCardHeaderText);
             Assert.Equal("8005550117", x.CustomerSupportPhone);
         }
@@ -335,7 +336,7 @@ namespace TorleLin.Tests
             foreach (var s in pending)
             {
                 s.IsDiyInspectionEligiblePolicy = true;
-                s.Address = new Address { Line1 = "1 Elm St " + s.Number };
+                s.Address = new Address { Line1 = "1 Elm St", Line2 = "Apt " + s.Number };
                 s.DiyInspectionSummary = new DiyInspectionSummary { HasUserStarted = false, EndDate = DateTime.Now.AddDays(5) };
             }
             OnApp(pending, () => 0);
@@ -343,6 +344,7 @@ namespace TorleLin.Tests
             Platform.WaitIdle();
             Phone.Answer("Start");
             Assert.IsType<InspectionPolicyListPage>(Phone.Page);
+            Assert.Contains("1 Elm St Apt H2,", Phone.Screen);
         }
     }
 }
