@@ -142,9 +142,10 @@ namespace TorleLin.ViewModels
         private void TermsConditionsLinkCommandTapped()
         {
             string url = GetDomainUrl(UrlType.PaperlessTermsConditions).Url;
-            // A null URL becomes an empty string, which the Uri constructor rejects. Any exception
-            // thrown here is not caught in this method.
-            Device.OpenUri(new Uri(url ?? string.Empty));
+            // A null URL becomes an empty string, and then nothing is opened.
+            if (!Uri.TryCreate(url ?? string.Empty, UriKind.Absolute, out var termsUrl))
+                return;
+            Device.OpenUri(termsUrl);
         }
         
 
@@ -156,7 +157,7 @@ namespace TorleLin.ViewModels
                 // The sender "PaperLessPage" and message "Agreed" must exactly match the
                 // subscriber's strings, or the message is not received.
                 MessagingCenter.Send("PaperLessPage", "Agreed");
-                Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
+                await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
             }
             catch (Exception ex)
             {
@@ -176,7 +177,7 @@ namespace TorleLin.ViewModels
                 // Uses the same sender as Agree. Only the message text, "Declined", tells the
                 // subscriber the user said no.
                 MessagingCenter.Send("PaperLessPage", "Declined");
-                Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
+                await Rg.Plugins.Popup.Services.PopupNavigation.PopAsync(animate: true);
             }
             catch (Exception ex)
             {
