@@ -6,7 +6,7 @@ using Xamarin.Forms.Internals;
 namespace TorleLin.Views {
     public partial class PolicyListPage : ContentPage {
 
-        private sealed class cf {
+        private sealed class LifeDisclaimerTemplate {
             internal object[] parentValues;
             internal PolicyListPage root;
 

@@ -212,7 +212,7 @@ namespace TorleLin.Views
             lsPolicies.ItemTemplate = policyListDataTemplate;
 
             var footerDataTemplate = new DataTemplate();
-            var footerTemplateLoader = new PolicyListPage.cf();
+            var footerTemplateLoader = new PolicyListPage.LifeDisclaimerTemplate();
             footerTemplateLoader.parentValues = new object[] { footerDataTemplate, lsPolicies, policyListStack, mainStack, rlFooter, this };
             footerTemplateLoader.root = this;
             ((IDataTemplate)footerDataTemplate).LoadTemplate = footerTemplateLoader.LoadDataTemplate;
