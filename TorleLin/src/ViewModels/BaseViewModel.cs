@@ -412,6 +412,17 @@ namespace TorleLin.ViewModels
             IsBusy = false;
         }
 
+        /// <summary>
+        /// A value without a scheme is opened as http; a value that is still not an absolute URI,
+        /// or a null value, is ignored.
+        /// </summary>
+        protected void OpenWebsite(object commandParameter)
+        {
+            string url = commandParameter?.ToString();
+            if (url != null && (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri)))
+                Device.OpenUri(uri);
+        }
+
         protected void SendMail(object commandParameter)
         {
             IsBusy = true;

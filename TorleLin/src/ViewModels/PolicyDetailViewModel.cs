@@ -848,16 +848,10 @@ namespace TorleLin.ViewModels
         }
 
         /// <summary>
-        /// A new Command is built on every read of this property. A null parameter is ignored; any
-        /// other value is turned into a Uri with ToString, as http when it has no scheme, and
-        /// opened outside the app.
+        /// A new Command is built on every read of this property.
         /// </summary>
         public Command AgentWebsiteClicked =>
-            new Command(p =>
-            {
-                if (p != null && (Uri.TryCreate(p.ToString(), UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + p, UriKind.Absolute, out uri)))
-                    Device.OpenUri(uri);
-            });
+            new Command(OpenWebsite);
 
         public Command UrlPhoneNoClicked => new Command(CallPhoneNumber);
 

@@ -219,15 +219,7 @@ namespace TorleLin.ViewModels.FindAgentViewModels
         {
             get
             {
-                return new Command(p =>
-                {
-                    if (p != null)
-                    {
-                        string url = p.ToString();
-                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
-                            Device.OpenUri(uri);
-                    }
-                });
+                return new Command(OpenWebsite);
             }
         }
 

@@ -343,22 +343,13 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
         }
 
         /// <summary>
-        /// A new Command is built on every get; a null parameter does nothing, a value without a
-        /// scheme is opened as http, and a value that is still not an absolute URI is ignored.
+        /// A new Command is built on every get.
         /// </summary>
         public Command WebsiteUrCommand
         {
             get
             {
-                return new Command(p =>
-                {
-                    if (p != null)
-                    {
-                        string url = p.ToString();
-                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
-                            Device.OpenUri(uri);
-                    }
-                });
+                return new Command(OpenWebsite);
             }
         }
 

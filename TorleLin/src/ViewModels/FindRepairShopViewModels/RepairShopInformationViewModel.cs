@@ -59,23 +59,11 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             }
         }
 
-        /// <summary>
-        /// A value without a scheme is opened as http; a value that is still not an absolute
-        /// URI, or a null value, is ignored.
-        /// </summary>
         public Command WebsiteUrCommand
         {
             get
             {
-                return new Command(p =>
-                {
-                    if (p != null)
-                    {
-                        string url = p.ToString();
-                        if (Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || Uri.TryCreate("http://" + url, UriKind.Absolute, out uri))
-                            Device.OpenUri(uri);
-                    }
-                });
+                return new Command(OpenWebsite);
             }
         }
 
