@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using TorleLin.Data.MyAccount;
 using TorleLin.UI;
 using System;
+using System.Security.Cryptography;
 
 namespace TorleLin.Helpers
 {
@@ -17,13 +18,30 @@ namespace TorleLin.Helpers
         private readonly ICacheProvider _CacheProvider = new CacheProvider();
         private IEncryptionService EncryptionService = DependencyService.Get<IEncryptionService>();
         const CacheKeyType UserCacheKey = CacheKeyType.UserCredentials;
+        // Reads only credentials saved before this install had its own key (see GetEncryptionKey).
         readonly string EncryptionKey = "ENCRYPTION_KEY_PLACEHOLDER";
+
+        /// <summary>
+        /// This install's own random key, kept in secure storage and made on the first save. Until
+        /// then, credentials saved earlier are read with the built-in EncryptionKey.
+        /// </summary>
+        private async Task<string> GetEncryptionKey(bool create)
+        {
+            var key = await _CacheProvider.GetSecurePersistentObject<string>(CacheKeyType.EncryptionKey);
+            if (string.IsNullOrEmpty(key) && create)
+            {
+                key = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
+                await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.EncryptionKey, key);
+            }
+            return string.IsNullOrEmpty(key) ? EncryptionKey : key;
+        }
 
 
         public async Task InsertCredentials(UserCredentials userCredential)
         {
-            UserCredentials encrypted = new UserCredentials((EncryptionService.Encrypt(userCredential.Username, EncryptionKey)),
-                (EncryptionService.Encrypt(userCredential.Password, EncryptionKey)));
+            var key = await GetEncryptionKey(true);
+            UserCredentials encrypted = new UserCredentials((EncryptionService.Encrypt(userCredential.Username, key)),
+                (EncryptionService.Encrypt(userCredential.Password, key)));
 
             // GetCredentials checks for this method marker before it decrypts anything.
             await _CacheProvider.InsertSecurePersistentObject(CacheKeyType.EncryptionType, "AES");
@@ -50,8 +68,9 @@ namespace TorleLin.Helpers
                 return storedCredentials;
             }
 
+            var key = await GetEncryptionKey(false);
             UserCredentials credentials = new UserCredentials(
-               EncryptionService.Decrypt(storedCredentials.Username, EncryptionKey), EncryptionService.Decrypt(storedCredentials.Password, EncryptionKey));
+               EncryptionService.Decrypt(storedCredentials.Username, key), EncryptionService.Decrypt(storedCredentials.Password, key));
 
             return credentials;
         }

@@ -21,7 +21,8 @@ namespace TorleLin.Data.MyAccount
         PushToken,
         DevicePushToken,
         GetPrivacySecurity,
-        GetPhotoTypesAndCatgories
+        GetPhotoTypesAndCatgories,
+        EncryptionKey
     }
 
     /// <summary>
