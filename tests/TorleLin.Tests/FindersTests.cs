@@ -4,6 +4,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Reactive;
+using Akavache;
+using TorleLin.Contracts.MyAccount;
+using TorleLin.Data.MyAccount;
 using TorleLin.Models;
 using TorleLin.ViewModels.FindRepairShopViewModels;
 using TorleLin.Views;
@@ -70,6 +73,14 @@ namespace TorleLin.Tests
             Assert.DoesNotContain("Downtown Collision Center", text);
             Assert.DoesNotContain("button: Next", text);
             Assert.Contains("No shops found based on your search criteria.", Search("zzzz"));
+
+            // Paging while the service fails shows the error and clears the busy overlay.
+            Search("43215");
+            var options = Phone.App.AccountProvider.GetSelectOptions().Result;
+            options.DomainUrls.First(u => u.Type == UrlType.RepairShopLocator).Url += "/gone";
+            System.Reactive.Linq.Observable.Wait(BlobCache.InMemory.InsertObject(nameof(CacheKeyType.GetSelectOptions), options));
+            Assert.Contains("Oops! Something went wrong", Phone.Do("tap", "button: Next"));
+            Assert.Contains("Oops! Something went wrong", Phone.Do("tap", "button: Back"));
         }
 
         [Fact]

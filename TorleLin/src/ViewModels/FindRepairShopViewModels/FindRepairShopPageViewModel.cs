@@ -455,7 +455,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 // stays on the text search instead of the location results.
                 if (SearchText != null)
                 {
-                    await DoSearch(_page);
+                    await PageSearch();
                 }
                 else
                 {
@@ -493,7 +493,7 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
                 _page--;
                 if (SearchText != null)
                 {
-                    await DoSearch(_page);
+                    await PageSearch();
                 }
                 else
                 {
@@ -547,6 +547,23 @@ namespace TorleLin.ViewModels.FindRepairShopViewModels
             {
                 IsBusy = false;
                 ShowMapStack = true;
+            }
+        }
+
+        /// <summary>
+        /// Paging's text search: a failed load shows the general error, as a new search does.
+        /// </summary>
+        private async Task PageSearch()
+        {
+            try
+            {
+                await DoSearch(_page);
+            }
+            catch (Exception)
+            {
+                ErrorResult = true;
+                IsVisibleShowingResults = false;
+                RepairShopsResponse = Theme.Text.GetMessage(AppMessages.Error_General);
             }
         }
 
