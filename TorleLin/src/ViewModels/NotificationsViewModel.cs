@@ -139,8 +139,8 @@ namespace TorleLin.ViewModels
                 _userProfile.AlertPaymentReceived = PaymentReceived ? MessageDeliveryType.Email : MessageDeliveryType.None;
                 _userProfile.AlertPaymentReminder = PaymentReminder ? MessageDeliveryType.Email : MessageDeliveryType.None;
                 var submitResult = await AccountProvider.UpdatePreferences(_userProfile);
-                // A null result is treated as a failed save.
-                if (submitResult == null)
+                // A null result or one that is not a success is treated as a failed save.
+                if (submitResult == null || submitResult.Status != SubmitResultStatus.Success)
                     HandlePageError();
             }
             catch (Exception ex)
