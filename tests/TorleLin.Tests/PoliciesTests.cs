@@ -211,7 +211,7 @@ namespace TorleLin.Tests
             PolicyDetail = new PolicyDetail { ShowPolicyDetail = true, MakeAPaymentCard = new PolicyMakeAPaymentCardView { Amount = "$1.00", AmountVisible = true, MakeAPaymentVisible = true } }
         };
 
-        static T OnApp<T>(List<PolicyAccountSummary> summaries, Func<T> create)
+        internal static T OnApp<T>(List<PolicyAccountSummary> summaries, Func<T> create)
         {
             Phone.Start();
             var provider = DispatchProxy.Create<IMyAccountProvider, Answers>();
@@ -240,8 +240,16 @@ namespace TorleLin.Tests
         [Fact]
         public void CardsLeaveOutPoliciesNotInTheListAndWarnOnlyWithAStatus()
         {
-            var vm = OnApp(new List<PolicyAccountSummary> { Summary("A"), Summary("B", warning: true, status: "Cancelled"), Summary("C", warning: true, status: ""), Summary("D", include: false) },
-                () => { var m = new PoliciesLandingViewModel(Phone.App.MainPage.Navigation); m.PopulateFields(); return m; });
+            var offLoop = new List<string>();
+            var vm = OnApp(new List<PolicyAccountSummary> { Summary("A"), Summary("B", warning: true, status: "Cancelled"), Summary("C", warning: true, status: ""), Summary("D", include: false) }, () =>
+            {
+                var m = new PoliciesLandingViewModel(Phone.App.MainPage.Navigation);
+                m.PropertyChanged += (s, e) => { if (System.Threading.Thread.CurrentThread != Platform.Loop.Thread) lock (offLoop) offLoop.Add(e.PropertyName); };
+                m.PopulateFields();
+                return m;
+            });
+
+            Assert.Empty(offLoop);
 
             Assert.Equal(new[] { "A", "B", "C" }, vm.PolicyList.Select(r => r.Number));
             Assert.Equal(new[] { "#737577", "#cc092f", "#737577" }.Select(Color.FromHex), vm.PolicyList.Select(r => r.StatusColor));

@@ -61,9 +61,9 @@ namespace TorleLin.ViewModels
         {
             IsBusy = false;
             PageDefaultTitle = "Policies".ToUpper();
-            // Loading runs on a thread-pool task, so SetUserPolicies updates bound properties off
-            // the UI thread, and PopulateFields returns before loading finishes.
-            Task.Run(async () => { await SetUserPolicies(); });
+            // Loading starts on the UI thread, so SetUserPolicies updates bound properties there,
+            // and PopulateFields returns before loading finishes.
+            Device.BeginInvokeOnMainThread(async () => { await SetUserPolicies(); });
         }
 
         private async Task InspectionPopup()
