@@ -198,7 +198,7 @@ namespace TorleLin.Tests
             var sent = Steps.Opened(() =>
             {
                 Assert.Contains("Enjoying the Brameren Insurance app?", Open());
-                Assert.Contains("Would you mind giving us some feedback?", Phone.Do("tap", "Yes!"));
+                Assert.Contains("How about telling us what you liked?", Phone.Do("tap", "Yes!"));
                 Phone.Do("tap", "Ok, sure");
                 Phone.Do("tap", "g_scale4");
                 Phone.Do("type", "editor", "Great app");
@@ -209,7 +209,7 @@ namespace TorleLin.Tests
             Assert.Contains("SubmitFeedback answer True rating 4 Great app", sent);
 
             Open();
-            Assert.Contains("How about telling us what you liked?", Phone.Do("tap", "Not really"));
+            Assert.Contains("Would you mind giving us some feedback?", Phone.Do("tap", "Not really"));
             Phone.Do("tap", "Ok, sure");
             Assert.Contains("We got your feedback!", Phone.Do("tap", "button: Cancel"));
         }

@@ -334,8 +334,8 @@ namespace TorleLin.ViewModels
         private void SetupQuestion2(bool isPositiveResponse)
         {
             Step2QuestionText = isPositiveResponse
-                ? "Would you mind giving us some feedback?"
-                : "How about telling us what you liked?";
+                ? "How about telling us what you liked?"
+                : "Would you mind giving us some feedback?";
             Step2PositiveButtonText = "Ok, sure";
             Step2NegativeButtonText = "No, thanks";
         }
