@@ -115,6 +115,18 @@ namespace TorleLin.Tests
             Phone.Do("tap", "button: OK");
             Steps.Back();
             Assert.Contains("Claim no. " + number, Phone.Do("tap", "Your claims"));
+
+            // A failed profile request shows the error, and the states still load.
+            var failed = PoliciesTests.OnApp(new System.Collections.Generic.List<PolicyAccountSummary>(), () =>
+            {
+                Phone.App.AppSelectOptions.AllUsStates = new System.Collections.Generic.List<SelectOption> { new SelectOption() };
+                Phone.App.AppSelectOptions.DomainPhones.Add(new DomainPhone { Type = PhoneType.Claims });
+                var m = new SubmitClaimViewModel(Phone.App.MainPage.Navigation, new PolicyAccountSummary { Number = "A1" });
+                m.PopulateFields();
+                return m;
+            });
+            Assert.Contains("Oops! Something went wrong", Phone.WaitFor("Oops"));
+            Assert.Single(failed.States);
         }
 
         [Fact]

@@ -383,8 +383,7 @@ namespace TorleLin.Views
 
             // Profile and states load in the background without being awaited, so the contact
             // fields and the state list can show up after the screen does and can still be null
-            // when the user first taps Submit. An exception thrown inside GetData is never
-            // observed.
+            // when the user first taps Submit. A failed profile request shows the page error.
             Task.Run(async () => await GetData());
             TakePhotoVisible = true;
         }
@@ -393,7 +392,14 @@ namespace TorleLin.Views
 
         private async Task GetData()
         {
-            _userProfile = await AccountProvider.GetProfile();
+            try
+            {
+                _userProfile = await AccountProvider.GetProfile();
+            }
+            catch (Exception ex)
+            {
+                HandlePageError(ex);
+            }
 
             if (_userProfile != null)
             {
@@ -415,8 +421,8 @@ namespace TorleLin.Views
                 }
             }
             
-            // States is filled even when the profile comes back null, so the state picker still
-            // works when contact details cannot be prefilled.
+            // States is filled even when the profile comes back null or fails, so the state picker
+            // still works when contact details cannot be prefilled.
             States = new ObservableCollection<SelectOption>(AppSelectOptions.AllUsStates);
         }
 
