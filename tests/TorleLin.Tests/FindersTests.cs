@@ -44,6 +44,14 @@ namespace TorleLin.Tests
 
         static string LastSent { get { lock (Sent) return Sent.Last(); } }
 
+        /// <summary>Points the finder's address at a page the backend doesn't have, so its requests fail.</summary>
+        static void Gone(UrlType finder)
+        {
+            var options = Phone.App.AccountProvider.GetSelectOptions().Result;
+            options.DomainUrls.First(u => u.Type == finder).Url += "/gone";
+            System.Reactive.Linq.Observable.Wait(BlobCache.InMemory.InsertObject(nameof(CacheKeyType.GetSelectOptions), options));
+        }
+
         static Map Map(string name) => Steps.OnLoop(() => Phone.Page.FindByName<Map>(name));
 
         [Fact]
@@ -76,9 +84,7 @@ namespace TorleLin.Tests
 
             // Paging while the service fails shows the error and clears the busy overlay.
             Search("43215");
-            var options = Phone.App.AccountProvider.GetSelectOptions().Result;
-            options.DomainUrls.First(u => u.Type == UrlType.RepairShopLocator).Url += "/gone";
-            System.Reactive.Linq.Observable.Wait(BlobCache.InMemory.InsertObject(nameof(CacheKeyType.GetSelectOptions), options));
+            Gone(UrlType.RepairShopLocator);
             Assert.Contains("Oops! Something went wrong", Phone.Do("tap", "button: Next"));
             Assert.Contains("Oops! Something went wrong", Phone.Do("tap", "button: Back"));
         }
@@ -130,6 +136,11 @@ namespace TorleLin.Tests
             Assert.Contains("open tel:14195550148", Steps.Opened(() => Phone.Do("tap", "tap: 4195550148")));
             Assert.Contains("open geo:0,0?q=300+Madison+Avenue+Toledo%2C+OH+43604", Steps.Opened(() => Phone.Do("tap", "tap: Directions")));
             Assert.Contains("/pages/agent", Steps.Opened(() => Phone.Do("tap", "tap: Website")));
+
+            Steps.Back();
+            Search("43017");
+            Gone(UrlType.AgencyLocator);
+            Assert.Contains("Oops! Something went wrong", Phone.Do("tap", "button: Next"));
         }
 
         [Fact]

@@ -280,10 +280,17 @@ namespace TorleLin.ViewModels.FindAgentViewModels
         {
             IsBusy = true;
             _page += step;
-            if (SearchText != null)
-                await DoSearch(_page);
-            else
-                await AgentsTriggered();
+            try
+            {
+                if (SearchText != null)
+                    await DoSearch(_page);
+                else
+                    await AgentsTriggered();
+            }
+            catch (Exception)
+            {
+                ShowError(AppMessages.Error_General);
+            }
             IsVisibleBack = step > 0 || _countstart > 11;
             IsVisibleNext = MoreResultsAvailable;
             CountStart = $"{_countstart += 10 * step}";
