@@ -115,12 +115,12 @@ namespace TorleLin.ViewModels
                 var rows = new List<PolicyListItem>();
                 if (UserPolicies != null && UserPolicies.Any())
                 {
-                    // Rows go into a new list that replaces the bound one on the main thread, so
-                    // the setter notifies the page.
+                    // Rows go into a new list that replaces the bound one, so the setter notifies
+                    // the page.
                     foreach (var item in UserPolicies.Where(x => x.IncludeInPolicyList))
                         AddPolicyItem(item, rows);
                 }
-                Device.BeginInvokeOnMainThread(() => PolicyList = rows);
+                PolicyList = rows;
 
                 if (AppSelectOptions != null && (!string.IsNullOrEmpty(AppSelectOptions.LifeDisclaimerText)))
                 {
